@@ -1,0 +1,56 @@
+using UnityEngine;
+
+public class PopupPauseMenu : PopupBase 
+{
+	public GameObject m_settingsMenu;
+	public GameObject m_yesNoMenu;
+    public GameObject m_debugMenu;
+
+	protected override void Start()
+	{
+		base.Start();
+		
+		Utils.InitSpriteText(transform, "base/title", "pause_menu_title", true);
+		Utils.InitSpriteText(transform, "buttonResume/text", "pause_menu_item_resume");
+		Utils.InitSpriteText(transform, "buttonForfeit/text", "pause_menu_item_forfeit");
+		Utils.InitSpriteText(transform, "buttonSettings/text", "pause_menu_item_settings");
+
+        if (!Configuration.Instance.IS_DEVELOPMENT_BUILD)
+        {
+            transform.FindChild("buttonDebug").GetComponent<UIButton>().Hide(true);
+            transform.FindChild("buttonDebug/text").GetComponent<SpriteText>().Hide(true);
+        }
+		
+		bool then_tutorial = TutorialManager.enabled;
+		if(then_tutorial)
+		{
+			transform.FindChild("buttonForfeit").GetComponent<UIButton>().Hide(true);
+			transform.FindChild("buttonForfeit/text").GetComponent<SpriteText>().Hide(true);
+			
+			UIButton mButtonX = transform.FindChild("buttonResume").GetComponent<UIButton>();
+			mButtonX.transform.Translate(0f, -mButtonX.height/2f, 0f);
+			
+			mButtonX = transform.FindChild("buttonSettings").GetComponent<UIButton>();
+			mButtonX.transform.Translate(0f, mButtonX.height/2f, 0f);
+		}
+	}
+	
+	private void ExitToMap()
+	{
+        Close();
+        m_nextMenu = m_yesNoMenu;
+        m_nextParam = PushParamsToList("forfeit_title", "forfeit_message", "btn_yes", "btn_no");
+	}
+	
+	private void Settings()
+	{
+		Close();
+		m_nextMenu = m_settingsMenu;
+	}
+
+    private void DebugMenu()
+    {
+        Close();
+        m_nextMenu = m_debugMenu;
+    }
+}

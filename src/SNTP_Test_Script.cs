@@ -1,0 +1,59 @@
+using System;
+using UnityEngine;
+
+using DaveyM69.Components;
+
+public class SNTP_Test_Script : MonoBehaviour {
+
+    void OnGUI()
+    {
+        if (GUILayout.Button("CLOSE"))
+        {
+            Application.LoadLevel("main_test_scene");
+        }
+
+        if (GUILayout.Button("GetNow"))
+        {
+            RequestTrueLocalTime((System.DateTime res) =>
+            {
+                dt = res;
+            });
+        }
+
+        System.DateTime dtClient = System.DateTime.UtcNow;
+        GUILayout.Label("server based true local time: " + dt);
+        GUILayout.Label("client local time: " + dtClient);
+        // This difference mixes UtcNow with a local time, and before the first reply dt is
+        // DateTime.MinValue.
+        System.TimeSpan ts = (dtClient - dt);
+        GUILayout.Label("delta: " + ts);
+    }
+
+    public static void RequestTrueLocalTime(System.Action<System.DateTime> callback)
+    {
+        SNTPClient sntpc = new SNTPClient();
+        sntpc.QueryServerCompleted += (object sender, DaveyM69.Components.SNTP.QueryServerCompletedEventArgs e) => 
+        {
+            if (e.Succeeded == false)
+            {
+                // Failure is reported as DateTime.MinValue rather than as an exception, so callers
+                // have to check for that value.
+                callback(System.DateTime.MinValue);
+                return;
+            }
+
+            // Adds the current gap between local time and UTC to the server's receive time,
+            // turning it into local time.
+            callback(e.Data.ReceiveDateTime + (System.DateTime.Now - System.DateTime.UtcNow));
+        };
+
+        // When the query cannot be started, the callback is invoked at once, with the same failure
+        // value.
+        if (!sntpc.QueryServerAsync())
+        {
+            callback(System.DateTime.MinValue);
+        }
+    }
+
+    private System.DateTime dt;
+}
