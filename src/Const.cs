@@ -1,7 +1,5 @@
 using System;
 using Zenmetor.Plugins.ASocial;
-using Zenmetor.Plugins.AGoTransactions;
-using AssemblyCSharp;
 
 
 

@@ -2,10 +2,8 @@ using System;
 using System.Xml;
 using System.Globalization;
 using System.Collections.Generic;
-using Zenmetor.IOSStoreKit;
 using Zenmetor.AsyncNetworking;
 using Zenmetor.AsyncNetworking.GarvaNix;
-using Zenmetor.AsyncNetworking.HttpBits;
 
 public class GarvaNixNetworkTests
 {

@@ -19,7 +19,7 @@ public class Intro : MonoBehaviour
 		m_gameStarted = false;
 		m_tickCount = 0;
 		GL.Clear(true, true, Color.black);
-		AJavaTools.Init (null);
+		AJavaTools.Util.Init (null);
 		AJavaTools.Util.VerifySignature();		
 		Application.backgroundLoadingPriority = ThreadPriority.High;
 		Screen.sleepTimeout = 0;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Assets.ZenmetorPlugins;
-using TStoreAndroid;
 using Zenmetor.Plugins.ASocial;
 
 public class Menu : MonoBehaviour

@@ -36,14 +36,14 @@ public class NavigationPath : BasePath
 	
 	public bool m_drawNodes = true;
 	
-	public EnemyTypeData.ThreatStatusType m_threatStatus = EnemyTypeData.ThreatStatusType.Low;
+	public EnemyTypeData.ThreatStatusType m_threatStatus = EnemyTypeData.ThreatStatusType.General;
 
 	public EnemyTypeData.ThreatStatusType ThreatStatus
 	{
 		get { return m_threatStatus; }
 	}
 
-	public EnemyTypeData.eMoveType m_moveType = EnemyTypeData.eMoveType.Ground;
+	public EnemyTypeData.eMoveType m_moveType = EnemyTypeData.eMoveType.OnFoot;
 
 	public EnemyTypeData.eMoveType MoveType
 	{

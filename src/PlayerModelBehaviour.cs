@@ -171,7 +171,7 @@ public class PlayerModelBehaviour : MonoBehaviour
             if (outfitItem == null) continue;
                        
 
-            GameObject prefab = outfitItem.GetPrefab();
+            GameObject prefab = (GameObject)outfitItem.GetPrefab();
             
             var content = (GameObject)Instantiate(prefab);
             m_outfitItems.Add(content);

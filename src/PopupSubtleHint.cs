@@ -1,5 +1,4 @@
 using UnityEngine;
-using Extensions;
 
 /// <summary>
 /// Hint bubble that stays hidden until ShowHintPopup and hides itself when tapped.

@@ -130,9 +130,9 @@ public class PopupsManager : MonoBehaviour
         // ClosePopup.
         popups.Clear();
 
-        // The HUD comes back only while the match status is MATCHING.
+        // The HUD comes back only while the match status is Playing.
         if (HUD_ControlsEventsHandling.Instance && GameplayManager.m_Instance && 
-            GameplayManager.m_Instance.status == GameplayManager.Status.MATCHING)
+            GameplayManager.m_Instance.status == GameplayManager.Status.Playing)
             HUD_ControlsEventsHandling.Instance.SetEnabled( true );
     }
 
@@ -151,7 +151,7 @@ public class PopupsManager : MonoBehaviour
         Destroy(p.gameObject);
 
         if (HUD_ControlsEventsHandling.Instance && GameplayManager.m_Instance && 
-            GameplayManager.m_Instance.status == GameplayManager.Status.MATCHING)
+            GameplayManager.m_Instance.status == GameplayManager.Status.Playing)
             HUD_ControlsEventsHandling.Instance.SetEnabled( true );
 
         if(popups.Count <= 0)

@@ -395,8 +395,8 @@ public class WeaponBehaviour : MonoBehaviour {
 
     private void DisplayMessageNoAmmo()
     {
-        HUD_MessageManager.Instance.AddMessage(TextManager.getString("gameplay_no_ammo"), HUD_MessageManager.EVerticalPosition.CENTER);
-        HUD_MessageManager.Instance.AddMessage(TextManager.getString("gameplay_goto_ammo_box"), HUD_MessageManager.EVerticalPosition.TOP, 3.0f, false, HUD_MessageManager.MESSAGE_COLOR_MEDIUM_PRIORITY);
+        HUD_MessageManager.Instance.AddMessage(TextManager.getString("gameplay_no_ammo"), 2);
+        HUD_MessageManager.Instance.AddMessage(TextManager.getString("gameplay_goto_ammo_box"), 1, 3.0f, false, HUD_MessageManager.MESSAGE_COLOR_MEDIUM_PRIORITY);
     }
 
     private bool isEnemyCivilianForSelfGuided(EnemyTypeData type)
