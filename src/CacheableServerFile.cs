@@ -83,8 +83,9 @@ abstract internal class CacheableServerTextDocument	// abstract class
 			MemoryStream _Stream = new MemoryStream(defaultRequest.bytes);
 
 			CryptoStream cs = new CryptoStream(_Stream, decryptor, CryptoStreamMode.Read);
-			byte[] bytes = new byte[defaultRequest.bytes.Length];
-			cs.Read(bytes, 0, bytes.Length);
+			MemoryStream plain = new MemoryStream();
+			cs.CopyTo(plain);
+			byte[] bytes = plain.ToArray();
 			
 			byte[] bytes_with_default_values = bytes;
 			

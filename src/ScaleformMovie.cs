@@ -237,8 +237,7 @@ public class ScaleformMovie : MonoBehaviour
         for (int i = 0; i < args.Length; ++i)
         {
             Marshal.StructureToPtr(sv[i], ptr, false);
-            // ToInt32 truncates pointers above 32 bits.
-            ptr = new IntPtr(ptr.ToInt32() + structSize);
+            ptr = new IntPtr(ptr.ToInt64() + structSize);
         }
 
         bool retval = ScaleformAPI.scaleformInvoke(movieID, route, ref rval, pnt, args.Length);

@@ -1,8 +1,6 @@
 using System;
 using System.Security.Cryptography;
 using System.Collections.Generic;
-using Zenmetor.AsyncNetworking.DataModel;
-using Zenmetor.AsyncNetworking.PlatformAbstraction;
 using Zenmetor.AsyncNetworking.GarvaNix.MessageSerialization;
 
 namespace Zenmetor.AsyncNetworking.GarvaNix

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenmetor.AsyncNetworking.DataModel;
-using Zenmetor.AsyncNetworking.PlatformAbstraction;
 using Zenmetor.AsyncNetworking.GarvaNix.MessageSerialization;
 
 namespace Zenmetor.AsyncNetworking.GarvaNix

@@ -1,0 +1,39 @@
+// The start's frame loop and typed commands, one a line (shared/design.md, "The start").
+using System;
+using System.Globalization;
+using UnityEngine;
+
+public static class Player
+{
+	/// <summary>Points the engine stand-in at the scene table and loads the first scene.</summary>
+	public static void Boot(string firstScene)
+	{
+		Engine.SceneBuilder = Scenes.Build;
+		Engine.LoadFirstScene(firstScene);
+		Engine.Frame();
+	}
+
+	/// <summary>Runs one typed command; false when the player should stop.</summary>
+	public static bool Command(string line)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+			return true;
+		switch (words[0])
+		{
+			case "frames":
+				for (int i = int.Parse(words[1]); i > 0; i--)
+					Engine.Frame();
+				break;
+			case "wait":
+				Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+				break;
+			case "quit":
+				return false;
+			default:
+				Engine.Print("error", "unknown command: " + words[0]);
+				break;
+		}
+		return true;
+	}
+}

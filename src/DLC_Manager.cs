@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
+using System.Xml;
+using UnityEngine;
+
+/// <summary>
+/// The game's downloadable config: the settings, store and strings packages. Each starts from its
+/// default package (StreamingAssets, AES) or the cached copy of a server version, and is handed
+/// out as XML. Fetching the server's package index and versions is the [content] issue; a server
+/// version a package has downloaded is applied by SelectConfigSet.
+/// </summary>
+public class DLC_Manager : MonoBehaviour
+{
+	public const string DEFAULT_CONFIG_ALIAS = "default";
+	public const string SERVER_CONFIG_ALIAS = "server";
+
+	// Package file and the root element its XML must have.
+	static readonly string[,] PACKAGES =
+	{
+		{ "modwarsniper_settings.xml", "modwarsniper_settings" },
+		{ "modwarsniper_store.xml", "store_items" },
+		{ "modwarsniper_strings.xml", "modwarsniper_strings" },
+	};
+
+	// Cached server versions sit directly in the cache folder (persistentDataPath).
+	const string CACHE_FOLDER = ".";
+
+	// The key the default packages are encrypted with (see CacheableServerTextDocument); the cache
+	// uses it too.
+	static readonly byte[] KEY = Encoding.ASCII.GetBytes("KEY_PLACEHOLDER_");
+
+	static DLC_Manager m_instance;
+
+	Dictionary<string, CacheableServerXML> m_packages = new Dictionary<string, CacheableServerXML>();
+	string m_assetPath;
+	string m_serverUrl;
+	string m_version;
+
+	public static DLC_Manager instance
+	{
+		get
+		{
+			if (m_instance == null)
+			{
+				GameObject go = new GameObject("DLC_Manager");
+				DontDestroyOnLoad(go);
+				m_instance = go.AddComponent<DLC_Manager>();
+			}
+			return m_instance;
+		}
+	}
+
+	public bool IsInitialized { get; private set; }
+
+	public string CurrentConfigAlias { get; private set; }
+
+	/// <summary>
+	/// assetPath is the server's package index, url the content server, version the game's.
+	/// </summary>
+	public void Init(string assetPath, string url, string version)
+	{
+		m_assetPath = assetPath;
+		m_serverUrl = url;
+		m_version = version;
+		CurrentConfigAlias = DEFAULT_CONFIG_ALIAS;
+		m_packages.Clear();
+		for (int i = 0; i < PACKAGES.GetLength(0); i++)
+		{
+			m_packages[PACKAGES[i, 0]] = new CacheableServerXML(PACKAGES[i, 0], CACHE_FOLDER, null, true, PACKAGES[i, 1]);
+		}
+		IsInitialized = true;
+	}
+
+	public XmlDocument GetPackageXML(string settings_xml_name)
+	{
+		return m_packages[settings_xml_name].XmlDoc;
+	}
+
+	/// <summary>
+	/// Drops the parsed document; the next GetPackageXML parses the package again.
+	/// </summary>
+	public void UnloadXML(string settings_xml_name)
+	{
+		m_packages[settings_xml_name].UnloadDoc();
+	}
+
+	/// <summary>
+	/// Switches every package that has a valid downloaded server version to it; true when any did.
+	/// </summary>
+	public bool SelectConfigSet()
+	{
+		bool changed = false;
+		foreach (CacheableServerXML package in m_packages.Values)
+		{
+			if (package.ApplyServerChangesIfAny())
+				changed = true;
+		}
+		if (changed)
+			CurrentConfigAlias = SERVER_CONFIG_ALIAS;
+		return changed;
+	}
+
+	/// <summary>
+	/// Back to the default packages, dropping the cached server versions.
+	/// </summary>
+	public void FallbackToDefaultConfigSet()
+	{
+		foreach (CacheableServerXML package in m_packages.Values)
+		{
+			package.ClearCache();
+		}
+		CurrentConfigAlias = DEFAULT_CONFIG_ALIAS;
+	}
+
+	public string InfoString()
+	{
+		StringBuilder info = new StringBuilder("DLC config: " + CurrentConfigAlias + " (" + m_version + ", " + m_serverUrl + ")");
+		foreach (CacheableServerXML package in m_packages.Values)
+		{
+			info.Append("\n" + package.filename + ": " + package.status);
+		}
+		return info.ToString();
+	}
+
+	public void DrawDebugGUI(int detail)
+	{
+		GUILayout.Label("initialized: " + IsInitialized + ", config: " + CurrentConfigAlias);
+		GUILayout.Label("index: " + m_assetPath);
+		if (detail > 0)
+		{
+			foreach (CacheableServerXML package in m_packages.Values)
+			{
+				package.DrawDebugGUI();
+			}
+		}
+	}
+
+	/// <summary>
+	/// A file in the persistent data folder.
+	/// </summary>
+	public static string ConstructCacheFilenameforPackage(string filename)
+	{
+		return Application.persistentDataPath + "/" + filename;
+	}
+
+	/// <summary>
+	/// The default package shipped with the game, as a WWW url: file://DATA/StreamingAssets/NAME.
+	/// </summary>
+	public static string ConstructDefaultFilenameforPackage(string filename)
+	{
+		return "file://" + Application.dataPath + "/StreamingAssets/" + filename;
+	}
+
+	public static byte[] EncryptBytes(byte[] data)
+	{
+		using (Aes aes = Aes.Create())
+		using (ICryptoTransform encryptor = aes.CreateEncryptor(KEY, KEY))
+		{
+			return encryptor.TransformFinalBlock(data, 0, data.Length);
+		}
+	}
+
+	public static byte[] DecryptBytes(byte[] data)
+	{
+		using (Aes aes = Aes.Create())
+		using (ICryptoTransform decryptor = aes.CreateDecryptor(KEY, KEY))
+		{
+			return decryptor.TransformFinalBlock(data, 0, data.Length);
+		}
+	}
+
+	public static void DebugLog(string message)
+	{
+		Debug.Log(message);
+	}
+
+	public static void DebugLogError(string message)
+	{
+		Debug.LogError(message);
+	}
+}

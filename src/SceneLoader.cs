@@ -1,0 +1,62 @@
+using UnityEngine;
+
+/// <summary>
+/// The loading screen of loading_scene. It survives the load of SessionData.SceneToLoad (after
+/// applying a server config update when the session asks for one) and stays up until the loaded
+/// scene calls CloseLoadingScreen; when the session asks to pause after loading, the game then
+/// waits, paused, for a tap before the screen goes.
+/// </summary>
+public class SceneLoader : MonoBehaviour
+{
+	static SceneLoader s_instance;
+
+	bool m_waitingForTap;
+	float m_savedTimeScale;
+
+	void Awake()
+	{
+		s_instance = this;
+		DontDestroyOnLoad(gameObject);
+	}
+
+	void Start()
+	{
+		SessionData session = SessionData.instance;
+		if (session.NeedServerConfigUpdate)
+		{
+			Config.instance.ApplyServerChangesIfAny();
+		}
+		Application.LoadLevel(session.SceneToLoad);
+	}
+
+	void Update()
+	{
+		if (m_waitingForTap && (Input.GetMouseButtonDown(0) || Input.touchCount > 0))
+		{
+			Time.timeScale = m_savedTimeScale;
+			Destroy(gameObject);
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (s_instance == this)
+			s_instance = null;
+	}
+
+	public static void CloseLoadingScreen()
+	{
+		if (s_instance == null || s_instance.m_waitingForTap)
+			return;
+		if (SessionData.instance.PauseAfterLoadingDone)
+		{
+			s_instance.m_waitingForTap = true;
+			s_instance.m_savedTimeScale = Time.timeScale;
+			Time.timeScale = 0f;
+		}
+		else
+		{
+			Destroy(s_instance.gameObject);
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Fires the LTS weapons (WeaponParameters.WeaponType.LTS) of the level; WeaponBehaviour hands
+/// each LTS shot to the one instance.
+/// </summary>
+public class WeaponLTSManager : MonoBehaviour
+{
+	private static WeaponLTSManager s_instance;
+
+	public static WeaponLTSManager Instance
+	{
+		get { return s_instance; }
+	}
+
+	void Awake()
+	{
+		s_instance = this;
+	}
+
+	public void shoot()
+	{
+		throw new System.NotImplementedException("[mission]");
+	}
+}

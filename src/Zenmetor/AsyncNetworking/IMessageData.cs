@@ -1,0 +1,6 @@
+namespace Zenmetor.AsyncNetworking
+{
+	public interface IMessageData {}
+
+	public interface IFriendshipInvitationMessageData {}
+}
