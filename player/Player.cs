@@ -1,6 +1,7 @@
 // The start's frame loop and typed commands, one a line (shared/design.md, "The start").
 using System;
 using System.Globalization;
+using System.Runtime.InteropServices;
 using UnityEngine;
 
 public static class Player
@@ -9,9 +10,19 @@ public static class Player
 	public static void Boot(string firstScene)
 	{
 		Engine.SceneBuilder = Scenes.Build;
+		Assets.Register();
+		scaleformStandinSetPrinter(printInvoke);
 		Engine.LoadFirstScene(firstScene);
 		Engine.Frame();
 	}
+
+	// The Scaleform renderer stand-in's hooks: a message from the menu movie, and where its invoke lines go.
+	[DllImport("scaleformplugin")]
+	static extern void scaleformStandinPost(string command, string args);
+	[DllImport("scaleformplugin")]
+	static extern void scaleformStandinSetPrinter(Printer printer);
+	delegate void Printer(string line);
+	static readonly Printer printInvoke = line => Engine.Print("invoke", line);
 
 	/// <summary>Runs one typed command; false when the player should stop.</summary>
 	public static bool Command(string line)
@@ -27,6 +38,10 @@ public static class Player
 				break;
 			case "wait":
 				Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+				break;
+			case "flash":
+				scaleformStandinPost(words[1], string.Join(" ", words, 2, words.Length - 2));
+				Engine.Frame();
 				break;
 			case "quit":
 				return false;

@@ -7,8 +7,10 @@ public static class Scenes
 {
 	static readonly Dictionary<string, Action> table = new Dictionary<string, Action>
 	{
-		{ "Ignition", () => new GameObject("Ignition").AddComponent<Ignition>() },
-		{ "intro", () => new GameObject("Intro").AddComponent<Intro>() },
+		{ "Ignition", () => New("Ignition").AddComponent<Ignition>() },
+		{ "intro", () => New("Intro").AddComponent<Intro>() },
+		{ "loading_scene", LoadingScene },
+		{ "menu", MenuScene },
 	};
 
 	public static bool Build(string name)
@@ -18,5 +20,56 @@ public static class Scenes
 			return false;
 		build();
 		return true;
+	}
+
+	/// <summary>A new object in the scene, under parent when one is given.</summary>
+	public static GameObject New(string name, GameObject parent = null)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.parent = parent.transform;
+		return go;
+	}
+
+	/// <summary>A text label (with its renderer) under parent, at a path such as "base/title".</summary>
+	public static SpriteText Text(GameObject parent, string path)
+	{
+		GameObject at = parent;
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = at.transform.FindChild(name);
+			at = child != null ? child.gameObject : New(name, at);
+		}
+		return at.AddComponent<SpriteText>();
+	}
+
+	static void LoadingScene()
+	{
+		GameObject screen = New("LoadingScreen");
+		screen.AddComponent<SceneLoader>();
+		foreach (string label in new[] { "recap_reason", "recap_reason/shadow", "base/title", "recap_left", "recap_left/shadow",
+			"recap_right", "recap_right/shadow", "arcade_recap_right", "arcade_recap_right/shadow" })
+			Text(screen, label);
+		screen.AddComponent<LoadingMissionRecap>();
+	}
+
+	static void MenuScene()
+	{
+		GameObject cameraObject = New("MenuCamera");
+		cameraObject.tag = "MainCamera";
+		Camera camera = cameraObject.AddComponent<Camera>();
+		camera.orthographic = true;
+		PixelPerfectCamera pixelCamera = cameraObject.AddComponent<PixelPerfectCamera>();
+		GameObject map = New("map_background", cameraObject);
+		map.AddComponent<Sprite>().SetSize(1920, 1280);
+		map.AddComponent<MenuBG_SizeScript>();
+
+		New("MusicController").AddComponent<MusicController>().m_sources = new[] { Assets.Clip("menu_music", 60) };
+
+		Menu menu = New("Menu").AddComponent<Menu>();
+		menu.EditorMenuResourceName = menu.DeviceMenuResourceName = "menu";
+		menu.EditorWideMenuResourceName = "menu_wide";
+		menu.m_mapBackgroundTr = map.transform;
+		menu.m_PCamera = pixelCamera;
 	}
 }

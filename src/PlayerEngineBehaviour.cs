@@ -142,19 +142,15 @@ public class PlayerEngineBehaviour : MonoBehaviour
 			return;
 
 		PlayerBehaviour player = PlayerBehaviour.m_Instance;
+		if (!immediately && !player.CanChangePosition)
+			return;
+
 		m_targetPositionID = toMove;
 		m_targetPosition = Points[toMove];
-
 		if (immediately)
 		{
 			transform.position = m_targetPosition.transform.position;
 			ArriveAtTarget(false);
-			return;
-		}
-		if (!player.CanChangePosition)
-		{
-			m_targetPositionID = m_currentPositionID;
-			m_targetPosition = m_currentPosition;
 			return;
 		}
 

@@ -1,8 +1,8 @@
 using System.Xml;
 
 /// <summary>
-/// An item used from the mission HUD (medkit, airstrike): "asset" names its HUD button object,
-/// "quantity" is how many one use consumes (0: bought for the store only).
+/// An item used from the mission HUD (medkit, airstrike): "asset" names its HUD button object;
+/// with a "quantity" above 0, buying it during a mission uses it at once (0: only bought).
 /// </summary>
 public class UseableItem : Item
 {
