@@ -43,6 +43,32 @@ public static class Player
 				scaleformStandinPost(words[1], string.Join(" ", words, 2, words.Length - 2));
 				Engine.Frame();
 				break;
+			case "click":
+				Engine.Click(line.Trim().Substring(6));
+				Engine.Frame();
+				break;
+			case "press":
+			case "release":
+			case "tap":
+				if (!EZInput.Raise(words[1], words[0] == "press" ? POINTER_INFO.INPUT_EVENT.PRESS
+					: words[0] == "release" ? POINTER_INFO.INPUT_EVENT.RELEASE : POINTER_INFO.INPUT_EVENT.TAP))
+					Engine.Print("error", "no control shown named " + words[1]);
+				Engine.Frame();
+				break;
+			case "touch":
+				// touch X Y [X2 Y2]: a finger goes down at X Y (and moves to X2 Y2), then lifts, a frame each.
+				Vector2 at = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+				Engine.Touch(0, TouchPhase.Began, at);
+				Engine.Frame();
+				if (words.Length > 4)
+				{
+					at = new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture));
+					Engine.Touch(0, TouchPhase.Moved, at);
+					Engine.Frame();
+				}
+				Engine.Touch(0, TouchPhase.Ended, at);
+				Engine.Frame();
+				break;
 			case "quit":
 				return false;
 			default:

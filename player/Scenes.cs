@@ -11,6 +11,11 @@ public static class Scenes
 		{ "intro", () => New("Intro").AddComponent<Intro>() },
 		{ "loading_scene", LoadingScene },
 		{ "menu", MenuScene },
+		{ "level_desert", () => Levels.Level("level_desert") },
+		{ "level_city", () => Levels.Level("level_city") },
+		{ "hud2_scene", Levels.Hud },
+		{ "iap_test_scene", TestScene<IAP_Test_Script> },
+		{ "facebook_test_sandbox", TestScene<Facebook_Test_Script> },
 	};
 
 	public static bool Build(string name)
@@ -71,5 +76,14 @@ public static class Scenes
 		menu.EditorWideMenuResourceName = "menu_wide";
 		menu.m_mapBackgroundTr = map.transform;
 		menu.m_PCamera = pixelCamera;
+	}
+
+	/// <summary>A debug test scene: the main camera and the object with the scene's script.</summary>
+	static void TestScene<T>() where T : MonoBehaviour
+	{
+		GameObject cameraObject = New("Main Camera");
+		cameraObject.tag = "MainCamera";
+		cameraObject.AddComponent<Camera>();
+		New(typeof(T).Name).AddComponent<T>();
 	}
 }

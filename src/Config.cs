@@ -154,10 +154,9 @@ public class Config : MonoBehaviour
 				{
 					List<MissionData> exist_list = m_missionListPerLocationID[missionLocationId];
 					// Keeps missions grouped by chapter: a new mission goes right after the last
-					// one with the same chapter_index. A match at index 0 (or none) falls through
-					// to Add, so it lands at the end instead of at position 1.
+					// one with the same chapter_index; with none, it is added at the end.
 					int idx = exist_list.FindLastIndex(item => item.chapter_index == new_mission.chapter_index);
-					if(idx > 0)
+					if(idx >= 0)
 					{
 						exist_list.Insert(idx + 1, new_mission);
 					}

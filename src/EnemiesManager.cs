@@ -13,7 +13,8 @@ using UnityEngine;
 ///     &lt;/wave&gt;
 ///   &lt;/enemies_data&gt;
 /// Each wave spawns its enemies one by one on the level's paths (BasePath objects), then passes
-/// once none of them is left; after the last wave all enemies count as killed. direction (digits
+/// once none of them is left; after the last wave all enemies count as killed. A wave the level's data
+/// lacks stops the waves (the mission goes on without them). direction (digits
 /// 1-9, 0 = any) and distance (NavigationPath distance words) narrow the navigation paths; a path
 /// without InfinitySpawn is used once per wave. Flying enemies take an AnimatedPath, tanks an
 /// AnimatedTankPath, one enemy per path at a time. Enemies hold their fire until the player's first
@@ -184,6 +185,7 @@ public class EnemiesManager : MonoBehaviour
 		if (wave == null)
 		{
 			Debug.LogError("EnemiesManager: wave \"" + waveId + "\" not found");
+			m_finished = true;
 			return;
 		}
 		if (wave.Attributes["spawn_interval"] != null)

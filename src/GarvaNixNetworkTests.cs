@@ -116,7 +116,7 @@ public class GarvaNixNetworkTests
         {
             if (_instance == null)
             {
-                _instance = new AndroidGarvaNixNetworkTestsWrapper();
+                _instance = new GarvaNixNetworkTestsWrapper();
             }
             return _instance;
         }

@@ -1,19 +1,21 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Zenmetor.Plugins.ASocial;
 
 /// <summary>
 /// The game's link to the platform services: in-app purchase state, ads and offers, Facebook,
 /// leaderboards and achievements, local notifications and analytics events. The purchase state
 /// and counters are plain fields the menu and popups poll; LogEvent sends analytics through
-/// Kontagent. The service calls themselves belong to the [services] issue.
+/// Kontagent; the service calls go to the platform plug-ins. It also runs the GarvaNix network
+/// test cycle (GarvaNixNetworkTests) with the settings' garvanix_network_test_settings.
 /// </summary>
 public class GlobalManager : MonoBehaviour
 {
 	public enum IAPErrorCode
 	{
 		IAPNoError = 0,
-		IAPOperationComplete,
+		IAPOperationComplete = IAPNoError, // success is no error: the menu and popups test for IAPNoError (0)
 		IAPOperationFailed,
 		IAPOperationWeirdCode,
 		IAPRequestProductTimeout,
@@ -43,7 +45,10 @@ public class GlobalManager : MonoBehaviour
 	public int FeaturedAdsStoreCounter;
 	public int PrestitialScreenCounter;
 
+	static readonly string[] FacebookPermissions = { "publish_stream" };
+
 	ICInAppPurchaseProduct[] m_products;
+	float m_buyStartTime;
 	Queue<string> m_purchasedProducts = new Queue<string>();
 
 	public static GlobalManager instance
@@ -62,15 +67,40 @@ public class GlobalManager : MonoBehaviour
 
 	/// <summary>
 	/// The ad counters the menu saves in PlayerPrefs come back; the prestitial counter counts
-	/// launches.
+	/// launches. A launch shows the game-start PlayHaven placement. The billing answers reach
+	/// this object through its InAppPurchaseDelegate.
 	/// </summary>
 	void Awake()
 	{
+		DISABLE_ADS = PlayerPrefs.GetInt("a_da", 0) == 1;
+		NeedShowPlayHavenOnGameStart = true;
+		IAPIsAvailable = CInAppPurchase.IsAvailable();
+		CInAppPurchase.SetDelegate(new InAppPurchaseDelegate(this));
 		FeaturedAdsCounter = PlayerPrefs.GetInt("FADsF", 0);
 		FeaturedAdsStoreCounter = PlayerPrefs.GetInt("FADsSF", 0);
 		bDontShownOnSecondLaunch = PlayerPrefs.GetInt("bDSPC", 0) == 1;
 		PrestitialScreenCounter = PlayerPrefs.GetInt("iPC", 0) + 1;
 		PlayerPrefs.SetInt("iPC", PrestitialScreenCounter);
+	}
+
+	/// <summary>The network test cycle starts once the config is loaded (not in Awake: Config may be loading).</summary>
+	void Start()
+	{
+		GarvaNixNetworkTests.Init(AJavaTools.GameInfo.GetPackageName(), Const.VERSION_MAJOR + "." + Const.VERSION_MINOR + "." + Const.VERSION_MICRO);
+		GarvaNixNetworkTests.Reconfig(Config.instance.GarvaNixTestConfigNode);
+	}
+
+	void Update()
+	{
+		GarvaNixNetworkTests.Tick();
+	}
+
+	void OnApplicationPause(bool pause)
+	{
+		if (pause)
+			GarvaNixNetworkTests.Suspend();
+		else
+			GarvaNixNetworkTests.Resume();
 	}
 
 	/// <summary>
@@ -169,112 +199,147 @@ public class GlobalManager : MonoBehaviour
 
 	public void IAPRequestProductData(string[] productIDs)
 	{
-		throw new NotImplementedException("[services]");
+		IAPRequestDataComplete = false;
+		CInAppPurchase.RequestProductData(productIDs);
 	}
 
 	public void IAPBuyProduct(string iap_product)
 	{
-		throw new NotImplementedException("[services]");
+		IAPBuyProductComplete = false;
+		m_buyStartTime = Time.realtimeSinceStartup;
+		CInAppPurchase.BuyProduct(iap_product);
 	}
 
 	public void IAPSyncTransactions()
 	{
-		throw new NotImplementedException("[services]");
+		IAPSyncTransactionComplete = false;
+		CInAppPurchase.SyncTransactions();
 	}
 
+	/// <summary>
+	/// True once the store has not answered the last purchase within the settings' IAP timeout.
+	/// </summary>
 	public bool ShouldTimeOutIAPWaiting()
 	{
-		throw new NotImplementedException("[services]");
+		return !IAPBuyProductComplete && Time.realtimeSinceStartup - m_buyStartTime > Config.commonSettings.iap_request_timeout_sec;
 	}
 
 	// ---- ads and offers
 
+	/// <summary>The banner, unless a purchase turned ads off.</summary>
 	public void ShowAd()
 	{
-		throw new NotImplementedException("[services]");
+		if (!DISABLE_ADS)
+			AAds.Banner.Show();
 	}
 
 	public void HideAd()
 	{
-		throw new NotImplementedException("[services]");
+		AAds.Banner.Hide();
 	}
 
 	public void OpenTapjoyInterface()
 	{
-		throw new NotImplementedException("[services]");
+		AAds.Tapjoy.ShowOffers();
 	}
 
+	/// <summary>
+	/// Offer points the user has earned are paid out by the menu (Menu.TapJoyAward), which then
+	/// consumes them.
+	/// </summary>
 	public void GetServerTapjoyPoints()
 	{
-		throw new NotImplementedException("[services]");
+		if (AAds.Tapjoy.Points > 0 && Menu.Instance != null)
+			Menu.Instance.TapJoyAward(AAds.Tapjoy.Points);
 	}
 
 	public void ConsumeServerTapjoyPoints(uint points)
 	{
-		throw new NotImplementedException("[services]");
+		AAds.Tapjoy.SpendPoints((int)points);
 	}
 
+	/// <summary>The "more games" page is PlayHaven's more_games placement.</summary>
 	public void OpenPlayHavenInterface()
 	{
-		throw new NotImplementedException("[services]");
+		SendPlayHavenContentRequest("more_games", true);
 	}
 
 	public void SendPlayHavenContentRequest(string placement, bool blocking)
 	{
-		throw new NotImplementedException("[services]");
+		PlayHaven.Content.Request(placement, blocking);
 	}
 
 	// ---- Facebook, leaderboards, achievements, rating
 
 	public void FB_Login()
 	{
-		throw new NotImplementedException("[services]");
+		Facebook.Login(FacebookPermissions);
 	}
 
+	/// <summary>Posts to the user's wall, logging in first when needed.</summary>
 	public void FB_PostToWall(string link, string description, string picture, string link_text, string caption_under_link)
 	{
-		throw new NotImplementedException("[services]");
+		if (!Facebook.IsLoggedIn())
+			FB_Login();
+		Facebook.PostToWall(link, description, picture, link_text, caption_under_link);
 	}
 
 	public void FB_SendRequestToFriend(string msg, string notification)
 	{
-		throw new NotImplementedException("[services]");
+		if (!Facebook.IsLoggedIn())
+			FB_Login();
+		Facebook.SendRequest(msg, notification);
 	}
 
+	/// <summary>
+	/// On this platform the leaderboard lines are the local arcade highscores of GameStatistics,
+	/// which are always at hand.
+	/// </summary>
 	public void StartLoadingLeaderboards()
 	{
-		throw new NotImplementedException("[services]");
+		LeaderboardDataLoaded = true;
 	}
 
+	/// <summary>Only the Amazon build has an achievement service: a completed achievement is synced.</summary>
 	public void ReportAchievement(string achievementId, float progress)
 	{
-		throw new NotImplementedException("[services]");
+		if (AJavaTools.Properties.GetBuildType().Equals("amazon") && progress >= 100.0f)
+			Zenmetor.Plugins.ASocial.Amazon.Sync(achievementId, string.Empty);
 	}
 
+	/// <summary>The menu's rate box (caption and text are its own), until the game was rated.</summary>
 	public void RateApp(string caption, string text)
 	{
-		throw new NotImplementedException("[services]");
+		if (!SaveManager.instance.gameRated && Menu.Instance != null)
+			Menu.Instance.RunRatePrompt();
 	}
 
 	// ---- local notifications, diagnostics
 
+	/// <summary>With the push setting off, every scheduled notification is cancelled.</summary>
 	public void SetupLocalNotifications()
 	{
-		throw new NotImplementedException("[services]");
+		if (!SaveManager.instance.settingsNotifications)
+		{
+			CancelLocalNotifications(LocalNotificationType.DailyBonus);
+			CancelLocalNotifications(LocalNotificationType.Inactivity);
+		}
 	}
 
+	/// <summary>The action text and badge are iOS notification fields; the type tags the notification.</summary>
 	public void ScheludeLocalNotification(int delaySec, string message, string action, int badge, LocalNotificationType type)
 	{
-		throw new NotImplementedException("[services]");
+		ANotificationManager.ScheduleNotificationSecFromNow(delaySec, message, type.ToString());
 	}
 
 	public void CancelLocalNotifications(LocalNotificationType type)
 	{
-		throw new NotImplementedException("[services]");
+		ANotificationManager.CancelNotifications(type.ToString());
 	}
 
+	/// <summary>The versions of the ad component, for the debug text.</summary>
 	public string GetComponentIDs()
 	{
-		throw new NotImplementedException("[services]");
+		return "Burstly " + Zenmetor.Burstly.BurstlyMeta.Version + " (SDK " + Zenmetor.Burstly.BurstlyMeta.SDKVersion + ")";
 	}
 }

@@ -54,6 +54,7 @@ public class InAppPurchaseDelegate : ICInAppPurchaseDelegate {
 			} else { //there is no products valid for this build (you are trying to use production product code with development/test build?)
 				Debug.Log("IAP->Product is not valid for this device or build");
 			}
+			globalManager.IAPSetProductData(products);
 			globalManager.IAPErrorCodeValue = GlobalManager.IAPErrorCode.IAPOperationComplete;
 			break;
 		}

@@ -1,4 +1,6 @@
-using System.IO;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -6,14 +8,131 @@ using Xunit;
 
 public class StartTests
 {
+	/// <summary>Passes the three tutorial missions through SaveManager's own calls and saves.</summary>
+	public static void PassTutorial()
+	{
+		Assets.Register();
+		for (int i = 0; i < 3; i++)
+			SaveManager.instance.IncreaseLocationCurrentMissionIndex("location_0", MissionData.Type.Base);
+		SaveManager.instance.Save();
+		Engine.Reset();
+	}
+
+	/// <summary>A game started on a save whose tutorial is passed, run until the menu is shown.</summary>
+	public static Game MenuGame()
+	{
+		Game game = new Game();
+		PassTutorial();
+		game.Start();
+		game.Run("wait 2");
+		return game;
+	}
+
 	[Fact]
 	public void IgnitionHandsOverToIntro()
 	{
-		var output = new StringWriter();
-		Engine.Reset();
-		Engine.Out = output;
-		Player.Boot("Ignition");
-		Xunit.Assert.Contains("[scene] intro", output.ToString());
-		Xunit.Assert.NotNull(Object.FindObjectOfType(typeof(Intro)));
+		using (Game game = new Game().Start())
+		{
+			Xunit.Assert.Contains("[scene] intro", game.Output);
+			Xunit.Assert.NotNull(Object.FindObjectOfType(typeof(Intro)));
+		}
+	}
+
+	[Fact]
+	public void FreshSaveLoadsTheFirstTutorialMission()
+	{
+		using (Game game = new Game().Start())
+		{
+			game.Run("wait 1");
+			Xunit.Assert.Contains("[scene] loading_scene", game.Output);
+			Xunit.Assert.Same(Config.instance.allLocationData[0].missions[0], SessionData.instance.missionData);
+		}
+	}
+
+	[Fact]
+	public void PassedTutorialReachesTheMenuAndItsMap()
+	{
+		using (Game game = MenuGame())
+		{
+			Xunit.Assert.Contains("[scene] menu", game.Output);
+			// The first map request closes the loading screen; the menu, now visible, moves the player past the
+			// tutorial chapter, and the map then shows a pin per open mission.
+			game.Run("flash get_locations");
+			Xunit.Assert.True(Menu.Instance.m_menuVisible);
+			string map = game.Run("flash get_locations");
+			Xunit.Assert.Contains("_root.addMission | location_0", map);
+			Xunit.Assert.Contains("_root.addMission | location_1", map);
+			Xunit.Assert.EndsWith("_root.onAllMissionsAdded", map.Trim());
+			Xunit.Assert.Contains("_root.showMission", game.Run("flash get_location_mission location_0 normal"));
+		}
+	}
+
+	[Fact]
+	public void PlayerInfoTextsAndSettingsReachTheMovie()
+	{
+		using (Game game = MenuGame())
+		{
+			string info = game.Run("flash get_player_info");
+			Xunit.Assert.Contains("_global.setPlayerInfo", info);
+			Xunit.Assert.Contains(SaveManager.instance.softCurrency.ToString(), info);
+			Xunit.Assert.Contains("_global.addText | IDS_LOCATION_TITLE_1 | " + TextManager.getString("location_0_title"), game.Run("flash get_texts"));
+			game.Run("flash setting_switched music off");
+			Xunit.Assert.False(SaveManager.instance.settingsMusic);
+		}
+	}
+
+	[Fact]
+	public void SecondStartReadsTheSaveTheFirstWrote()
+	{
+		using (Game game = MenuGame())
+		{
+			game.Run("flash setting_switched sound off");
+			int soft = SaveManager.instance.softCurrency + 250;
+			SaveManager.instance.softCurrency = soft;
+			SaveManager.instance.Save();
+			Engine.Reset();
+			game.Start();
+			game.Run("wait 2");
+			Xunit.Assert.Equal(soft, SaveManager.instance.softCurrency);
+			Xunit.Assert.False(SaveManager.instance.settingsSound);
+			SaveManager.instance.Reset();
+			Xunit.Assert.True(SaveManager.instance.needToLoadFirstTutorialMission);
+		}
+	}
+
+	[Fact]
+	public void DefaultPackagesDecryptAndParse()
+	{
+		using (new Game())
+		{
+			Assets.Register();
+			Xunit.Assert.NotNull(Config.instance);
+			XmlDocument settings = DLC_Manager.instance.GetPackageXML("modwarsniper_settings.xml");
+			Xunit.Assert.Equal("modwarsniper_settings", settings.DocumentElement.Name);
+			Xunit.Assert.NotEmpty(TextManager.getString("mission_recap_title_complete"));
+		}
+	}
+
+	[Fact]
+	public void MissionsStayGroupedByChapterWithinTheirLocation()
+	{
+		using (new Game())
+		{
+			Assets.Register();
+			Xunit.Assert.NotNull(Config.instance);
+			XmlDocument settings = (XmlDocument)DLC_Manager.instance.GetPackageXML("modwarsniper_settings.xml").Clone();
+			XmlDocument store = DLC_Manager.instance.GetPackageXML("modwarsniper_store.xml");
+			// Moves the second and third chapter-1 missions of location_0 behind the chapter-2 ones: they must come
+			// back beside the first.
+			XmlNode list = settings.SelectSingleNode("modwarsniper_settings/mission_list");
+			XmlNodeList chapterOne = list.SelectNodes("mission[@location_id='location_0'][@chapter_index='1'][not(@type)]");
+			for (int i = 1; i < chapterOne.Count; i++)
+				list.AppendChild(list.RemoveChild(chapterOne[i]));
+			typeof(Config).GetMethod("Parse", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Config.instance, new object[] { settings, store });
+			List<MissionData> missions = Config.instance.GetLocationMissions("location_0");
+			for (int i = 1; i < missions.Count; i++)
+				Xunit.Assert.True(missions[i - 1].chapter_index <= missions[i].chapter_index);
+			Xunit.Assert.Null(Config.instance.GetLocationMissions("location_9"));
+		}
 	}
 }

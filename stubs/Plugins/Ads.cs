@@ -24,6 +24,12 @@ public static class AAds
         }
     }
 
+    public static class Banner
+    {
+        public static void Show() { Record("banner show"); }
+        public static void Hide() { Record("banner hide"); }
+    }
+
     public static class Tapjoy
     {
         /// <summary>The offer points the user has earned: none here.</summary>
@@ -31,12 +37,29 @@ public static class AAds
 
         public static void GetPoints() { Record("tapjoy points " + Points); }
         public static void ShowFullScreenAd() { Record("tapjoy full screen ad"); }
+        public static void ShowOffers() { Record("tapjoy offer wall"); }
+
+        public static void SpendPoints(int points)
+        {
+            Points -= points;
+            Record("tapjoy spend " + points + ", left " + Points);
+        }
     }
 }
 
 namespace PlayHaven
 {
     public enum PurchaseResolution { Buy, Cancel, Error }
+
+    /// <summary>Content requests of placements: recorded in AAds.Calls and printed (no content here).</summary>
+    public static class Content
+    {
+        public static void Request(string placement, bool blocking)
+        {
+            AAds.Calls.Add("playhaven " + placement);
+            Engine.Print("ads", "playhaven " + placement + (blocking ? " (blocking)" : ""));
+        }
+    }
 }
 
 namespace Zenmetor.Burstly.Internal.API
@@ -50,7 +73,7 @@ namespace Zenmetor.Burstly.Internal.API
     }
 }
 
-/// <summary>Local notifications: scheduled ones are recorded in Scheduled and printed (nothing is shown).</summary>
+/// <summary>Local notifications: scheduled ones are recorded in Scheduled ("seconds text [data]") and printed (nothing is shown).</summary>
 public static class ANotificationManager
 {
     public static readonly List<string> Scheduled = new List<string>();
@@ -69,7 +92,14 @@ public static class ANotificationManager
             Engine.Print("notify", "off, not scheduled: " + text);
             return;
         }
-        Scheduled.Add(seconds + " " + text);
+        Scheduled.Add(seconds + " " + text + " [" + data + "]");
         Engine.Print("notify", "in " + seconds + " s: " + text);
+    }
+
+    /// <summary>Cancels the scheduled notifications that carry this data.</summary>
+    public static void CancelNotifications(string data)
+    {
+        int n = Scheduled.RemoveAll(s => s.EndsWith(" [" + data + "]"));
+        Engine.Print("notify", "cancelled " + n + " [" + data + "]");
     }
 }

@@ -89,9 +89,13 @@ public static class CInAppPurchase
     /// <summary>Test hook: whether a buy of an available product succeeds (false by default).</summary>
     public static void TestMakePurchasesPay(bool pay) { s_purchasesPay = pay; }
 
+    /// <summary>Test hook: the service stops answering (false by default).</summary>
+    public static bool TestNoAnswers;
+
     static void Answer(System.Action<ICInAppPurchaseDelegate> answer)
     {
         s_pending++;
+        if (TestNoAnswers) return;
         PluginCallbacks.Post(() =>
         {
             s_pending--;

@@ -22,6 +22,25 @@ namespace Zenmetor.Plugins.ASocial
             s_loggedIn = false;
             Engine.Print("facebook", "logged out");
         }
+
+        /// <summary>Wall posts and friend requests sent, one line each.</summary>
+        public static readonly List<string> Sent = new List<string>();
+
+        public static void PostToWall(string link, string description, string picture, string linkText, string caption)
+        {
+            Send("post " + link + " | " + description + " | " + picture + " | " + linkText + " | " + caption);
+        }
+
+        public static void SendRequest(string message, string notification)
+        {
+            Send("request " + message + " | " + notification);
+        }
+
+        static void Send(string line)
+        {
+            Sent.Add(line);
+            Engine.Print("facebook", line);
+        }
     }
 
     /// <summary>Amazon game service: synced achievements are recorded in Synced and printed.</summary>

@@ -26,8 +26,9 @@ namespace UnityEngine
         internal static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
         static readonly List<KeyValuePair<string, bool>> levelQueue = new List<KeyValuePair<string, bool>>();
+        static readonly List<KeyValuePair<string, bool>> nextFrameLevels = new List<KeyValuePair<string, bool>>();
         static readonly List<Component> pendingWake = new List<Component>();
-        static int building;
+        static int building, loading;
 
         internal class Inv { public MonoBehaviour mb; public string name; public float at, rate; }
 
@@ -68,6 +69,8 @@ namespace UnityEngine
         /// <summary>Runs exactly one frame.</summary>
         public static void Frame()
         {
+            levelQueue.AddRange(nextFrameLevels);
+            nextFrameLevels.Clear();
             Time.Advance();
             Input.Begin();
             MonoBehaviour[] snap = scripts.ToArray();
@@ -109,8 +112,9 @@ namespace UnityEngine
         /// <summary>Destroys every scene object and clears the runtime state; registered resources stay.</summary>
         public static void Reset()
         {
-            building = 0;
+            building = loading = 0;
             pendingWake.Clear();
+            nextFrameLevels.Clear();
             foreach (GameObject go in objects.ToArray()) if (go.tr.par == null) Kill(go);
             objects.Clear(); scripts.Clear(); routines.Clear(); invokes.Clear(); destroyQueue.Clear(); levelQueue.Clear();
             Time.Reset(); Input.Reset(); GUILayout.Reset(); Physics.Reset(); PlayerPrefs.Reset();
@@ -123,7 +127,13 @@ namespace UnityEngine
             AudioListener.volume = 1f;
         }
 
-        internal static void QueueLevel(string name, bool additive) { levelQueue.Add(new KeyValuePair<string, bool>(name, additive)); }
+        // As in Unity, the last level asked for in a frame is the one loaded; an additive load asked for while a
+        // level loads is applied at the end of the next frame.
+        internal static void QueueLevel(string name, bool additive)
+        {
+            if (!additive) levelQueue.Clear();
+            (additive && loading > 0 ? nextFrameLevels : levelQueue).Add(new KeyValuePair<string, bool>(name, additive));
+        }
 
         static void Load(string name, bool additive)
         {
@@ -136,11 +146,16 @@ namespace UnityEngine
             Print("scene", name);
             bool ok;
             building++;
-            try { ok = SceneBuilder != null && SceneBuilder(name); }
-            finally { building--; }
-            Component[] woken = pendingWake.ToArray();
-            pendingWake.Clear();
-            foreach (Component c in woken) if (c.go.self) Wake(c);
+            loading++;
+            try
+            {
+                try { ok = SceneBuilder != null && SceneBuilder(name); }
+                finally { building--; }
+                Component[] woken = pendingWake.ToArray();
+                pendingWake.Clear();
+                foreach (Component c in woken) if (c.go.self) Wake(c);
+            }
+            finally { loading--; }
             if (!ok) Debug.LogError("Level '" + name + "' couldn't be loaded because it is not in the scene table");
         }
 

@@ -159,9 +159,10 @@ namespace UnityEngine
         public Transform[] bones { get { return (Transform[])m_bones.Clone(); } set { m_bones = (Transform[])value.Clone(); } }
     }
 
+    // As in Unity, a new line has two points.
     public class LineRenderer : Renderer
     {
-        internal Vector3[] positions = new Vector3[0];
+        internal Vector3[] positions = new Vector3[2];
         internal Color startColor, endColor;
         internal float startWidth, endWidth;
         public void SetVertexCount(int count) { Array.Resize(ref positions, count); }

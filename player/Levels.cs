@@ -1,0 +1,158 @@
+// The mission scenes: every level the settings name (one shared builder) and the HUD scene hud2_scene, with the
+// real classes and the fields a designer would set; their placeholder art and prefabs come from Assets.
+using UnityEngine;
+
+public static class Levels
+{
+	/// <summary>
+	/// A mission level: its managers, the player (model, weapon hand and camera), three positions left to right
+	/// facing +z, and before them: two explosive barrels 4.5 m ahead of the left one, a target 30 m ahead of the
+	/// middle one with a crate on the ground 9 m ahead for launchers, a wall ahead of the right one.
+	/// </summary>
+	public static void Level(string name)
+	{
+		Scenes.New("GameplayManager").AddComponent<GameplayManager>();
+		Scenes.New("MusicController").AddComponent<MusicController>().m_sources = new[] { Assets.Clip(name + "_music", 60) };
+		// The level's enemy data (waves, paths) comes with the enemies.
+		Scenes.New("EnemiesManager").AddComponent<EnemiesManager>();
+		Solid("ground", new Vector3(0, -0.5f, 0), new Vector3(400, 1, 400));
+
+		GameObject positions = Scenes.New("PlayerPositions");
+		PlayerPosition[] points = new PlayerPosition[3];
+		for (int i = 0; i < points.Length; i++)
+		{
+			points[i] = Scenes.New("pos_" + i, positions).AddComponent<PlayerPosition>();
+			points[i].transform.position = new Vector3(6 * (i - 1), 0, 0);
+			points[i].m_modelState = (PlayerModelBehaviour.ModelState)i;
+			points[i].CameraShift = new Vector3(0, -0.4f, 0.3f);
+		}
+
+		GameObject player = Scenes.New("Player");
+		GameObject model = Scenes.New("model", player);
+		model.AddComponent<Animation>();
+		Scenes.New("body", model).AddComponent<SkinnedMeshRenderer>();
+		Transform spine = Bone("Bip01 Spine1", Bone("Bip01", model.transform, 0, 1f, 0), 0, 0.1f, 0);
+		spine = Bone("Bip01 Spine2", spine, 0, 0.1f, 0);
+		Bone("Bip01 Head", spine, 0, 0.5f, 0);
+		Bone("dummy_assault_right_hand", spine, 0.4f, 0.1f, 0.3f);
+		PlayerModelBehaviour playerModel = player.AddComponent<PlayerModelBehaviour>();
+		playerModel.model = model;
+		playerModel.m_hitEffectObject = Assets.HitEffect;
+		player.AddComponent<PlayerBehaviour>();
+		player.AddComponent<PlayerEngineBehaviour>().Points.AddRange(points);
+		GameObject camera = Scenes.New("Main Camera", player);
+		camera.tag = "MainCamera";
+		camera.transform.localPosition = new Vector3(0.6f, 1.6f, -1.5f);
+		camera.AddComponent<Camera>();
+		camera.AddComponent<AudioListener>();
+		camera.AddComponent<CameraController>();
+
+		Barrel("barrel", new Vector3(-5.4f, 1f, 4.5f), new Vector3(1, 2, 1), 10f);
+		Barrel("barrel2", new Vector3(-6.6f, 1f, 4.5f), new Vector3(1, 2, 1), 10f);
+		Barrel("target", new Vector3(0.6f, 1.6f, 30f), new Vector3(3, 3, 1), 100f);
+		Barrel("crate", new Vector3(0.4f, 0.5f, 9f), new Vector3(2, 1, 2), 50f);
+		Solid("wall", new Vector3(6.6f, 1.5f, 10f), new Vector3(6, 3, 1));
+	}
+
+	static Transform Bone(string name, Transform parent, float x, float y, float z)
+	{
+		GameObject bone = Scenes.New(name, parent.gameObject);
+		bone.transform.localPosition = new Vector3(x, y, z);
+		return bone.transform;
+	}
+
+	// Level geometry: a box collider on the layer the explosions damage.
+	static GameObject Solid(string name, Vector3 position, Vector3 size)
+	{
+		GameObject solid = Scenes.New(name);
+		solid.layer = LayerMask.NameToLayer("Collision Geometry");
+		solid.transform.position = position;
+		solid.AddComponent<BoxCollider>().size = size;
+		solid.AddComponent<Renderer>();
+		return solid;
+	}
+
+	static void Barrel(string name, Vector3 position, Vector3 size, float health)
+	{
+		Explosive explosive = Solid(name, position, size).AddComponent<Explosive>();
+		explosive.m_health = health;
+		explosive.m_explosionTemplate = Assets.Explosion;
+	}
+
+	/// <summary>
+	/// The HUD: its orthographic camera with the touch input (UIManager, gestures), the controls and texts
+	/// HUD_ControlsEventsHandling, HUD_MessageManager and HUD_TutorialHandler find by name, and those three.
+	/// </summary>
+	public static void Hud()
+	{
+		GameObject hud = Scenes.New("HUD");
+		Camera camera = hud.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = Screen.height / 2;
+		hud.AddComponent<UIManager>();
+		hud.AddComponent<HUD_JestureRecognizer>();
+
+		foreach (string button in new[] { "fireButton", "moveLeftButton", "moveLeftButton/leftAmmoIcon", "moveRightButton",
+			"moveRightButton/rightAmmoIcon", "reloadButton", "weaponChangeButton", "pauseButton", "medikit_01", "airstrike_02" })
+			Node(hud, button).AddComponent<UIButton>();
+		Node(hud, "scopeButton").AddComponent<UIStateToggleBtn>();
+		Node(hud, "coverButton").AddComponent<UIStateToggleBtn>();
+		foreach (string useable in new[] { "medikit_01", "airstrike_02" })
+		{
+			Node(hud, useable).AddComponent<UseableButton>();
+			Node(hud, useable + "/count_back").AddComponent<PackedSprite>();
+		}
+		foreach (string sprite in new[] { "grenadeMarker", "health", "scores", "enemyHealthBar", "shootingMarker", "tutorialArrow",
+			"reloadButton/separator", "blood_flash" })
+			Node(hud, sprite).AddComponent<PackedSprite>();
+		Node(hud, "health/hpBar", "hpDrop").AddComponent<UIProgressBar>();
+		foreach (string bar in new[] { "health/armorBar", "reloadButton/refillAmmoBar", "enemyHealthBar/filler" })
+			Node(hud, bar).AddComponent<UIProgressBar>();
+		Node(hud, "reloadButton/ammoIndicator", "lowAmmo").AddComponent<PackedSprite>();
+		Node(hud, "reloadButton/weaponIcon").AddComponent<SimpleSprite>();
+		Node(hud, "scores/image").AddComponent<SimpleSprite>();
+		Node(hud, "reloadAnim").AddComponent<PackedSprite>().animations = new[] { new UVAnimation { name = "Reload", frameCount = 20 } };
+		for (int i = 1; i <= 4; i++)
+			Node(hud, "blood_spots/blood_" + i, "bloodSpot").AddComponent<PackedSprite>();
+		Node(hud, "blood_flash/flash", "lowHealthBlood", "lowHealthBloodFast").AddComponent<PackedSprite>();
+		Node(hud, "painIndicator", "pain").AddComponent<PackedSprite>();
+		Node(hud, "tint", "tint");
+
+		foreach (string text in new[] { "health/hpBar/hp_text", "health/armorBar/armor_text", "scores/scoresText", "scores/scoresCounter",
+			"scores/powerupText", "reloadButton/ammoCounter", "reloadButton/clipCounter", "enemyDistanceText",
+			"medikit_01/count_back/value", "airstrike_02/count_back/value", "popupSubtleHint/button/message" })
+			Node(hud, text).AddComponent<SpriteText>();
+		Node(hud, "timer", "timerWarning").AddComponent<SpriteText>();
+		foreach (string message in new[] { "messageVeryHigh", "messageHigh", "messageMedium", "messageLow", "messageCrit" })
+			Node(hud, message, "messageAppear", "messageFlashing").AddComponent<SpriteText>();
+		Node(hud, "messageEffect").AddComponent<SpriteText>();
+		Node(hud, "messageEffect/image").AddComponent<SimpleSprite>();
+		Node(hud, "popupSubtleHint/button", "appearance").AddComponent<UIButton>();
+		Node(hud, "popupSubtleHint").AddComponent<PopupSubtleHint>();
+
+		hud.AddComponent<HUD_MessageManager>();
+		hud.AddComponent<HUD_ControlsEventsHandling>();
+		hud.AddComponent<HUD_TutorialHandler>();
+	}
+
+	// The object at path under parent (made as needed) with a renderer, and an animation with these clips if any.
+	static GameObject Node(GameObject parent, string path, params string[] clips)
+	{
+		GameObject at = parent;
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = at.transform.FindChild(name);
+			at = child != null ? child.gameObject : Scenes.New(name, at);
+		}
+		if (at.GetComponent<Renderer>() == null)
+			at.AddComponent<Renderer>();
+		if (clips.Length > 0)
+		{
+			Animation animation = at.AddComponent<Animation>();
+			animation.playAutomatically = false;
+			foreach (string clip in clips)
+				animation.AddClip(new AnimationClip { name = clip }, clip);
+		}
+		return at;
+	}
+}
