@@ -39,7 +39,7 @@ public static class Assets
 		HUD_Crosshair crosshair = Crosshair("crosshair", "collimatorPart"), scope = Crosshair("crosshair_scope", "scopePart");
 		for (int i = 0; i < weapons.Length; i++)
 			Weapon(weapons[i], weaponTypes[i], crosshair, scope, trail);
-		foreach (string name in new[] { "scope_01", "silencer_01", "clip_01", "laser_01" })
+		foreach (string name in new[] { "scope_01", "scope_02", "silencer_01", "clip_01", "laser_01" })
 		{
 			GameObject part = Engine.Prefab(name);
 			part.AddComponent<Renderer>();
@@ -139,6 +139,7 @@ public static class Assets
 			grenade.AddComponent<SphereCollider>().radius = 0.1f;
 			grenade.AddComponent<GrenadeHandler>();
 			grenade.AddComponent<DelayedDestroyer>().Delay = 10f;
+			parameters.m_launchPathMaterial = new Material();
 			parameters.m_projectile = grenade.AddComponent<Projectile>();
 			parameters.m_projectile.m_explosionPrefab = Explosion.GetComponent<Explosion>();
 		}

@@ -16,6 +16,17 @@ public static class Levels
 		// The level's enemy data (waves, paths) comes with the enemies.
 		Scenes.New("EnemiesManager").AddComponent<EnemiesManager>();
 		Solid("ground", new Vector3(0, -0.5f, 0), new Vector3(400, 1, 400));
+		// The air strike (timed wins, airstrike items): a plane flying over and points to blow up, far ahead.
+		GameObject strike = Scenes.New("FakeStrike");
+		Scenes.New("AirstrikePlane", strike).AddComponent<Animation>().AddClip(new AnimationClip { name = "fly_over", length = 4f }, "fly_over");
+		for (int i = 0; i < 6; i++)
+			Scenes.New("strike_point_" + i, strike).AddComponent<FakeStrikePoint>().transform.position = new Vector3(8 * (i % 3 - 1), 0, 35 + 10 * (i / 3));
+		FakeStrike fakeStrike = strike.AddComponent<FakeStrike>();
+		fakeStrike.m_explosionPrefab = Assets.Explosion.GetComponent<Explosion>();
+		fakeStrike.m_wavesCount = 2;
+		fakeStrike.m_explosionsCount = 3;
+		fakeStrike.m_aircraftSound = Assets.Clip("aircraft", 4f);
+		fakeStrike.m_explosionSound = Assets.Clip("strike_explosion", 1f);
 
 		GameObject positions = Scenes.New("PlayerPositions");
 		PlayerPosition[] points = new PlayerPosition[3];

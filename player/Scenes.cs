@@ -16,6 +16,22 @@ public static class Scenes
 		{ "hud2_scene", Levels.Hud },
 		{ "iap_test_scene", TestScene<IAP_Test_Script> },
 		{ "facebook_test_sandbox", TestScene<Facebook_Test_Script> },
+		{ "dlc_test_scene", TestScene<DLC_Test_Script> },
+		{ "sntp_test_scene", TestScene<SNTP_Test_Script> },
+		{ "main_test_scene", TestScene<Main_Test_Script> },
+		{ "arcade_test_scene", TestScene<arcade_Test_Script> },
+		{ "mission_test_scene", TestScene<Mission_Test_Script> },
+		{ "missions_test_scene", TestScene<Missions_Test_Script> },
+		{ "weapons_test_scene", TestScene<Weapons_Test_Script> },
+		{ "weapon_test_scene", TestScene<Weapon_Test_script> },
+		{ "test_empty_scene", TestScene<TestEmptySceneScript> },
+		// The test scenes that nothing loads, as the editor opens them.
+		{ "scaleform_test_scene", TestScene<Scaleform_Test_Script> },
+		{ "test_hud_scene", TestScene<TestHUDScript> },
+		{ "menu_test_scene", TestScenes.MenuTestScene },
+		{ "enemy_animation_test_scene", TestScenes.EnemyAnimationScene },
+		{ "player_animation_test_scene", TestScenes.PlayerAnimationScene },
+		{ "hall_of_fame_scene", TestScenes.HallOfFameScene },
 	};
 
 	public static bool Build(string name)
@@ -70,6 +86,7 @@ public static class Scenes
 		map.AddComponent<MenuBG_SizeScript>();
 
 		New("MusicController").AddComponent<MusicController>().m_sources = new[] { Assets.Clip("menu_music", 60) };
+		New("DLC_ForcedUpgrade").AddComponent<DLC_ForcedUpgrade>();
 
 		Menu menu = New("Menu").AddComponent<Menu>();
 		menu.EditorMenuResourceName = menu.DeviceMenuResourceName = "menu";

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
@@ -7,8 +8,8 @@ using UnityEngine;
 /// <summary>
 /// The game's downloadable config: the settings, store and strings packages. Each starts from its
 /// default package (StreamingAssets, AES) or the cached copy of a server version, and is handed
-/// out as XML. Fetching the server's package index and versions is the [content] issue; a server
-/// version a package has downloaded is applied by SelectConfigSet.
+/// out as XML. Init fetches the server's package index; each package it names downloads its server
+/// version, which SelectConfigSet applies (and caches).
 /// </summary>
 public class DLC_Manager : MonoBehaviour
 {
@@ -23,8 +24,11 @@ public class DLC_Manager : MonoBehaviour
 		{ "modwarsniper_strings.xml", "modwarsniper_strings" },
 	};
 
-	// Cached server versions sit directly in the cache folder (persistentDataPath).
+	// Cached server versions sit directly in the cache folder (CACHE_PATH).
 	const string CACHE_FOLDER = ".";
+	// Beside the save (the current folder, where SaveManager keeps it on a desktop): Intro empties
+	// persistentDataPath at every launch.
+	const string CACHE_PATH = "dlc_cache";
 
 	// The key the default packages are encrypted with (see CacheableServerTextDocument); the cache
 	// uses it too.
@@ -36,6 +40,8 @@ public class DLC_Manager : MonoBehaviour
 	string m_assetPath;
 	string m_serverUrl;
 	string m_version;
+	WWW m_indexRequest;
+	System.Diagnostics.Stopwatch m_updateClock;
 
 	public static DLC_Manager instance
 	{
@@ -56,7 +62,8 @@ public class DLC_Manager : MonoBehaviour
 	public string CurrentConfigAlias { get; private set; }
 
 	/// <summary>
-	/// assetPath is the server's package index, url the content server, version the game's.
+	/// assetPath is the server's package index, url the content server, version the game's. The
+	/// config is the server set when a package starts from its cached server version.
 	/// </summary>
 	public void Init(string assetPath, string url, string version)
 	{
@@ -68,8 +75,69 @@ public class DLC_Manager : MonoBehaviour
 		for (int i = 0; i < PACKAGES.GetLength(0); i++)
 		{
 			m_packages[PACKAGES[i, 0]] = new CacheableServerXML(PACKAGES[i, 0], CACHE_FOLDER, null, true, PACKAGES[i, 1]);
+			if (m_packages[PACKAGES[i, 0]].status == CacheableServerTextDocument.PackageStatus.ST_CACHED)
+				CurrentConfigAlias = SERVER_CONFIG_ALIAS;
 		}
+		m_indexRequest = new WWW(assetPath);
+		m_updateClock = System.Diagnostics.Stopwatch.StartNew();
 		IsInitialized = true;
+	}
+
+	void Update()
+	{
+		StartPackageUpdates();
+	}
+
+	/// <summary>
+	/// Once the index has arrived, each package it names downloads its server version (the file of
+	/// that name beside the index), checked against the index's md5 when it gives one:
+	/// &lt;server_content&gt;&lt;package name="modwarsniper_store.xml" md5="..."/&gt;&lt;/server_content&gt;
+	/// </summary>
+	void StartPackageUpdates()
+	{
+		if (m_indexRequest == null || !m_indexRequest.isDone)
+			return;
+		WWW index = m_indexRequest;
+		m_indexRequest = null;
+		if (index.error != null)
+		{
+			DebugLog("[DLC_Manager] No server index " + index.url + ": " + index.error);
+			return;
+		}
+		try
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.XmlResolver = null;
+			doc.LoadXml(index.text);
+			foreach (XmlNode node in doc.SelectNodes("server_content/package"))
+			{
+				CacheableServerXML package;
+				if (m_packages.TryGetValue(node.Attributes["name"].Value, out package))
+				{
+					XmlAttribute md5 = node.Attributes["md5"];
+					package.StartServerUpdate(new System.Uri(new System.Uri(m_assetPath), package.filename).ToString(), md5 != null ? md5.Value : null);
+				}
+			}
+		}
+		catch (System.Exception e)
+		{
+			DebugLogError("[DLC_Manager] Invalid server index " + index.url + ": " + e.Message);
+		}
+	}
+
+	bool IsUpdateInProgress
+	{
+		get
+		{
+			if (m_indexRequest != null)
+				return true;
+			foreach (CacheableServerXML package in m_packages.Values)
+			{
+				if (package.isUpdateInProgress)
+					return true;
+			}
+			return false;
+		}
 	}
 
 	public XmlDocument GetPackageXML(string settings_xml_name)
@@ -87,9 +155,15 @@ public class DLC_Manager : MonoBehaviour
 
 	/// <summary>
 	/// Switches every package that has a valid downloaded server version to it; true when any did.
+	/// An update still downloading is waited for, until DLC_UPDATE_TIME_LIMIT_SECONDS after Init.
 	/// </summary>
 	public bool SelectConfigSet()
 	{
+		while (IsUpdateInProgress && m_updateClock.Elapsed.TotalSeconds < Const.DLC_UPDATE_TIME_LIMIT_SECONDS)
+		{
+			System.Threading.Thread.Sleep(10);
+			StartPackageUpdates();
+		}
 		bool changed = false;
 		foreach (CacheableServerXML package in m_packages.Values)
 		{
@@ -137,11 +211,12 @@ public class DLC_Manager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A file in the persistent data folder.
+	/// A file in the cache folder.
 	/// </summary>
 	public static string ConstructCacheFilenameforPackage(string filename)
 	{
-		return Application.persistentDataPath + "/" + filename;
+		Directory.CreateDirectory(CACHE_PATH);
+		return CACHE_PATH + "/" + filename;
 	}
 
 	/// <summary>

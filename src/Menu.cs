@@ -157,6 +157,8 @@ public class Menu : MonoBehaviour
 		}		
 		// Purchase transactions are synced on every menu start before any store UI is requested.
 		GlobalManager.instance.IAPSyncTransactions();
+		DailyBonus.Init(true, SaveManager.instance.GetValue<string>("dailyBonus_saveData", string.Empty));
+		DailyBonus.EnablePending(true);
 		
 		if (Main_Test_Script.dbg_run_menu_tutorial)
 			CallScaleform("_global.startTutorial", "");
@@ -171,6 +173,7 @@ public class Menu : MonoBehaviour
         {
             MusicController.Instance.enabled = false;
         }
+		SaveManager.instance.transferHC();
 		RefreshGWalletAds ();
 		CallScaleform("_global.setGGNBadge", GWalletHelper.ggncount);		
 		AAds.Tapjoy.GetPoints();

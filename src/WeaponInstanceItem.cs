@@ -33,8 +33,21 @@ public class WeaponInstanceItem : Item
 		return m_parts.Contains(partId);
 	}
 
+	/// <summary>
+	/// A weapon holds one part of a type (one dummy each): a part takes the place of the part of its type.
+	/// </summary>
 	public void addPart(string part_id)
 	{
+		WeaponPartItem part = Config.weaponsPartsCollection.GetItemByID(part_id);
+		foreach (string oldPartId in m_parts)
+		{
+			WeaponPartItem oldPart = Config.weaponsPartsCollection.GetItemByID(oldPartId);
+			if (part != null && oldPart != null && oldPart.type == part.type)
+			{
+				replacePart(oldPartId, part_id);
+				return;
+			}
+		}
 		m_parts.Add(part_id);
 		SaveManager.instance.SetDirty();
 	}

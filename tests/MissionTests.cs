@@ -73,6 +73,7 @@ public class MissionTests
 			// The sniper rifle: 60 up to 100 m, 5 past 200 m, between them by the squared distance.
 			Target("target").transform.position = new Vector3(0.6f, 1.6f, 150f);
 			game.Run(Shot, Release);
+			// The ray starts at the camera's near plane, 1.2 m behind the position; it meets the target's face.
 			float distance = 150f - 0.5f + 1.2f, a = (distance * distance - 100f * 100f) / (200f * 200f - 100f * 100f);
 			Xunit.Assert.InRange(Target("target").lastDamage, 60f + (5f - 60f) * a - 0.05f, 60f + (5f - 60f) * a + 0.05f);
 		}
@@ -137,6 +138,7 @@ public class MissionTests
 			HUD_ControlsEventsHandling hud = HUD_ControlsEventsHandling.Instance;
 			game.Run("press scopeButton", "frames 1");
 			Xunit.Assert.True(Player.InScope);
+			Xunit.Assert.True(hud.transform.Find("crosshair_scope(Clone)/scopePart").renderer.enabled);
 			Xunit.Assert.Equal(1, hud.transform.Find("scopeButton").GetComponent<UIStateToggleBtn>().StateNum);
 			game.Run("press scopeButton", "press coverButton", "wait 1.5");
 			Xunit.Assert.False(Player.InScope);

@@ -142,20 +142,18 @@ namespace UnityEngine
                 foreach (GameObject go in objects.ToArray()) if (go.tr.par == null && !go.keep) Kill(go);
                 Application.level = name;
                 Time.levelStart = Time.t;
+                GUILayout.Reset();
             }
             Print("scene", name);
             bool ok;
             building++;
             loading++;
-            try
-            {
-                try { ok = SceneBuilder != null && SceneBuilder(name); }
-                finally { building--; }
-                Component[] woken = pendingWake.ToArray();
-                pendingWake.Clear();
-                foreach (Component c in woken) if (c.go.self) Wake(c);
-            }
-            finally { loading--; }
+            try { ok = SceneBuilder != null && SceneBuilder(name); }
+            finally { building--; }
+            Component[] woken = pendingWake.ToArray();
+            pendingWake.Clear();
+            foreach (Component c in woken) if (c.go.self) Wake(c);
+            loading--;
             if (!ok) Debug.LogError("Level '" + name + "' couldn't be loaded because it is not in the scene table");
         }
 

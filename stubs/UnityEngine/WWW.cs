@@ -8,10 +8,17 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     // Reads file:// URLs and plain paths (relative ones from Application.dataPath) at once; http:// and https://
-    // on a background task (HttpClient honours the http_proxy variable). Usable as a coroutine yield.
+    // on a background task. Usable as a coroutine yield. Every http request but to loopback goes through the proxy
+    // the http_proxy variable names when it is sent, else the content server stand-in's default on this machine.
     public sealed class WWW
     {
-        static readonly HttpClient client = new HttpClient();
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { Proxy = new LoopbackProxy() });
+        sealed class LoopbackProxy : System.Net.IWebProxy
+        {
+            public System.Net.ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) { return new Uri(Environment.GetEnvironmentVariable("http_proxy") ?? "http://127.0.0.1:8082"); }
+            public bool IsBypassed(Uri host) { return host.IsLoopback; }
+        }
         readonly string m_url;
         byte[] data;
         string err;
