@@ -191,8 +191,8 @@ public class ServicesTests : IDisposable
 				string[] events = CFlurry.Events.Skip(from).ToArray();
 				Xunit.Assert.StartsWith("GSNT_USER_CREATION tag=test_", events[0]);
 				Xunit.Assert.StartsWith("GSNT_WRITE_DATA__4_64", events[1]);
-				Xunit.Assert.Contains("data size=256", events[2]);
 				Xunit.Assert.StartsWith("GSNT_READ_DATA__4_64", events[2]);
+				Xunit.Assert.Contains("data size=256", events[2]);
 			}
 			finally
 			{
