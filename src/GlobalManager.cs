@@ -86,6 +86,9 @@ public class GlobalManager : MonoBehaviour
 	/// <summary>The network test cycle starts once the config is loaded (not in Awake: Config may be loading).</summary>
 	void Start()
 	{
+		// The daily bonus asks for the true time once a launch, from the streak the save holds.
+		DailyBonus.Init(true, SaveManager.instance.GetValue<string>("dailyBonus_saveData", string.Empty));
+		DailyBonus.EnablePending(true);
 		GarvaNixNetworkTests.Init(AJavaTools.GameInfo.GetPackageName(), Const.VERSION_MAJOR + "." + Const.VERSION_MINOR + "." + Const.VERSION_MICRO);
 		GarvaNixNetworkTests.Reconfig(Config.instance.GarvaNixTestConfigNode);
 	}

@@ -157,8 +157,6 @@ public class Menu : MonoBehaviour
 		}		
 		// Purchase transactions are synced on every menu start before any store UI is requested.
 		GlobalManager.instance.IAPSyncTransactions();
-		DailyBonus.Init(true, SaveManager.instance.GetValue<string>("dailyBonus_saveData", string.Empty));
-		DailyBonus.EnablePending(true);
 		
 		if (Main_Test_Script.dbg_run_menu_tutorial)
 			CallScaleform("_global.startTutorial", "");
