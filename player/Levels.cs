@@ -57,12 +57,14 @@ public static class Levels
 		camera.AddComponent<Camera>();
 		camera.AddComponent<AudioListener>();
 		camera.AddComponent<CameraController>();
+		camera.AddComponent<BlurEffect>().enabled = false;
 
 		Barrel("barrel", new Vector3(-5.4f, 1f, 4.5f), new Vector3(1, 2, 1), 10f);
 		Barrel("barrel2", new Vector3(-6.6f, 1f, 4.5f), new Vector3(1, 2, 1), 10f);
 		Barrel("target", new Vector3(0.6f, 1.6f, 30f), new Vector3(3, 3, 1), 100f);
 		Barrel("crate", new Vector3(0.4f, 0.5f, 9f), new Vector3(2, 1, 2), 50f);
 		Solid("wall", new Vector3(6.6f, 1.5f, 10f), new Vector3(6, 3, 1));
+		Items.Level();
 	}
 
 	static Transform Bone(string name, Transform parent, float x, float y, float z)
@@ -144,6 +146,8 @@ public static class Levels
 		hud.AddComponent<HUD_MessageManager>();
 		hud.AddComponent<HUD_ControlsEventsHandling>();
 		hud.AddComponent<HUD_TutorialHandler>();
+		Items.Hud(hud.GetComponent<HUD_ControlsEventsHandling>(), hud.GetComponent<HUD_TutorialHandler>());
+		hud.AddComponent<FPSCounterBehaviour>().enabled = false;
 	}
 
 	// The object at path under parent (made as needed) with a renderer, and an animation with these clips if any.

@@ -179,6 +179,9 @@ public class EnemiesManager : MonoBehaviour
 		m_timer = 0;
 		m_waveSpawnInterval = m_spawnInterval;
 		m_pending.Clear();
+		// Each wave comes with a supply box while the level's drop points are free.
+		if (ESDManager.Instance != null)
+			ESDManager.Instance.DropBox();
 
 		string waveId = m_waves[m_currentWaveNumber];
 		XmlNode wave = m_doc.SelectSingleNode("enemies_data/wave[@id='" + waveId + "']");

@@ -2,23 +2,29 @@ using System.Xml;
 
 /// <summary>
 /// An item used from the mission HUD (medkit, airstrike): "asset" names its HUD button object;
-/// with a "quantity" above 0, buying it during a mission uses it at once (0: only bought).
+/// quantity is how many the player has in the backpack (0 when it holds none).
 /// </summary>
 public class UseableItem : Item
 {
 	string m_assetName;
-	int m_quantity;
 
 	public UseableItem() { }
 
 	public string assetName { get { return m_assetName; } }
-	public int quantity { get { return m_quantity; } }
+
+	public int quantity
+	{
+		get
+		{
+			InventoryItem owned = SaveManager.backpack.GetItemByID(ID);
+			return owned != null ? owned.Quantity : 0;
+		}
+	}
 
 	public override bool FromNode(XmlNode node)
 	{
 		base.FromNode(node);
 		m_assetName = XmlAttrStr(node, "asset");
-		m_quantity = XmlAttrInt(node, "quantity");
 		return true;
 	}
 }

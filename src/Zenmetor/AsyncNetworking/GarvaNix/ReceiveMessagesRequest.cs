@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using LitJson;
 using Zenmetor.AsyncNetworking.GarvaNix.MessageSerialization;
 
@@ -6,7 +9,8 @@ namespace Zenmetor.AsyncNetworking.GarvaNix
     /// <summary>
     /// Polls the notifications addressed to the executing user and turns each into a ServerMessage
     /// (pass them to CreateDismissMessagesRequest to acknowledge them). A body with a text is a
-    /// friendship invitation, any other body a dictionary message.
+    /// friendship invitation, any other body a dictionary message. The body is read as JsonData:
+    /// LitJson cannot fill the object values of a Dictionary&lt;string, object&gt; with lists or objects.
     /// </summary>
     public class ReceiveMessagesRequest : Request, IReceiveMessagesRequest
     {
@@ -53,24 +57,40 @@ namespace Zenmetor.AsyncNetworking.GarvaNix
             ServerMessage[] messages = new ServerMessage[notifications == null ? 0 : notifications.Length];
             for (int i = 0; i < messages.Length; i++)
             {
-                NotificationMessageData body = JsonMapper.ToObject<NotificationMessageData>(notifications[i].body);
+                JsonData body = JsonMapper.ToObject(notifications[i].body);
                 messages[i] = new ServerMessage();
                 messages[i].notificationId = notifications[i].notificationId;
                 messages[i].origin = notifications[i].origin;
-                if (body.text != null)
+                if (body.ContainsKey("text") && body["text"] != null)
                 {
-                    messages[i].data = new FriendshipInvitationMessageData(body.text);
+                    messages[i].data = new FriendshipInvitationMessageData((string)body["text"]);
                 }
                 else
                 {
                     DictionaryMessageData data = new DictionaryMessageData();
-                    data.dictionary = body.dictionary;
+                    data.dictionary = body.ContainsKey("dictionary") ? (Dictionary<string, object>)Plain(body["dictionary"]) : null;
                     messages[i].data = data;
                 }
             }
             _messages = messages;
             status = RequestStatus.Success;
             return false;
+        }
+
+        // A JSON value as plain objects: lists as List<object>, objects as Dictionary<string, object>.
+        private static object Plain(JsonData json)
+        {
+            if (json == null) return null;
+            switch (json.GetJsonType())
+            {
+                case JsonType.Array: return ((IList)json).Cast<JsonData>().Select(Plain).ToList();
+                case JsonType.Object: return json.Keys.ToDictionary(key => key, key => Plain(json[key]));
+                case JsonType.String: return (string)json;
+                case JsonType.Int: return (int)json;
+                case JsonType.Long: return (long)json;
+                case JsonType.Double: return (double)json;
+                default: return (bool)json;
+            }
         }
     }
 }
