@@ -26,6 +26,7 @@ public static class Assets
 		player.SoundCritHit = Clip("crit_hit", 0.5f);
 		player.ChangeWeaponSound = Clip("change_weapon", 0.4f);
 		Engine.RegisterResource("Player/PlayerData", player);
+		Enemies.Register();
 
 		GameObject trail = Engine.Prefab("bullet_trail");
 		trail.AddComponent<LineRenderer>();

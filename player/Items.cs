@@ -161,7 +161,7 @@ public static class Items
 
 	/// <summary>
 	/// The supply drops (ESDManager): two drop points ahead of the middle position, before the target, and the box
-	/// (a crate that falls by one of two clips, shot open with one bullet), its empty and its burnt remains.
+	/// (a crate that falls by one of two clips and opens to one bullet), what is left when it runs out or is shot open.
 	/// </summary>
 	public static void Level()
 	{

@@ -13,8 +13,8 @@ public static class Levels
 	{
 		Scenes.New("GameplayManager").AddComponent<GameplayManager>();
 		Scenes.New("MusicController").AddComponent<MusicController>().m_sources = new[] { Assets.Clip(name + "_music", 60) };
-		// The level's enemy data (waves, paths) comes with the enemies.
-		Scenes.New("EnemiesManager").AddComponent<EnemiesManager>();
+		// The enemies: their manager with the level's waves, their paths and covers.
+		Enemies.Level(name);
 		Solid("ground", new Vector3(0, -0.5f, 0), new Vector3(400, 1, 400));
 		// The air strike (timed wins, airstrike items): a plane flying over and points to blow up, far ahead.
 		GameObject strike = Scenes.New("FakeStrike");
@@ -44,6 +44,7 @@ public static class Levels
 		Scenes.New("body", model).AddComponent<SkinnedMeshRenderer>();
 		Transform spine = Bone("Bip01 Spine1", Bone("Bip01", model.transform, 0, 1f, 0), 0, 0.1f, 0);
 		spine = Bone("Bip01 Spine2", spine, 0, 0.1f, 0);
+		Bone("Bip01 Spine3", spine, 0, 0.15f, 0);
 		Bone("Bip01 Head", spine, 0, 0.5f, 0);
 		Bone("dummy_assault_right_hand", spine, 0.4f, 0.1f, 0.3f);
 		PlayerModelBehaviour playerModel = player.AddComponent<PlayerModelBehaviour>();

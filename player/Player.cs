@@ -10,6 +10,7 @@ public static class Player
 	public static void Boot(string firstScene)
 	{
 		Engine.SceneBuilder = Scenes.Build;
+		Engine.ResourcesFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 		Assets.Register();
 		scaleformStandinSetPrinter(printInvoke);
 		Engine.LoadFirstScene(firstScene);

@@ -457,11 +457,12 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
     
     /// <summary>
     /// Body hits cause damage only from launcher weapons. Hits on any other body part always cause
-    /// damage. Kill statistics and arcade score run on every hit that leaves health at or below
-    /// zero.
+    /// damage. Hits after the death are ignored, so kill statistics and arcade score run once.
     /// </summary>
     public void OnHit(HitParametersObject hitParams)
     {
+        if (Dead)
+            return;
         bool dts = false;
         if (hitParams.m_bodyPart == HitParametersObject.BodyPart.Body)
         {

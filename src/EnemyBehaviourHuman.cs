@@ -7,8 +7,10 @@ using UnityEngine;
 /// rocketeers), Check; Reload when the clip is empty and now and then a grenade Throw instead. At a
 /// node with cover (when the type allows covers) each burst is followed by Cover Enter, Hide,
 /// Reload if needed, and Exit. A hit that does not kill makes it flinch (Wound), after which it may
-/// run to another position. Until the player's first shot alerts the enemies, an attack waits in
-/// Check. Every state change is sent as onEnemySetState (the laser pointer follows it).
+/// run to another position. A hit on the head (not by a blast) does HEADSHOT_MULTIPLIER times its
+/// damage. Until the player's first shot alerts the enemies, an attack waits in Check (a cover
+/// cycle ends there too). Every state change is sent as onEnemySetState (the laser pointer follows
+/// it).
 /// </summary>
 public class EnemyBehaviourHuman : EnemyBehaviour, IEnemyTarget
 {
@@ -37,6 +39,7 @@ public class EnemyBehaviourHuman : EnemyBehaviour, IEnemyTarget
 	public float maxThrowGrenadeDist = 30f;
 
 	private const float GRAVITY = 9.81f;
+	private const float HEADSHOT_MULTIPLIER = 2f;
 
 	private State m_state = State.None;
 	private float m_stateTimeLeft;
@@ -283,7 +286,7 @@ public class EnemyBehaviourHuman : EnemyBehaviour, IEnemyTarget
 				ExitCover();
 				break;
 			case State.CoverExit:
-				if (m_hideOnly)
+				if (m_hideOnly || !EnemiesManager.Instance.Alerted)
 				{
 					SetState(State.Check, m_enemyType.CheckDuration);
 					PlayAnimation(m_model.m_modelData.Idle);
@@ -503,9 +506,12 @@ public class EnemyBehaviourHuman : EnemyBehaviour, IEnemyTarget
 		if (Dead)
 			return;
 
-		m_health -= hitParams.m_damage;
+		float damage = hitParams.m_damage;
+		if (hitParams.m_bodyPart == HitParametersObject.BodyPart.Head && !hitParams.m_isAreaHit)
+			damage *= HEADSHOT_MULTIPLIER;
+		m_health -= damage;
 		if (Debug.isDebugBuild && SessionData.instance.missionType != MissionData.Type.Arcade)
-			Utils.ShowEnemiesValue(transform.position, hitParams.m_damage);
+			Utils.ShowEnemiesValue(transform.position, damage);
 
 		if (m_health <= 0)
 		{

@@ -261,12 +261,13 @@ public class EnemyBehaviourJeep : EnemyBehaviour, IEnemyTarget
     }
     
     /// <summary>
-    /// Health can go negative; every hit that lands at or below zero reaches DoDeath, which returns
-    /// early after the first one.
+    /// Health can go negative; a hit after the death (such as the delayed one after the driver's
+    /// death) is ignored, so the kill counts once.
     /// </summary>
     public void OnHit(HitParametersObject hitParams)
     {
-
+        if (IsDead())
+            return;
         m_health -= hitParams.m_damage;
         if (m_health <= 0)
         {

@@ -403,6 +403,8 @@ public class EnemyBehaviourTank : EnemyBehaviour, IEnemyTarget
 
     public void OnHit(HitParametersObject hitParams)
     {
+        if (IsDead())
+            return;
         // Only Launcher hits do damage to the tank; other weapons are ignored.
         bool here_is_melee_hit = false;
         
