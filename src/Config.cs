@@ -34,8 +34,8 @@ public class Config : MonoBehaviour
 	Packs m_packs;
 	DailyBonusConfig m_dailyBonusConfig = null;
 	XmlNode m_initialBackpackNode;
-	Inventory m_initialInventory;
-	WeaponsInstancesCollection m_initialWeponsInstances;
+	XmlNode m_initialInventoryNode;
+	XmlNode m_initialWeponsInstancesNode;
 	AchievementsCollection m_achievementsCollection;
 	HintsCollection m_hintsCollection;
 	PowerupsCollection m_powerupsCollection;
@@ -87,8 +87,9 @@ public class Config : MonoBehaviour
 	public static Packs ItemPacks { get { return instance.m_packs; } }
 	public static DailyBonusConfig DailyBonusConf { get { return instance.m_dailyBonusConfig; } }
 	public static XmlNode initialBackpackNode { get { return instance.m_initialBackpackNode; } }
-	public static Inventory initialInventory { get { return instance.m_initialInventory; } }
-	public static WeaponsInstancesCollection initialWeponsInstances { get { return instance.m_initialWeponsInstances; } }
+	// A new collection on each read: the save fills and changes what it is given.
+	public static Inventory initialInventory { get { return new Inventory(instance.m_initialInventoryNode); } }
+	public static WeaponsInstancesCollection initialWeponsInstances { get { return new WeaponsInstancesCollection(instance.m_initialWeponsInstancesNode); } }
 	public static AchievementsCollection achievementsCollection { get { return instance.m_achievementsCollection; } }
 	public static HintsCollection hintsCollection { get { return instance.m_hintsCollection; } }
 	public static PowerupsCollection powerupsCollection { get { return instance.m_powerupsCollection; } }
@@ -341,7 +342,7 @@ public class Config : MonoBehaviour
 		}
 
 		XmlNode weaponInstNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/weapons_items");
-		m_initialWeponsInstances = new WeaponsInstancesCollection(weaponInstNode);
+		m_initialWeponsInstancesNode = weaponInstNode;
 
 		XmlNode rewardNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/initial_reward");
 		m_initialReward = new RewardData(rewardNode);
@@ -356,7 +357,7 @@ public class Config : MonoBehaviour
 		}
 		// The weaponInstNode variable is reused here for the inventory node.
 		weaponInstNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/inventory_items");
-		m_initialInventory = new Inventory(weaponInstNode);
+		m_initialInventoryNode = weaponInstNode;
 		
 		m_initialBackpackNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/backpack_items");
 

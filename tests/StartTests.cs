@@ -97,6 +97,11 @@ public class StartTests
 			Xunit.Assert.False(SaveManager.instance.settingsSound);
 			SaveManager.instance.Reset();
 			Xunit.Assert.True(SaveManager.instance.needToLoadFirstTutorialMission);
+			// What is bought on a new save is gone after the next reset.
+			game.Run("flash buy_weapon weapon_shotgun_01 3000 0");
+			SaveManager.instance.Reset();
+			Xunit.Assert.Null(SaveManager.inventory.GetItemByID("weapon_shotgun_01"));
+			Xunit.Assert.Null(SaveManager.weaponInstances.GetItemByID("weapon_shotgun_01"));
 		}
 	}
 
