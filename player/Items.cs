@@ -60,6 +60,11 @@ public static class Items
 		Button(s_gestures, "buttonYes", gestures, "Action", true);
 		Button(s_gestures, "buttonNo", gestures, "Close", true);
 
+		// The arcade checkpoint that SessionData loads by name: OK closes it.
+		PopupBase checkpoint = Popup<PopupBase>("popupArcadeCheckpoint", null);
+		Button(checkpoint.gameObject, "buttonOk", checkpoint, "Close", true);
+		Engine.RegisterResource("popupArcadeCheckpoint", checkpoint.gameObject);
+
 		PopupIAPResult result = Popup<PopupIAPResult>("PopupIAPResult", null);
 		Text(result.gameObject, "message");
 		Button(result.gameObject, "buttonAction", result, "Action", true);

@@ -316,7 +316,7 @@ public class GameplayManager : MonoBehaviour
         // below.
         m_status = Status.Fail;
        
-        SessionData.instance.OnFailLevel(TextManager.getString(reason));
+        SessionData.instance.OnFailLevel(reason);
 
         MusicController.Instance.SetVolume(0, 0.5f);
         // The popup delay follows the lose sound, so the recap and the music fade-in both wait for

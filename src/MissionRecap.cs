@@ -27,7 +27,7 @@ public class MissionRecap
 		}
 
 		title = TextManager.getString(session.isWon ? "mission_recap_title_complete" : "mission_recap_title_failed");
-		reason = session.isWon ? string.Empty : session.failReason;
+		reason = session.isWon ? string.Empty : TextManager.getString(session.failReason);
 
 		int kills = session.kill_human + session.kill_jeep + session.kill_boss + session.kill_heli;
 		int seconds = Mathf.RoundToInt(session.time);

@@ -4,7 +4,8 @@ using UnityEngine;
 /// The loading screen of loading_scene. It survives the load of SessionData.SceneToLoad (after
 /// applying a server config update when the session asks for one) and stays up until the loaded
 /// scene calls CloseLoadingScreen; when the session asks to pause after loading, the game then
-/// waits, paused, for a tap before the screen goes. Closing it over the menu makes the menu visible.
+/// waits, paused, for a tap before the screen goes. Closing it over the menu, at once or on the
+/// tap, makes the menu visible.
 /// </summary>
 public class SceneLoader : MonoBehaviour
 {
@@ -35,6 +36,8 @@ public class SceneLoader : MonoBehaviour
 		{
 			Time.timeScale = m_savedTimeScale;
 			Destroy(gameObject);
+			if (Menu.Instance != null)
+				Menu.Instance.OnBecomeVisible();
 		}
 	}
 

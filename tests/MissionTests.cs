@@ -18,6 +18,8 @@ public class MissionTests
 			change();
 		Until(game, "[scene] hud2_scene");
 		game.Run("frames 2", "touch 480 320");
+		// It is the tutorial's first mission: the debug menu's skip frees the controls the tutorial locks.
+		game.Run("press pauseButton", "tap buttonDebug", "frames 1", "tap buttonSkipTutorial", "frames 1");
 		return game;
 	}
 

@@ -279,7 +279,7 @@ public static class EZInput
     public const int PointerId = 100;
 
     /// <summary>
-    /// Gives evt to the active, shown control named controlName (a GameObject.Find name or path):
+    /// Gives evt to the active, enabled, shown control named controlName (a GameObject.Find name or path):
     /// its input delegate and invoke method, then the UIManager listeners. False if there is none.
     /// </summary>
     public static bool Raise(string controlName, POINTER_INFO.INPUT_EVENT evt)
@@ -287,7 +287,7 @@ public static class EZInput
         GameObject go = GameObject.Find(controlName);
         if (go == null) return false;
         AutoSpriteControlBase control = go.GetComponent<AutoSpriteControlBase>();
-        if (control == null || control.IsHidden()) return false;
+        if (control == null || !control.enabled || control.IsHidden()) return false;
         POINTER_INFO ptr = new POINTER_INFO();
         ptr.evt = evt;
         ptr.actionID = PointerId;
