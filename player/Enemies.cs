@@ -111,7 +111,7 @@ public static class Enemies
 			snipers.m_infinitySpawn = false;
 			Link(Node(snipers, NavigationNode.NodeType.Spawn, side * 22, 6, 72),
 				Node(snipers, NavigationNode.NodeType.Fire, side * 20, 6, 66, NavigationNode.NodeDistanceType.Far));
-			Solid(snipers.name + "_roof", new Vector3(side * 21, 3, 69), new Vector3(8, 6, 8));
+			Scenes.Solid(snipers.name + "_roof", new Vector3(side * 21, 3, 69), new Vector3(8, 6, 8));
 		}
 
 		NavigationPath road = Path("jeep_road", EnemyTypeData.eMoveType.OnWheel);
@@ -159,7 +159,7 @@ public static class Enemies
 			Node(path, NavigationNode.NodeType.Fire, side * 9, 0, 16, NavigationNode.NodeDistanceType.Close));
 		Link(Node(path, NavigationNode.NodeType.Spawn, side * 30, 0, 50), walk);
 		Link(medium, Node(path, NavigationNode.NodeType.Fire, side * 15, 0, 30, NavigationNode.NodeDistanceType.Medium));
-		GameObject sandbags = Solid(name + "_sandbags", new Vector3(side * 11, 0.5f, 26.8f), new Vector3(2, 1, 0.6f));
+		GameObject sandbags = Scenes.Solid(name + "_sandbags", new Vector3(side * 11, 0.5f, 26.8f), new Vector3(2, 1, 0.6f));
 		sandbags.AddComponent<EnemyCover>();
 		Explosive explosive = sandbags.AddComponent<Explosive>();
 		explosive.m_health = 40f;
@@ -188,16 +188,6 @@ public static class Enemies
 	{
 		for (int i = 1; i < nodes.Length; i++)
 			nodes[i - 1].AddLinkedNode(nodes[i]);
-	}
-
-	static GameObject Solid(string name, Vector3 position, Vector3 size)
-	{
-		GameObject solid = Scenes.New(name);
-		solid.layer = LayerMask.NameToLayer("Collision Geometry");
-		solid.transform.position = position;
-		solid.AddComponent<BoxCollider>().size = size;
-		solid.AddComponent<Renderer>();
-		return solid;
 	}
 
 	// A clip of the animation on animated (made as needed, not playing by itself) that moves moved from one local point

@@ -35,13 +35,13 @@ public static class Items
 		{
 			Control<UIStateToggleBtn>(settings.gameObject, "button" + toggle, settings, "Switch" + toggle);
 			foreach (string text in new[] { "label", "on", "off" })
-				Text(settings.gameObject, "button" + toggle + "/" + text);
+				Scenes.Text(settings.gameObject, "button" + toggle + "/" + text);
 		}
 		pause.m_settingsMenu = settings.gameObject;
 
 		PopupYesNo yesNo = Popup<PopupYesNo>("PopupYesNo", null);
 		yesNo.m_pauseMenu = s_pause;
-		Text(yesNo.gameObject, "message");
+		Scenes.Text(yesNo.gameObject, "message");
 		Button(yesNo.gameObject, "buttonYes", yesNo, "Action", true);
 		Button(yesNo.gameObject, "buttonNo", yesNo, "Close", true);
 		pause.m_yesNoMenu = yesNo.gameObject;
@@ -56,7 +56,7 @@ public static class Items
 
 		PopupGestures gestures = Popup<PopupGestures>("PopupGestures", null);
 		s_gestures = gestures.gameObject;
-		Text(s_gestures, "message");
+		Scenes.Text(s_gestures, "message");
 		Button(s_gestures, "buttonYes", gestures, "Action", true);
 		Button(s_gestures, "buttonNo", gestures, "Close", true);
 
@@ -66,7 +66,7 @@ public static class Items
 		Engine.RegisterResource("popupArcadeCheckpoint", checkpoint.gameObject);
 
 		PopupIAPResult result = Popup<PopupIAPResult>("PopupIAPResult", null);
-		Text(result.gameObject, "message");
+		Scenes.Text(result.gameObject, "message");
 		Button(result.gameObject, "buttonAction", result, "Action", true);
 
 		// The bank: four slots (name, image, buy button), a waiting animation and the result line.
@@ -75,10 +75,10 @@ public static class Items
 		buyIAP.m_popupIAPResult = result.gameObject;
 		result.m_popupBuyIAP = s_buyIAP;
 		Money(s_buyIAP);
-		Text(s_buyIAP, "messageText");
-		Text(s_buyIAP, "resultText");
-		Node(s_buyIAP, "waitAnim/back");
-		GameObject wait = Node(s_buyIAP, "waitAnim/anim");
+		Scenes.Text(s_buyIAP, "messageText");
+		Scenes.Text(s_buyIAP, "resultText");
+		Scenes.Node(s_buyIAP, "waitAnim/back");
+		GameObject wait = Scenes.Node(s_buyIAP, "waitAnim/anim");
 		wait.AddComponent<PackedSprite>();
 		Animation animation = wait.AddComponent<Animation>();
 		animation.playAutomatically = false;
@@ -87,8 +87,8 @@ public static class Items
 		for (int i = 0; i < 4; i++)
 		{
 			string slot = "items/slot_" + i + "/";
-			Text(s_buyIAP, slot + "nameBack/nameText");
-			Node(s_buyIAP, slot + "image").AddComponent<SimpleSprite>();
+			Scenes.Text(s_buyIAP, slot + "nameBack/nameText");
+			Scenes.Node(s_buyIAP, slot + "image").AddComponent<SimpleSprite>();
 			Button(s_buyIAP, slot + "button", null, null, true);
 		}
 
@@ -97,16 +97,16 @@ public static class Items
 		s_buyItem = buyItem.gameObject;
 		buyItem.m_popupBuyIAP = s_buyIAP;
 		Money(s_buyItem);
-		Text(s_buyItem, "item/nameBack/nameText");
-		Text(s_buyItem, "item/soft/priceSoft");
-		Text(s_buyItem, "item/hard/priceHard");
-		Node(s_buyItem, "item/image").AddComponent<SimpleSprite>();
+		Scenes.Text(s_buyItem, "item/nameBack/nameText");
+		Scenes.Text(s_buyItem, "item/soft/priceSoft");
+		Scenes.Text(s_buyItem, "item/hard/priceHard");
+		Scenes.Node(s_buyItem, "item/image").AddComponent<SimpleSprite>();
 		Button(s_buyItem, "item/buttonOk", buyItem, "Buy", true);
 		Button(s_buyItem, "buttonBank", buyItem, "GotoBank", true);
-		GameObject hint = Node(s_buyItem, "MapCamera/popupSubtleHint");
+		GameObject hint = Scenes.Node(s_buyItem, "MapCamera/popupSubtleHint");
 		UIButton bubble = Button(s_buyItem, "MapCamera/popupSubtleHint/button", null, null, false);
 		bubble.gameObject.AddComponent<Animation>().AddClip(new AnimationClip { name = "appearance", length = 0.5f }, "appearance");
-		Text(bubble.gameObject, "message");
+		Scenes.Text(bubble.gameObject, "message");
 		hint.AddComponent<PopupSubtleHint>();
 	}
 
@@ -115,7 +115,7 @@ public static class Items
 	{
 		GameObject popup = Engine.Prefab(name);
 		T script = popup.AddComponent<T>();
-		Text(popup, "base/title");
+		Scenes.Text(popup, "base/title");
 		if (closeMethod != null)
 			Button(popup, "base/buttonClose", script, closeMethod, false);
 		return script;
@@ -124,44 +124,25 @@ public static class Items
 	// What the player has of both currencies (money/soft and money/hard).
 	static void Money(GameObject popup)
 	{
-		Text(popup, "money/soft/moneySoft");
-		Text(popup, "money/hard/moneyHard");
+		Scenes.Text(popup, "money/soft/moneySoft");
+		Scenes.Text(popup, "money/hard/moneyHard");
 	}
 
 	static UIButton Button(GameObject popup, string path, MonoBehaviour script, string method, bool caption)
 	{
 		UIButton button = Control<UIButton>(popup, path, script, method);
 		if (caption)
-			Text(button.gameObject, "text");
+			Scenes.Text(button.gameObject, "text");
 		return button;
 	}
 
 	// A control that calls method of script when tapped.
 	static T Control<T>(GameObject popup, string path, MonoBehaviour script, string method) where T : AutoSpriteControlBase
 	{
-		T control = Node(popup, path).AddComponent<T>();
+		T control = Scenes.Node(popup, path).AddComponent<T>();
 		control.scriptWithMethodToInvoke = script;
 		control.methodToInvoke = method;
 		return control;
-	}
-
-	static SpriteText Text(GameObject parent, string path)
-	{
-		return Node(parent, path).AddComponent<SpriteText>();
-	}
-
-	// The object at path under parent (made as needed), with a renderer.
-	static GameObject Node(GameObject parent, string path)
-	{
-		GameObject at = parent;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = at.transform.FindChild(name);
-			at = child != null ? child.gameObject : Scenes.New(name, at);
-		}
-		if (at.GetComponent<Renderer>() == null)
-			at.AddComponent<Renderer>();
-		return at;
 	}
 
 	/// <summary>

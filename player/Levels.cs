@@ -15,7 +15,7 @@ public static class Levels
 		Scenes.New("MusicController").AddComponent<MusicController>().m_sources = new[] { Assets.Clip(name + "_music", 60) };
 		// The enemies: their manager with the level's waves, their paths and covers.
 		Enemies.Level(name);
-		Solid("ground", new Vector3(0, -0.5f, 0), new Vector3(400, 1, 400));
+		Scenes.Solid("ground", new Vector3(0, -0.5f, 0), new Vector3(400, 1, 400));
 		// The air strike (timed wins, airstrike items): a plane flying over and points to blow up, far ahead.
 		GameObject strike = Scenes.New("FakeStrike");
 		Scenes.New("AirstrikePlane", strike).AddComponent<Animation>().AddClip(new AnimationClip { name = "fly_over", length = 4f }, "fly_over");
@@ -64,7 +64,7 @@ public static class Levels
 		Barrel("barrel2", new Vector3(-6.6f, 1f, 4.5f), new Vector3(1, 2, 1), 10f);
 		Barrel("target", new Vector3(0.6f, 1.6f, 30f), new Vector3(3, 3, 1), 100f);
 		Barrel("crate", new Vector3(0.4f, 0.5f, 9f), new Vector3(2, 1, 2), 50f);
-		Solid("wall", new Vector3(6.6f, 1.5f, 10f), new Vector3(6, 3, 1));
+		Scenes.Solid("wall", new Vector3(6.6f, 1.5f, 10f), new Vector3(6, 3, 1));
 		Items.Level();
 	}
 
@@ -75,20 +75,9 @@ public static class Levels
 		return bone.transform;
 	}
 
-	// Level geometry: a box collider on the layer the explosions damage.
-	static GameObject Solid(string name, Vector3 position, Vector3 size)
-	{
-		GameObject solid = Scenes.New(name);
-		solid.layer = LayerMask.NameToLayer("Collision Geometry");
-		solid.transform.position = position;
-		solid.AddComponent<BoxCollider>().size = size;
-		solid.AddComponent<Renderer>();
-		return solid;
-	}
-
 	static void Barrel(string name, Vector3 position, Vector3 size, float health)
 	{
-		Explosive explosive = Solid(name, position, size).AddComponent<Explosive>();
+		Explosive explosive = Scenes.Solid(name, position, size).AddComponent<Explosive>();
 		explosive.m_health = health;
 		explosive.m_explosionTemplate = Assets.Explosion;
 	}
@@ -108,67 +97,46 @@ public static class Levels
 
 		foreach (string button in new[] { "fireButton", "moveLeftButton", "moveLeftButton/leftAmmoIcon", "moveRightButton",
 			"moveRightButton/rightAmmoIcon", "reloadButton", "weaponChangeButton", "pauseButton", "medikit_01", "airstrike_02" })
-			Node(hud, button).AddComponent<UIButton>();
-		Node(hud, "scopeButton").AddComponent<UIStateToggleBtn>();
-		Node(hud, "coverButton").AddComponent<UIStateToggleBtn>();
+			Scenes.Node(hud, button).AddComponent<UIButton>();
+		Scenes.Node(hud, "scopeButton").AddComponent<UIStateToggleBtn>();
+		Scenes.Node(hud, "coverButton").AddComponent<UIStateToggleBtn>();
 		foreach (string useable in new[] { "medikit_01", "airstrike_02" })
 		{
-			Node(hud, useable).AddComponent<UseableButton>();
-			Node(hud, useable + "/count_back").AddComponent<PackedSprite>();
+			Scenes.Node(hud, useable).AddComponent<UseableButton>();
+			Scenes.Node(hud, useable + "/count_back").AddComponent<PackedSprite>();
 		}
 		foreach (string sprite in new[] { "grenadeMarker", "health", "scores", "enemyHealthBar", "shootingMarker", "tutorialArrow",
 			"reloadButton/separator", "blood_flash" })
-			Node(hud, sprite).AddComponent<PackedSprite>();
-		Node(hud, "health/hpBar", "hpDrop").AddComponent<UIProgressBar>();
+			Scenes.Node(hud, sprite).AddComponent<PackedSprite>();
+		Scenes.Node(hud, "health/hpBar", "hpDrop").AddComponent<UIProgressBar>();
 		foreach (string bar in new[] { "health/armorBar", "reloadButton/refillAmmoBar", "enemyHealthBar/filler" })
-			Node(hud, bar).AddComponent<UIProgressBar>();
-		Node(hud, "reloadButton/ammoIndicator", "lowAmmo").AddComponent<PackedSprite>();
-		Node(hud, "reloadButton/weaponIcon").AddComponent<SimpleSprite>();
-		Node(hud, "scores/image").AddComponent<SimpleSprite>();
-		Node(hud, "reloadAnim").AddComponent<PackedSprite>().animations = new[] { new UVAnimation { name = "Reload", frameCount = 20 } };
+			Scenes.Node(hud, bar).AddComponent<UIProgressBar>();
+		Scenes.Node(hud, "reloadButton/ammoIndicator", "lowAmmo").AddComponent<PackedSprite>();
+		Scenes.Node(hud, "reloadButton/weaponIcon").AddComponent<SimpleSprite>();
+		Scenes.Node(hud, "scores/image").AddComponent<SimpleSprite>();
+		Scenes.Node(hud, "reloadAnim").AddComponent<PackedSprite>().animations = new[] { new UVAnimation { name = "Reload", frameCount = 20 } };
 		for (int i = 1; i <= 4; i++)
-			Node(hud, "blood_spots/blood_" + i, "bloodSpot").AddComponent<PackedSprite>();
-		Node(hud, "blood_flash/flash", "lowHealthBlood", "lowHealthBloodFast").AddComponent<PackedSprite>();
-		Node(hud, "painIndicator", "pain").AddComponent<PackedSprite>();
-		Node(hud, "tint", "tint");
+			Scenes.Node(hud, "blood_spots/blood_" + i, "bloodSpot").AddComponent<PackedSprite>();
+		Scenes.Node(hud, "blood_flash/flash", "lowHealthBlood", "lowHealthBloodFast").AddComponent<PackedSprite>();
+		Scenes.Node(hud, "painIndicator", "pain").AddComponent<PackedSprite>();
+		Scenes.Node(hud, "tint", "tint");
 
 		foreach (string text in new[] { "health/hpBar/hp_text", "health/armorBar/armor_text", "scores/scoresText", "scores/scoresCounter",
 			"scores/powerupText", "reloadButton/ammoCounter", "reloadButton/clipCounter", "enemyDistanceText",
 			"medikit_01/count_back/value", "airstrike_02/count_back/value", "popupSubtleHint/button/message" })
-			Node(hud, text).AddComponent<SpriteText>();
-		Node(hud, "timer", "timerWarning").AddComponent<SpriteText>();
+			Scenes.Node(hud, text).AddComponent<SpriteText>();
+		Scenes.Node(hud, "timer", "timerWarning").AddComponent<SpriteText>();
 		foreach (string message in new[] { "messageVeryHigh", "messageHigh", "messageMedium", "messageLow", "messageCrit" })
-			Node(hud, message, "messageAppear", "messageFlashing").AddComponent<SpriteText>();
-		Node(hud, "messageEffect").AddComponent<SpriteText>();
-		Node(hud, "messageEffect/image").AddComponent<SimpleSprite>();
-		Node(hud, "popupSubtleHint/button", "appearance").AddComponent<UIButton>();
-		Node(hud, "popupSubtleHint").AddComponent<PopupSubtleHint>();
+			Scenes.Node(hud, message, "messageAppear", "messageFlashing").AddComponent<SpriteText>();
+		Scenes.Node(hud, "messageEffect").AddComponent<SpriteText>();
+		Scenes.Node(hud, "messageEffect/image").AddComponent<SimpleSprite>();
+		Scenes.Node(hud, "popupSubtleHint/button", "appearance").AddComponent<UIButton>();
+		Scenes.Node(hud, "popupSubtleHint").AddComponent<PopupSubtleHint>();
 
 		hud.AddComponent<HUD_MessageManager>();
 		hud.AddComponent<HUD_ControlsEventsHandling>();
 		hud.AddComponent<HUD_TutorialHandler>();
 		Items.Hud(hud.GetComponent<HUD_ControlsEventsHandling>(), hud.GetComponent<HUD_TutorialHandler>());
 		hud.AddComponent<FPSCounterBehaviour>().enabled = false;
-	}
-
-	// The object at path under parent (made as needed) with a renderer, and an animation with these clips if any.
-	static GameObject Node(GameObject parent, string path, params string[] clips)
-	{
-		GameObject at = parent;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = at.transform.FindChild(name);
-			at = child != null ? child.gameObject : Scenes.New(name, at);
-		}
-		if (at.GetComponent<Renderer>() == null)
-			at.AddComponent<Renderer>();
-		if (clips.Length > 0)
-		{
-			Animation animation = at.AddComponent<Animation>();
-			animation.playAutomatically = false;
-			foreach (string clip in clips)
-				animation.AddClip(new AnimationClip { name = clip }, clip);
-		}
-		return at;
 	}
 }

@@ -52,8 +52,8 @@ public static class Scenes
 		return go;
 	}
 
-	/// <summary>A text label (with its renderer) under parent, at a path such as "base/title".</summary>
-	public static SpriteText Text(GameObject parent, string path)
+	/// <summary>The object at path under parent (made as needed) with a renderer, and an animation with these clips if any.</summary>
+	public static GameObject Node(GameObject parent, string path, params string[] clips)
 	{
 		GameObject at = parent;
 		foreach (string name in path.Split('/'))
@@ -61,7 +61,33 @@ public static class Scenes
 			Transform child = at.transform.FindChild(name);
 			at = child != null ? child.gameObject : New(name, at);
 		}
-		return at.AddComponent<SpriteText>();
+		if (at.GetComponent<Renderer>() == null)
+			at.AddComponent<Renderer>();
+		if (clips.Length > 0)
+		{
+			Animation animation = at.AddComponent<Animation>();
+			animation.playAutomatically = false;
+			foreach (string clip in clips)
+				animation.AddClip(new AnimationClip { name = clip }, clip);
+		}
+		return at;
+	}
+
+	/// <summary>A text label under parent, at a path such as "base/title".</summary>
+	public static SpriteText Text(GameObject parent, string path)
+	{
+		return Node(parent, path).AddComponent<SpriteText>();
+	}
+
+	/// <summary>Level geometry: a box collider on the layer the explosions damage.</summary>
+	public static GameObject Solid(string name, Vector3 position, Vector3 size)
+	{
+		GameObject solid = New(name);
+		solid.layer = LayerMask.NameToLayer("Collision Geometry");
+		solid.transform.position = position;
+		solid.AddComponent<BoxCollider>().size = size;
+		solid.AddComponent<Renderer>();
+		return solid;
 	}
 
 	static void LoadingScene()
