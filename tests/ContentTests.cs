@@ -75,7 +75,7 @@ public class ContentTests
 		using (ContentServer server = new ContentServer())
 		{
 			byte[] store = server.PutStore(RiflePrice + "1500\"", RiflePrice + "1234\"");
-			using (Game game = StartTests.MenuGame())
+			using (Game game = Game.Menu())
 			{
 				Xunit.Assert.Contains("| 1234 |", RifleInStore(game));
 				Xunit.Assert.Equal("server", DLC_Manager.instance.CurrentConfigAlias);
@@ -102,7 +102,7 @@ public class ContentTests
 		using (ContentServer server = new ContentServer())
 		{
 			server.PutStore(from, to, rightMd5);
-			using (Game game = StartTests.MenuGame())
+			using (Game game = Game.Menu())
 			{
 				Xunit.Assert.Contains("| 1500 |", RifleInStore(game));
 				Xunit.Assert.Equal(rightMd5, game.Output.Contains("Applied server version for modwarsniper_store.xml"));
@@ -119,7 +119,7 @@ public class ContentTests
 		{
 			server.Put("staging.example/forced_upgrade/stage_test/fu_data_android.xml", Encoding.UTF8.GetBytes(
 				"<forced_upgrade><obsolete_version version=\"3.0.3\" upgrade_url=\"http://127.0.0.1/upgrade\" must_quit=\"false\"/></forced_upgrade>"));
-			using (Game game = StartTests.MenuGame())
+			using (Game game = Game.Menu())
 			{
 				// The first visible menu shows the level-up after the tutorial (saved); the next start shows the box.
 				game.Run("flash get_locations", "wait 4");

@@ -74,7 +74,7 @@ public class DailyTests : IClassFixture<SntpResponder>
 		Game game = new Game();
 		Assets.Register();
 		prepare();
-		StartTests.PassTutorial();
+		Game.PassTutorial();
 		game.Start();
 		game.Run("wait 2");
 		RunUntil(game, printed => !awaitTrueTime || DailyBonus.TrustedLocalTime != DateTime.MinValue);

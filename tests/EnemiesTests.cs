@@ -25,7 +25,7 @@ public class EnemiesTests
 	// A game past the tutorial in the mission the menu starts for the location and mode given, or in the mission given.
 	static Game Mission(string location = "location_0 normal", Func<MissionData> mission = null)
 	{
-		Game game = StartTests.MenuGame();
+		Game game = Game.Menu();
 		if (mission == null)
 			game.Run("flash play_location_mission " + location);
 		else

@@ -19,6 +19,26 @@ public class Game : IDisposable
 		Engine.Reset();
 	}
 
+	/// <summary>Passes the three tutorial missions through SaveManager's own calls and saves.</summary>
+	public static void PassTutorial()
+	{
+		Assets.Register();
+		for (int i = 0; i < 3; i++)
+			SaveManager.instance.IncreaseLocationCurrentMissionIndex("location_0", MissionData.Type.Base);
+		SaveManager.instance.Save();
+		Engine.Reset();
+	}
+
+	/// <summary>A game started on a save whose tutorial is passed, run until the menu is shown.</summary>
+	public static Game Menu()
+	{
+		Game game = new Game();
+		PassTutorial();
+		game.Start();
+		game.Run("wait 2");
+		return game;
+	}
+
 	/// <summary>Starts the player at the named scene.</summary>
 	public Game Start(string scene = "Ignition")
 	{

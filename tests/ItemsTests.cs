@@ -10,7 +10,7 @@ public class ItemsTests
 {
 	static Game Mission()
 	{
-		Game game = StartTests.MenuGame();
+		Game game = Game.Menu();
 		game.Run("flash play_location_mission location_1 normal", "wait 0.5", "touch 480 320");
 		return game;
 	}

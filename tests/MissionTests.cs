@@ -53,7 +53,7 @@ public class MissionTests
 	[Fact]
 	public void TheMenuStartsTheLocationsMissionWithItsHud()
 	{
-		using (Game game = StartTests.MenuGame())
+		using (Game game = Game.Menu())
 		{
 			string start = game.Run("flash play_location_mission location_0 normal", "wait 0.5", "touch 480 320");
 			Xunit.Assert.Contains("[scene] level_desert", start);

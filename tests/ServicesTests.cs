@@ -138,7 +138,7 @@ public class ServicesTests : IDisposable
 		AInAppPurchase.SubscriptionSupported = true;
 		using (Game game = new Game())
 		{
-			StartTests.PassTutorial();
+			Game.PassTutorial();
 			PlayerPrefs.SetInt("FADsF", 8);
 			PlayerPrefs.SetInt("iPC", 1);
 			game.Start();

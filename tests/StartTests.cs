@@ -8,26 +8,6 @@ using Xunit;
 
 public class StartTests
 {
-	/// <summary>Passes the three tutorial missions through SaveManager's own calls and saves.</summary>
-	public static void PassTutorial()
-	{
-		Assets.Register();
-		for (int i = 0; i < 3; i++)
-			SaveManager.instance.IncreaseLocationCurrentMissionIndex("location_0", MissionData.Type.Base);
-		SaveManager.instance.Save();
-		Engine.Reset();
-	}
-
-	/// <summary>A game started on a save whose tutorial is passed, run until the menu is shown.</summary>
-	public static Game MenuGame()
-	{
-		Game game = new Game();
-		PassTutorial();
-		game.Start();
-		game.Run("wait 2");
-		return game;
-	}
-
 	[Fact]
 	public void IgnitionHandsOverToIntro()
 	{
@@ -52,7 +32,7 @@ public class StartTests
 	[Fact]
 	public void PassedTutorialReachesTheMenuAndItsMap()
 	{
-		using (Game game = MenuGame())
+		using (Game game = Game.Menu())
 		{
 			Xunit.Assert.Contains("[scene] menu", game.Output);
 			// The first map request closes the loading screen; the menu, now visible, moves the player past the
@@ -70,7 +50,7 @@ public class StartTests
 	[Fact]
 	public void PlayerInfoTextsAndSettingsReachTheMovie()
 	{
-		using (Game game = MenuGame())
+		using (Game game = Game.Menu())
 		{
 			string info = game.Run("flash get_player_info");
 			Xunit.Assert.Contains("_global.setPlayerInfo", info);
@@ -84,7 +64,7 @@ public class StartTests
 	[Fact]
 	public void SecondStartReadsTheSaveTheFirstWrote()
 	{
-		using (Game game = MenuGame())
+		using (Game game = Game.Menu())
 		{
 			game.Run("flash setting_switched sound off");
 			int soft = SaveManager.instance.softCurrency + 250;

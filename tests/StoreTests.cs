@@ -8,7 +8,7 @@ public class StoreTests
 	/// <summary>The menu, shown, with cash enough for the store's weapons.</summary>
 	static Game StoreGame()
 	{
-		Game game = StartTests.MenuGame();
+		Game game = Game.Menu();
 		game.Run("flash get_locations");
 		SaveManager.instance.softCurrency = 5000;
 		return game;

@@ -18,7 +18,7 @@ public class TestScenesTests
 	[Fact]
 	public void TheDebugButtonOpensCheatsThatChangeTheSave()
 	{
-		using (Game game = StartTests.MenuGame())
+		using (Game game = Game.Menu())
 		{
 			int soft = SaveManager.instance.softCurrency, hard = SaveManager.instance.hardCurrency;
 			Xunit.Assert.Contains("[scene] main_test_scene", game.Run("flash debug_button"));
@@ -35,7 +35,7 @@ public class TestScenesTests
 	[Fact]
 	public void ClearSaveStartsOverAtTheTutorial()
 	{
-		using (Game game = StartTests.MenuGame())
+		using (Game game = Game.Menu())
 		{
 			string cleared = game.Run("flash debug_button", "click Add 10000", "click Clear save");
 			Xunit.Assert.Equal(Config.instance.GetInitialReward().soft, SaveManager.instance.softCurrency);
