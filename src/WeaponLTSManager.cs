@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Fires the LTS weapons (WeaponParameters.WeaponType.LTS) of the level; WeaponBehaviour hands
-/// each LTS shot to the one instance.
+/// each LTS shot to the one instance. A shot of the laser targeting system calls in the level's
+/// airstrike (FakeStrike), unless one is already under way.
 /// </summary>
 public class WeaponLTSManager : MonoBehaviour
 {
@@ -20,6 +21,7 @@ public class WeaponLTSManager : MonoBehaviour
 
 	public void shoot()
 	{
-		throw new System.NotImplementedException("[mission]");
+		if (!FakeStrike.IsActive)
+			FakeStrike.StartStrike(this);
 	}
 }
