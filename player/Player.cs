@@ -70,6 +70,10 @@ public static class Player
 				Engine.Touch(0, TouchPhase.Ended, at);
 				Engine.Frame();
 				break;
+			case "key":
+				Engine.PressKey(words[1]);
+				Engine.Frame();
+				break;
 			case "quit":
 				return false;
 			default:
