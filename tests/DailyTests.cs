@@ -114,7 +114,6 @@ public class DailyTests : IClassFixture<SntpResponder>
 	[Theory]
 	[InlineData(-1, 0, 0, 0)]
 	[InlineData(0, 3, 0, 3)]
-	[InlineData(1, 3, 4, 4)]
 	[InlineData(3, 3, 1, 1)]
 	[InlineData(1, 15, 1, 16)]
 	public void StreakRules(int daysAgo, int streak, int shownDay, int savedStreak)

@@ -146,6 +146,7 @@ public class GarvaNixTests : IClassFixture<GarvaNixServer>
 			// The second cycle's creation finds the nick taken and logs in instead.
 			Xunit.Assert.Equal(new[] { "GSNT_USER_CREATION", "GSNT_WRITE_DATA__4_64", "GSNT_READ_DATA__4_64",
 				"GSNT_USER_CREATION", "GSNT_USER_LOGIN", "GSNT_WRITE_DATA__4_64", "GSNT_READ_DATA__4_64" }, events);
+			Xunit.Assert.Contains("data size=256", CFlurry.Events.Skip(from).ElementAt(2));
 		}
 	}
 }

@@ -1,13 +1,10 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using Facebook = Zenmetor.Plugins.ASocial.Facebook;
 
-/// <summary>Bank and in-app purchase, Facebook, ads and the GarvaNix network test, from the start.</summary>
+/// <summary>Bank and in-app purchase, Facebook and ads, from the start.</summary>
 public class ServicesTests : IDisposable
 {
 	const string FailBox = "_global.runMessageBox | PURCHASE FAILED";
@@ -161,43 +158,6 @@ public class ServicesTests : IDisposable
 			game.Run("frames 2");
 			Xunit.Assert.Equal(balance + 5, GWalletHelper.GetBalance());
 			Xunit.Assert.Equal(0, AAds.Tapjoy.Points);
-		}
-	}
-
-	[Fact]
-	public void GarvaNixTestCycleRunsAgainstTheServer()
-	{
-		string root = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(root, "stubs/Servers/garvanix_server.py")))
-			root = Path.GetDirectoryName(root);
-		ProcessStartInfo start = new ProcessStartInfo("python3", "stubs/Servers/garvanix_server.py --port 0") { WorkingDirectory = root, RedirectStandardOutput = true };
-		using (Process server = Process.Start(start))
-		using (Game game = new Game())
-		{
-			try
-			{
-				string listening = server.StandardOutput.ReadLine();
-				Assets.Register();
-				System.Xml.XmlNode settings = Config.instance.GarvaNixTestConfigNode;
-				settings.Attributes["server_url"].Value = "http://" + listening.Substring(listening.LastIndexOf(' ') + 1);
-				settings.Attributes["restart_interval_sec"].Value = "1";
-				int from = CFlurry.Events.Count;
-				game.Start("menu");
-				for (int i = 0; i < 500 && !CFlurry.Events.Skip(from).Any(e => e.StartsWith("GSNT_READ_DATA__4_64")); i++)
-				{
-					game.Run("frames 1");
-					Thread.Sleep(20);
-				}
-				string[] events = CFlurry.Events.Skip(from).ToArray();
-				Xunit.Assert.StartsWith("GSNT_USER_CREATION tag=test_", events[0]);
-				Xunit.Assert.StartsWith("GSNT_WRITE_DATA__4_64", events[1]);
-				Xunit.Assert.StartsWith("GSNT_READ_DATA__4_64", events[2]);
-				Xunit.Assert.Contains("data size=256", events[2]);
-			}
-			finally
-			{
-				server.Kill();
-			}
 		}
 	}
 }

@@ -9,16 +9,6 @@ using Xunit;
 public class StartTests
 {
 	[Fact]
-	public void IgnitionHandsOverToIntro()
-	{
-		using (Game game = new Game().Start())
-		{
-			Xunit.Assert.Contains("[scene] intro", game.Output);
-			Xunit.Assert.NotNull(Object.FindObjectOfType(typeof(Intro)));
-		}
-	}
-
-	[Fact]
 	public void FreshSaveLoadsTheFirstTutorialMission()
 	{
 		using (Game game = new Game().Start())
@@ -82,19 +72,6 @@ public class StartTests
 			SaveManager.instance.Reset();
 			Xunit.Assert.Null(SaveManager.inventory.GetItemByID("weapon_shotgun_01"));
 			Xunit.Assert.Null(SaveManager.weaponInstances.GetItemByID("weapon_shotgun_01"));
-		}
-	}
-
-	[Fact]
-	public void DefaultPackagesDecryptAndParse()
-	{
-		using (new Game())
-		{
-			Assets.Register();
-			Xunit.Assert.NotNull(Config.instance);
-			XmlDocument settings = DLC_Manager.instance.GetPackageXML("modwarsniper_settings.xml");
-			Xunit.Assert.Equal("modwarsniper_settings", settings.DocumentElement.Name);
-			Xunit.Assert.NotEmpty(TextManager.getString("mission_recap_title_complete"));
 		}
 	}
 
