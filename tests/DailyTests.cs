@@ -176,10 +176,11 @@ public class DailyTests : IClassFixture<SntpResponder>
 			SaveManager.instance.lastDailyDealTime = DateTime.Now.AddMinutes(-Config.dailyDeal.intervalMinutes - 1);
 			Xunit.Assert.Contains("_global.runDailyDeal | weapon_shotgun_01 | 1 | ", game.Run("flash check_daily_bonus"));
 			Xunit.Assert.True(DailyDeal.Running);
+			Xunit.Assert.Contains("| 2 | buy | 2000 | 0 | 3000 | 0 |", game.Run("flash update_store_item weapon_shotgun_01"));
 			int soft = SaveManager.instance.softCurrency;
 			game.Run("flash buy_weapon weapon_shotgun_01 2000 0");
 			Xunit.Assert.Equal(soft - 2000, SaveManager.instance.softCurrency);
-			Xunit.Assert.NotNull(SaveManager.inventory.GetItemByID("weapon_shotgun_01"));
+			Xunit.Assert.Contains("| 2 | inventory | 3000 | 0 | 0 | 0 |", game.Run("flash update_store_item weapon_shotgun_01"));
 			Xunit.Assert.False(DailyDeal.Running);
 		}
 	}

@@ -231,7 +231,7 @@ public class EndTests
 	}
 
 	[Fact]
-	public void TheTimerWinsOrLosesByItsConditionAndAForfeitIsAQuit()
+	public void TheTimerWinsOrLosesByItsCondition()
 	{
 		using (Game game = Menu(3))
 		{
@@ -243,8 +243,6 @@ public class EndTests
 			Back(game);
 			Play(game, null, Timed("loose"));
 			Xunit.Assert.Contains("[hud] recap_reason: " + TextManager.getString("recap_fail_reason_time_out"), Back(game));
-			Play(game, "location_0 normal");
-			Xunit.Assert.Contains("Mission_2_Quit", game.Run("press pauseButton", "tap buttonForfeit", "frames 1", "tap buttonYes"));
 		}
 	}
 

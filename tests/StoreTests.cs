@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -91,19 +90,6 @@ public class StoreTests
 			string page = game.Run("flash get_weapon_data weapon_sniper_rifle_01");
 			Xunit.Assert.Contains("_root.setUpgradeProperties | part_scope_01 | store | Scope | sc | 500", page);
 			Xunit.Assert.Contains("_root.setUpgradeProperties | part_scope_02 | inventory | Long Range Scope | sc | 1200", page);
-		}
-	}
-
-	[Fact]
-	public void TheDealsCopyShowsInTheStoreUntilItsWeaponIsBought()
-	{
-		using (Game game = StoreGame())
-		{
-			SaveManager.instance.lastDailyDealTime = DateTime.Now.Date;
-			Xunit.Assert.Contains("| 2 | buy | 2000 | 0 | 3000 | 0 |", game.Run("flash update_store_item weapon_shotgun_01"));
-			game.Run("flash buy_weapon weapon_shotgun_01 2000 0");
-			Xunit.Assert.Equal(3000, SaveManager.instance.softCurrency);
-			Xunit.Assert.Contains("| 2 | inventory | 3000 | 0 | 0 | 0 |", game.Run("flash update_store_item weapon_shotgun_01"));
 		}
 	}
 }
