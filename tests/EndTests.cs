@@ -1,5 +1,4 @@
 using System;
-using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -45,14 +44,11 @@ public class EndTests
 		return game;
 	}
 
-	// Starts the mission the menu gives for "LOCATION MODE" (or the one given) and runs it past its loading screen.
-	static void Play(Game game, string mission, MissionData data = null)
+	// Starts the mission the menu gives for "LOCATION MODE" and runs it past its loading screen.
+	static void Play(Game game, string mission)
 	{
 		int from = game.Output.Length;
-		if (data == null)
-			game.Run("flash play_location_mission " + mission);
-		else
-			SessionData.instance.RunLevel(data, false);
+		game.Run("flash play_location_mission " + mission);
 		Until(game, "[scene] hud2_scene", from);
 		game.Run("frames 2", "touch 480 320");
 	}
@@ -172,13 +168,13 @@ public class EndTests
 			game.Run("tap buttonNo", "frames 1");
 			Xunit.Assert.False(HUD_ControlsEventsHandling.m_gesturesEnabled);
 			Xunit.Assert.True(TutorialManager.gesturesEnabled);
-			// An enemy grenade in flight: off to the right.
-			GameObject grenade = new GameObject("grenade");
-			grenade.AddComponent<GrenadeHandler>();
-			Xunit.Assert.Contains(Hint("grenade_launched"), game.Run("frames 1"));
+			// With the left sandbags blown up, a rebel at their node is in grenade range of the left position; a shot
+			// alerts them. A grenade in flight: off to the right.
+			GameObject.Find("soldiers_left_sandbags").SendMessage("onHit", HitParametersObject.create(40f, false, WeaponParameters.WeaponType.SniperRifle));
+			game.Run("press moveLeftButton", "wait 2", "press fireButton", "release fireButton");
+			Until(game, Hint("grenade_launched"));
 			Xunit.Assert.Equal("rightAmmoIcon", Flashing);
 			game.Run("press moveRightButton", "wait 2");
-			UnityEngine.Object.Destroy(grenade);
 			Xunit.Assert.Null(HUD_TutorialHandler.Instance.activeControl);
 			// wave_1's three rebels, then the boss with two more: killing the boss wins.
 			ClearWave(game);
@@ -221,27 +217,21 @@ public class EndTests
 		}
 	}
 
-	// A desert mission of wave_1 with this time limit.
-	static MissionData Timed(string condition)
-	{
-		XmlDocument doc = new XmlDocument();
-		doc.LoadXml("<mission location_id='location_0' title_string_id='t' description='d' chapter_index='1' waves='wave_1'"
-			+ " start_pos='1' dispencer_pos='0'><time_limit time='2' condition='" + condition + "'/></mission>");
-		return new MissionData(doc.DocumentElement);
-	}
-
 	[Fact]
 	public void TheTimerWinsOrLosesByItsCondition()
 	{
 		using (Game game = Menu(3))
 		{
+			// The city's second mission is won by holding out for 90 s; the desert's elite mission is lost after 180 s.
 			int timed = GameStatistics.getValue("timer_missions_completed");
-			Play(game, null, Timed("win"));
-			game.Run("wait 2.5");
+			Save.IncreaseLocationCurrentMissionIndex("location_1", MissionData.Type.Base);
+			Play(game, "location_1 normal");
+			game.Run("wait 90");
 			Xunit.Assert.Equal(GameplayManager.Status.Win, GameplayManager.m_Instance.status);
 			Xunit.Assert.Equal(timed + 1, GameStatistics.getValue("timer_missions_completed"));
 			Back(game);
-			Play(game, null, Timed("loose"));
+			Play(game, "location_0 elite");
+			game.Run("wait 180");
 			Xunit.Assert.Contains("[hud] recap_reason: " + TextManager.getString("recap_fail_reason_time_out"), Back(game));
 		}
 	}

@@ -146,25 +146,20 @@ public class ItemsTests
 		}
 	}
 
-	class ProbeEnemy : EnemyBehaviour
-	{
-		public float damage;
-		public override void OnInstantiate() { }
-		void OnHit(HitParametersObject hit) { damage += hit.m_damage; }
-	}
-
 	[Fact]
 	public void TheAirstrikeHitsEveryEnemyAndOnlyOneRunsAtATime()
 	{
 		using (Game game = Mission())
 		{
-			ProbeEnemy first = new GameObject("enemy_1").AddComponent<ProbeEnemy>(), second = new GameObject("enemy_2").AddComponent<ProbeEnemy>();
+			// The first wave's three soldiers; the strike's last missile hits each, wherever the explosions fell.
+			Until(game, () => EnemiesManager.Instance.ActiveEnemies.Count == 3, 10f);
+			EnemyInstance[] enemies = EnemiesManager.Instance.ActiveEnemies.ToArray();
 			game.Run("press airstrike_02", "frames 1", "press airstrike_02");
 			Xunit.Assert.True(FakeStrike.IsActive);
 			Xunit.Assert.Equal(1, Owned("airstrike_02").Quantity);
 			Until(game, () => !FakeStrike.IsActive, 15f);
-			Xunit.Assert.Equal(10f, first.damage);
-			Xunit.Assert.Equal(10f, second.damage);
+			foreach (EnemyInstance enemy in enemies)
+				Xunit.Assert.True(enemy.IsDead() || enemy.GetComponent<EnemyBehaviourHuman>().GetHealthPercentage() < 1f);
 		}
 	}
 
