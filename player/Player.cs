@@ -1,4 +1,4 @@
-// The start's frame loop and typed commands, one a line (shared/design.md, "The start").
+// The start's frame loop and typed commands, one a line.
 using System;
 using System.Globalization;
 using System.Runtime.InteropServices;

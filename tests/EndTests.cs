@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The end of a mission, its rewards and progress, the recap and the way back to the menu (J9), the arcade
-/// (J10) and the tutorial of the desert's first three missions (J13). Missions are won here through the
+/// The end of a mission, its rewards and progress, the recap and the way back to the menu, the arcade and the
+/// tutorial of the desert's first three missions. Missions are won here through the
 /// debug menu's instant win or by shooting the enemies as the player's weapon does (onHit on a hit zone).
 /// </summary>
 public class EndTests

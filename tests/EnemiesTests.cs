@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Enemies and waves (J8 enemy side): the mission's waves from the level's enemy data (player/Enemies.cs,
+/// Enemies and waves: the mission's waves from the level's enemy data (player/Enemies.cs,
 /// Resources/Enemies), soldiers running to their fire nodes and shooting once alerted, the jeep, the tank and the
 /// helicopter, kills counted once, waves passing and the last one winning. Shots reach an enemy as the player's
 /// weapon sends them: onHit on the hit zone the ray or blast met.

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Popups, in-mission items, supply drops and the airstrike (J11, J12), in the city's first mission: the player at
+/// Popups, in-mission items, supply drops and the airstrike, in the city's first mission: the player at
 /// the middle position, the supply drop points ahead of it, before the target (player/Items.cs).
 /// </summary>
 public class ItemsTests

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Playing a mission (J7, J8 player side): from the start into the level scene with its HUD, the HUD controls,
+/// Playing a mission: from the start into the level scene with its HUD, the HUD controls,
 /// and the combat rules of the weapons and the player. The level (player/Levels.cs): the player starts at the
 /// middle position, 30 m from the target; two barrels stand 4.5 m before the left position.
 /// </summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The debug and test scenes (J20): the menu's debug button opens main_test_scene, whose cheats change the save and
+/// The debug and test scenes: the menu's debug button opens main_test_scene, whose cheats change the save and
 /// whose buttons open the other test scenes; the scenes' own buttons, lists and taps.
 /// </summary>
 public class TestScenesTests
