@@ -153,11 +153,12 @@ public class SaveManager : MonoBehaviour {
         m_doc = new XmlDocument();
         m_doc.XmlResolver = null;
 
+        FileStream stream = null;
         try
         {
             if (!System.IO.File.Exists(m_saveFilename)) { throw new System.IO.IOException(); }
 
-            FileStream stream = new FileStream(m_saveFilename, FileMode.Open);
+            stream = new FileStream(m_saveFilename, FileMode.Open);
 
             DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider();
             byte[] key = Encoding.ASCII.GetBytes(ENCRYPTION_KEY);
@@ -214,6 +215,7 @@ public class SaveManager : MonoBehaviour {
         }
         catch (Exception e)
         {
+            if (stream != null) stream.Close();
             Debug.Log("Save file reading failed, creating new file: " + e.Message);
             CreateEmpty();
 			if (m_rootNode == null || m_rootNode.Name != "modwarsniper_save") { throw new Exception(e.Message); }

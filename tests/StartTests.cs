@@ -86,6 +86,21 @@ public class StartTests
 	}
 
 	[Fact]
+	public void ACorruptSaveIsReplacedByTheNextSave()
+	{
+		using (Game game = new Game())
+		{
+			System.IO.File.WriteAllText("modwarsniper_save.dat", "not a save");
+			game.Start().Run("wait 1");
+			SaveManager.instance.settingsSound = false;
+			SaveManager.instance.Save();
+			Engine.Reset();
+			game.Start().Run("wait 1");
+			Xunit.Assert.False(SaveManager.instance.settingsSound);
+		}
+	}
+
+	[Fact]
 	public void DefaultPackagesDecryptAndParse()
 	{
 		using (new Game())
