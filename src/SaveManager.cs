@@ -826,6 +826,7 @@ public class SaveManager : MonoBehaviour {
 				GWalletHelper.AddCurrency(hc, "CREDIT_BALANCE_CARRIED_FORWARD", "Pre-existing balance added to gWallet");
 			}
 			SetValue<Int32>("player_hard_currency", 0);
+			Save();
 		}
 	}
 
