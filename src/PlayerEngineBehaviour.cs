@@ -104,6 +104,23 @@ public class PlayerEngineBehaviour : MonoBehaviour
 			m_jestures = FindObjectOfType(typeof(HUD_JestureRecognizer)) as HUD_JestureRecognizer;
 		m_touchDelta = m_jestures != null ? m_jestures.GetPrimaryTouchDelta() : Vector3.zero;
 
+		// The enemy hit zone under the crosshair, on the layers the weapon's shot hits, shows its info.
+		HUD_ControlsEventsHandling hud = HUD_ControlsEventsHandling.Instance;
+		if (hud != null)
+		{
+			RaycastHit hit;
+			EnemyTargetBehaviour target = null;
+			if (Physics.Raycast(Camera.mainCamera.ScreenPointToRay(hud.CrosshairScreenPos()), out hit, Mathf.Infinity, ~(1 << LayerMask.NameToLayer("Player"))))
+				target = hit.collider.GetComponent<EnemyTargetBehaviour>();
+			if (target != null)
+			{
+				hud.SetEnemyDistance(hit.distance);
+				target.ShowHealth();
+			}
+			else
+				hud.HideEnemyHealthBar();
+		}
+
 		if (m_isMoving)
 		{
 			UpdateMove();
