@@ -16,6 +16,12 @@ public class SceneLoader : MonoBehaviour
 
 	void Awake()
 	{
+		// An older screen still waiting for its tap gives back the time scale and goes first.
+		if (s_instance != null && s_instance.m_waitingForTap)
+		{
+			Time.timeScale = s_instance.m_savedTimeScale;
+			Destroy(s_instance.gameObject);
+		}
 		s_instance = this;
 		DontDestroyOnLoad(gameObject);
 	}

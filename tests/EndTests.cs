@@ -265,6 +265,21 @@ public class EndTests
 	}
 
 	[Fact]
+	public void AMissionStartedWhileTheRecapWaitsForItsTapIsNotPaused()
+	{
+		using (Game game = Menu(3))
+		{
+			Play(game, "location_0 normal");
+			int from = game.Output.Length;
+			game.Run(InstantWin, Debug, "frames 1", Win);
+			Until(game, "[scene] menu", from);
+			game.Run("flash get_locations");
+			Play(game, "location_0 normal");
+			Xunit.Assert.Equal(1f, Time.timeScale);
+		}
+	}
+
+	[Fact]
 	public void AnArcadeRunKeepsItsScoreAtTheCheckpointAndRecordsTheHighscoreWhenLost()
 	{
 		using (Game game = Menu(3))
