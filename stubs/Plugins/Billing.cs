@@ -29,8 +29,8 @@ public class ICInAppPurchaseTransaction
 }
 
 /// <summary>
-/// The billing service. There is no store here: a product is known only if a test marked it
-/// available, and a purchase fails unless a test made purchases pay. Answers reach the delegate
+/// The billing service. The store knows every product the game asks about, or only those a test
+/// named; a purchase fails unless a test made purchases pay. Answers reach the delegate
 /// on the main thread in a later frame; IsTransactionActive is true until then.
 /// </summary>
 public static class CInAppPurchase
@@ -51,7 +51,7 @@ public static class CInAppPurchase
     {
         List<ICInAppPurchaseProduct> valid = new List<ICInAppPurchaseProduct>();
         foreach (string id in productIds)
-            if (s_available.Contains(id)) valid.Add(new ICInAppPurchaseProduct(id));
+            if (Known(id)) valid.Add(new ICInAppPurchaseProduct(id));
         Engine.Print("billing", "request product data: " + string.Join(", ", productIds) + " -> " + valid.Count + " valid");
         ICInAppPurchaseProduct[] products = valid.Count > 0 ? valid.ToArray() : null;
         Answer(d => d.RequestProductDataComplete(ICInAppPurchaseDelegate.RequestProductDataState.Success, products));
@@ -59,7 +59,7 @@ public static class CInAppPurchase
 
     public static void BuyProduct(string productId)
     {
-        bool pays = s_purchasesPay && s_available.Contains(productId);
+        bool pays = s_purchasesPay && Known(productId);
         Engine.Print("billing", "buy " + productId + " -> " + (pays ? "paid" : "failed"));
         if (!pays)
         {
@@ -79,7 +79,9 @@ public static class CInAppPurchase
         Answer(d => d.SyncTransactionsComplete(ICInAppPurchaseDelegate.SyncTransactionsState.Valid, paid));
     }
 
-    /// <summary>Test hook: the product ids the store knows (none by default).</summary>
+    static bool Known(string id) { return s_available.Count == 0 || s_available.Contains(id); }
+
+    /// <summary>Test hook: the only product ids the store knows (none named: every id).</summary>
     public static void TestSetAvailableProducts(params string[] productIds)
     {
         s_available.Clear();
