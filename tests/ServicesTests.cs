@@ -48,6 +48,9 @@ public class ServicesTests : IDisposable
 			Xunit.Assert.Contains(FailBox, buy);
 			Xunit.Assert.Contains("FC_IAP_PURCHASE_FAILED st1 hc_20", buy);
 			Xunit.Assert.Equal(hard, SaveManager.instance.hardCurrency);
+			string vip = game.Run("flash gWallet_gold", "frames 2");
+			Xunit.Assert.Contains("[billing] buy vip_1 -> failed", vip);
+			Xunit.Assert.Contains(FailBox, vip);
 			// armor_02 costs more gold than the player has: the pack the store has is offered, nothing to upgrade to.
 			Xunit.Assert.Contains("_root.setIapsForItem | android_iap_hc_01 | \n", game.Run("flash request_iaps_for_item armor_02 100", "frames 2"));
 		}
