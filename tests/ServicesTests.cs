@@ -18,7 +18,6 @@ public class ServicesTests : IDisposable
 		CInAppPurchase.TestSetAvailableProducts();
 		CInAppPurchase.TestMakePurchasesPay(false);
 		CInAppPurchase.TestNoAnswers = false;
-		AInAppPurchase.SubscriptionSupported = false;
 		AAds.Tapjoy.Points = 0;
 		if (Facebook.IsLoggedIn())
 			Facebook.Logout();
@@ -138,7 +137,6 @@ public class ServicesTests : IDisposable
 	[Fact]
 	public void AdCountersSavedInPrefsShowTheAdsWhenDue()
 	{
-		AInAppPurchase.SubscriptionSupported = true;
 		using (Game game = new Game())
 		{
 			Game.PassTutorial();

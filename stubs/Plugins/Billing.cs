@@ -109,7 +109,7 @@ public static class CInAppPurchase
 
 public static class AInAppPurchase
 {
-    public static bool SubscriptionSupported = false;
+    public static bool SubscriptionSupported = true;
 }
 
 public static class GWallet
