@@ -74,6 +74,11 @@ public static class Player
 				Engine.PressKey(words[1]);
 				Engine.Frame();
 				break;
+			case "pause":
+				// pause on|off: the app goes to the background or comes back.
+				Engine.Broadcast("OnApplicationPause", words[1] == "on");
+				Engine.Frame();
+				break;
 			case "quit":
 				return false;
 			default:

@@ -11,7 +11,8 @@ public class ItemsTests
 	static Game Mission()
 	{
 		Game game = Game.Menu();
-		game.Run("flash play_location_mission location_1 normal", "wait 0.5", "touch 480 320");
+		// The map asks for its locations, which closes the menu's loading screen, as the movie does.
+		game.Run("flash get_locations", "flash play_location_mission location_1 normal", "wait 0.5", "touch 480 320");
 		return game;
 	}
 
@@ -41,6 +42,9 @@ public class ItemsTests
 			Xunit.Assert.Equal(1f, Time.timeScale);
 			Xunit.Assert.Equal(1f, AudioListener.volume);
 			Xunit.Assert.True(HUD_ControlsEventsHandling.Instance.GetEnabled());
+			// The app going to the background opens it too.
+			game.Run("pause on");
+			Xunit.Assert.True(PopupsManager.instance.isPopupActive);
 		}
 	}
 

@@ -162,6 +162,9 @@ public class ServicesTests : IDisposable
 			game.Run("frames 2");
 			Xunit.Assert.Equal(balance + 5, GWalletHelper.GetBalance());
 			Xunit.Assert.Equal(0, AAds.Tapjoy.Points);
+			// Back from the background, the featured-ad launch counter advances.
+			game.Run("pause on", "pause off");
+			Xunit.Assert.Equal(1, PlayerPrefs.GetInt("FADsF", -1));
 		}
 	}
 

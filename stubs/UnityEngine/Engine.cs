@@ -55,6 +55,11 @@ namespace UnityEngine
 
         public static void Click(string label) { GUILayout.pending.Add(label); }
         public static void PressKey(string name) { Input.pendingKeys.Add(name.ToLowerInvariant()); }
+        /// <summary>Sends a message to the scripts of every active object, as the player sends OnApplicationPause.</summary>
+        public static void Broadcast(string message, object value)
+        {
+            foreach (GameObject go in objects.ToArray()) Send(go, message, value, true, SendMessageOptions.DontRequireReceiver);
+        }
         public static void Touch(int fingerId, TouchPhase phase, Vector2 position)
         {
             Input.pendingTouches.Add(new Touch { fingerId = fingerId, phase = phase, position = position });
