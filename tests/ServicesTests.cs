@@ -15,7 +15,6 @@ public class ServicesTests : IDisposable
 		CInAppPurchase.TestSetAvailableProducts();
 		CInAppPurchase.TestMakePurchasesPay(false);
 		CInAppPurchase.TestNoAnswers = false;
-		AInAppPurchase.SubscriptionSupported = false;
 		AAds.Tapjoy.Points = 0;
 		if (Facebook.IsLoggedIn())
 			Facebook.Logout();
@@ -45,6 +44,9 @@ public class ServicesTests : IDisposable
 			Xunit.Assert.Contains(FailBox, buy);
 			Xunit.Assert.Contains("FC_IAP_PURCHASE_FAILED st1 hc_20", buy);
 			Xunit.Assert.Equal(hard, SaveManager.instance.hardCurrency);
+			string vip = game.Run("flash gWallet_gold", "frames 2");
+			Xunit.Assert.Contains("[billing] buy vip_1 -> failed", vip);
+			Xunit.Assert.Contains(FailBox, vip);
 			// armor_02 costs more gold than the player has: the pack the store has is offered, nothing to upgrade to.
 			Xunit.Assert.Contains("_root.setIapsForItem | android_iap_hc_01 | \n", game.Run("flash request_iaps_for_item armor_02 100", "frames 2"));
 		}
@@ -132,7 +134,6 @@ public class ServicesTests : IDisposable
 	[Fact]
 	public void AdCountersSavedInPrefsShowTheAdsWhenDue()
 	{
-		AInAppPurchase.SubscriptionSupported = true;
 		using (Game game = new Game())
 		{
 			Game.PassTutorial();
@@ -158,6 +159,9 @@ public class ServicesTests : IDisposable
 			game.Run("frames 2");
 			Xunit.Assert.Equal(balance + 5, GWalletHelper.GetBalance());
 			Xunit.Assert.Equal(0, AAds.Tapjoy.Points);
+			// Back from the background, the featured-ad launch counter advances.
+			game.Run("pause on", "pause off");
+			Xunit.Assert.Equal(1, PlayerPrefs.GetInt("FADsF", -1));
 		}
 	}
 }
