@@ -74,7 +74,7 @@ public class ItemsTests
 		{
 			Xunit.Assert.Contains("[hud] title: FORFEIT", game.Run("press pauseButton", "tap buttonForfeit", "frames 1"));
 			Xunit.Assert.Contains("[hud] title: PAUSED", game.Run("tap buttonNo", "frames 1"));
-			Xunit.Assert.Contains("Mission_1_Quit", game.Run("tap buttonForfeit", "frames 1", "tap buttonYes"));
+			Xunit.Assert.Contains("Mission_2_Quit", game.Run("tap buttonForfeit", "frames 1", "tap buttonYes"));
 			Xunit.Assert.Equal(GameplayManager.Status.Fail, GameplayManager.m_Instance.status);
 			Xunit.Assert.Contains("[hud] recap_reason: " + TextManager.getString("recap_fail_reason_forfeit"), game.Run("wait 3"));
 		}
