@@ -27,6 +27,8 @@ public static class Assets
 		player.ChangeWeaponSound = Clip("change_weapon", 0.4f);
 		Engine.RegisterResource("Player/PlayerData", player);
 		Enemies.Register();
+		foreach (string sound in new[] { "ButtonPress", "WeaponBuy", "PurchaseComplete", "ArmorBuy", "EquipWeapon" })
+			Engine.RegisterResource("MenuSounds/" + sound, Clip(sound, 0.5f));
 
 		GameObject trail = Engine.Prefab("bullet_trail");
 		trail.AddComponent<LineRenderer>();

@@ -58,6 +58,7 @@ public class StartTests
 			Xunit.Assert.Contains("_global.addText | IDS_LOCATION_TITLE_1 | " + TextManager.getString("location_0_title"), game.Run("flash get_texts"));
 			game.Run("flash setting_switched music off");
 			Xunit.Assert.False(SaveManager.instance.settingsMusic);
+			Xunit.Assert.Contains("[sound] ButtonPress", game.Run("flash play_sound Sound.ButtonPress"));
 		}
 	}
 

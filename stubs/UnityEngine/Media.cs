@@ -117,7 +117,7 @@ namespace UnityEngine
 
     public enum AudioRolloffMode { Logarithmic, Linear }
 
-    // Plays for its clip's length (or on, with loop); no sound is made.
+    // Plays for its clip's length (or on, with loop); no sound is made: each play prints "[sound] NAME".
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -130,7 +130,12 @@ namespace UnityEngine
         internal override void Wake() { if (playOnAwake && enabled) Play(); }
 
         public bool isPlaying { get { return playing; } }
-        public void Play() { playing = clip != null; position = 0; }
+        public void Play()
+        {
+            playing = clip != null;
+            position = 0;
+            if (playing) Engine.Print("sound", clip.name);
+        }
         public void Stop() { playing = false; position = 0; }
 
         internal void Tick(float dt)
