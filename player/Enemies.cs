@@ -11,7 +11,7 @@ public static class Enemies
 	static GameObject s_jeepWreck, s_tankWreck, s_heliWreck;
 	static AudioClip s_heliSound, s_heliShot;
 
-	/// <summary>The enemy types the levels' waves name, and what the levels share.</summary>
+	/// <summary>The enemy types the levels' waves and the code name, and what the levels share.</summary>
 	public static void Register()
 	{
 		EnemyModelDataHuman soldier = Soldier();
@@ -41,6 +41,10 @@ public static class Enemies
 		boss.m_shotsCount = 8;
 		boss.m_clipSize = 24;
 		boss.m_allowCovers = true;
+		// The debug scene loads the rebels and the rocketeer by their type names.
+		foreach (string name in new[] { "rebel1_1", "rebel1_2", "rebel1_3" })
+			Engine.RegisterResource("Enemy/Type/" + name, rebel);
+		Engine.RegisterResource("Enemy/Type/rocketeer_1", rocketeer);
 
 		EnemyTypeDataJeep jeep = Type<EnemyTypeDataJeep>("jeep");
 		jeep.m_model = ScriptableObject.CreateInstance<EnemyModelDataJeep>();

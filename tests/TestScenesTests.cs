@@ -200,6 +200,8 @@ public class TestScenesTests
 			string loaded = game.Run("frames 1", "click LOAD WEAPONS");
 			Xunit.Assert.Contains("Weapon object \"weapon_shotgun_03\" not found", loaded);
 			Xunit.Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(WeaponBehaviour)).Length);
+			Xunit.Assert.DoesNotContain("[exception]", game.Run("click LOAD REBELS"));
+			Xunit.Assert.Equal(4, UnityEngine.Object.FindObjectsOfType(typeof(EnemyModelHuman)).Length);
 			Xunit.Assert.Contains("[ads] playhaven game_launch", game.Run("click PLAYHAVEN"));
 			Xunit.Assert.Contains("[scene] test_empty_scene", game.Run("click UNLOAD ALL"));
 			Xunit.Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(WeaponBehaviour)));
