@@ -89,7 +89,8 @@ public static class Enemies
 	/// <summary>
 	/// The level's enemies, before the player (facing +z from x = -6, 0, 6): soldiers come from 50-62 m ahead on either
 	/// side (x beyond 8 m) to fire nodes 16-42 m ahead, snipers to roofs 66 m ahead on either side, the jeep drives
-	/// across 42-46 m ahead, the helicopter hovers 48 m ahead on the left, the tank stops 52 m ahead on the right.
+	/// across 42-46 m ahead, the helicopter hovers 48 m ahead on the left, the tank stops 32 m ahead on the right,
+	/// within a launcher grenade's reach.
 	/// </summary>
 	public static void Level(string name)
 	{
@@ -141,7 +142,7 @@ public static class Enemies
 		GameObject body = Scenes.New("ctrl_bmp", tankDummy);
 		Scenes.New("ctrl_armor", body).transform.localPosition = new Vector3(0, 1.7f, 0);
 		body.transform.localRotation = Quaternion.Euler(0, 195, 0);
-		Vector3 stop = new Vector3(14, 0, 52), start = new Vector3(40, 0, 95);
+		Vector3 stop = new Vector3(8, 0, 32), start = new Vector3(40, 0, 95);
 		tankDummy.transform.localPosition = start;
 		Motion(tankDummy, tankDummy.transform, "arrive", 8f, start, stop);
 		Motion(tankDummy, tankDummy.transform, "leave", 8f, stop, start);

@@ -162,6 +162,8 @@ public class EnemiesTests
 			armor = Player.armorPercent;
 			game.Run("wait 12");
 			Xunit.Assert.True((hull.position - from).magnitude > 30f);
+			// It stops within a launcher grenade's reach (20 m/s, at most 30 degrees up: about 36 m).
+			Xunit.Assert.True((hull.position - Player.transform.position).magnitude < 36f);
 			Xunit.Assert.True(Player.armorPercent < armor);
 			Shoot(hull, 60f);
 			Shoot(Zone(tank, "tank_tower_collider"), 60f, WeaponParameters.WeaponType.Gun);
