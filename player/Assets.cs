@@ -4,9 +4,10 @@ using UnityEngine;
 public static class Assets
 {
 	// The weapons of the settings (weapons_items@asset): prefab name and type; the settings set the numbers.
-	static readonly string[] weapons = { "sniper_rifle_01", "assault_rifle_01", "shotgun_01", "grenade_launcher_01" };
+	static readonly string[] weapons = { "sniper_rifle_01", "assault_rifle_01", "shotgun_01", "grenade_launcher_01", "lts_01" };
 	static readonly WeaponParameters.WeaponType[] weaponTypes = { WeaponParameters.WeaponType.SniperRifle,
-		WeaponParameters.WeaponType.Gun, WeaponParameters.WeaponType.Shotgun, WeaponParameters.WeaponType.Launcher };
+		WeaponParameters.WeaponType.Gun, WeaponParameters.WeaponType.Shotgun, WeaponParameters.WeaponType.Launcher,
+		WeaponParameters.WeaponType.LTS };
 
 	static GameObject s_explosion, s_hitEffect;
 

@@ -27,6 +27,8 @@ public static class Levels
 		fakeStrike.m_explosionsCount = 3;
 		fakeStrike.m_aircraftSound = Assets.Clip("aircraft", 4f);
 		fakeStrike.m_explosionSound = Assets.Clip("strike_explosion", 1f);
+		// The LTS weapons' shots call the air strike in through it.
+		Scenes.New("WeaponLTSManager").AddComponent<WeaponLTSManager>();
 
 		GameObject positions = Scenes.New("PlayerPositions");
 		PlayerPosition[] points = new PlayerPosition[3];

@@ -168,6 +168,18 @@ public class ItemsTests
 		}
 	}
 
+	[Fact]
+	public void ABoughtLtsWeaponsShotCallsInTheAirstrike()
+	{
+		using (Game game = Game.Menu())
+		{
+			game.Run("flash get_locations", "flash buy_weapon weapon_lts_01 0 40", "flash equip_weapon weapon_lts_01 1",
+				"flash play_location_mission location_1 normal", "wait 0.5", "touch 480 320", "press weaponChangeButton", "wait 2",
+				"press fireButton", "release fireButton");
+			Xunit.Assert.True(FakeStrike.IsActive);
+		}
+	}
+
 	// Makes the supply boxes hold only this powerup.
 	static void Only(string id)
 	{
