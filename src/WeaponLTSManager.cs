@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Fires the LTS weapons (WeaponParameters.WeaponType.LTS) of the level; WeaponBehaviour hands
 /// each LTS shot to the one instance. A shot of the laser targeting system calls in the level's
-/// airstrike (FakeStrike), unless one is already under way.
+/// airstrike (FakeStrike), unless one is already under way; it waits for no end of the strike.
 /// </summary>
 public class WeaponLTSManager : MonoBehaviour
 {
@@ -22,6 +22,6 @@ public class WeaponLTSManager : MonoBehaviour
 	public void shoot()
 	{
 		if (!FakeStrike.IsActive)
-			FakeStrike.StartStrike(this);
+			FakeStrike.StartStrike(null);
 	}
 }
