@@ -30,6 +30,8 @@ public static class Assets
 		Enemies.Register();
 		foreach (string sound in new[] { "ButtonPress", "WeaponBuy", "PurchaseComplete", "ArmorBuy", "EquipWeapon" })
 			Engine.RegisterResource("MenuSounds/" + sound, Clip(sound, 0.5f));
+		foreach (string voiceover in new[] { "desert_3_intro", "desert_3_outro" })
+			Engine.RegisterResource("Voiceover/" + voiceover, Clip(voiceover, 4f));
 
 		GameObject trail = Engine.Prefab("bullet_trail");
 		trail.AddComponent<LineRenderer>();

@@ -192,6 +192,7 @@ public class EndTests
 			Xunit.Assert.Contains("[hud] recap_right: 4\n", menu.Replace("\r", ""));
 			Xunit.Assert.Contains("_root.showMissionOutro | location_0 | " + TextManager.getString("string_mission_desert_3") + " | "
 				+ TextManager.getString("mission_desert_3_outro"), menu);
+			Xunit.Assert.Contains("[sound] desert_3_outro", menu);
 			Xunit.Assert.DoesNotContain("showNextChapter", menu);
 			// Closing the outro: the next chapter and its weapon.
 			Xunit.Assert.Contains("_root.showNextChapter | weapon_grenade_launcher_01", game.Run("flash mission_outro_closed"));
