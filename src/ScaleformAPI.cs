@@ -133,21 +133,21 @@ public static class ScaleformAPI
     public enum ScaleformTypes { STRING, INT, FLOAT }
 
     /// <summary>
-    /// Mirrors the native value layout: type at offset 0, the string pointer at 4, and int and
-    /// float sharing offset 8. This assumes 4-byte pointers, so on 64-bit the pointer would run
-    /// into offset 8.
+    /// Mirrors the native value layout: the type, the string pointer, then int and float sharing
+    /// one slot, each at its natural alignment (offsets 0, 4 and 8 with 4-byte pointers, 0, 8 and
+    /// 16 with 8-byte ones); f reads and writes the bits of i.
     /// </summary>
-    [StructLayout(LayoutKind.Explicit)]
+    [StructLayout(LayoutKind.Sequential)]
     public struct ScaleformValue
     {
-        [FieldOffset(0)]
         public int type;
-        [FieldOffset(4)]
         public IntPtr s;
-        [FieldOffset(8)]
         public int i;
-        [FieldOffset(8)]
-        public float f;
+        public float f
+        {
+            get { return BitConverter.Int32BitsToSingle(i); }
+            set { i = BitConverter.SingleToInt32Bits(value); }
+        }
     }
 
     /// <summary>

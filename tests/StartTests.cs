@@ -34,6 +34,8 @@ public class StartTests
 			Xunit.Assert.Contains("_root.addMission | location_1", map);
 			Xunit.Assert.EndsWith("_root.onAllMissionsAdded", map.Trim());
 			Xunit.Assert.Contains("_root.showMission", game.Run("flash get_location_mission location_0 normal"));
+			// A drag of the map moves the movie's map by the same float offsets.
+			Xunit.Assert.Contains("_root.MoveMap | 12.5 | -3", game.Run("flash scroll_map 12.5 -3"));
 		}
 	}
 

@@ -50,31 +50,31 @@ void scaleformSetScaleMode(unsigned movieID, int mode) { scale_mode = mode; }
 int scaleformGetScaleMode(unsigned movieID) { return scale_mode; }
 void scaleformSetViewport(unsigned movieID, int bw, int bh, int x, int y, int w, int h, int orientation) {}
 
-/* ScaleformAPI.ScaleformValue as the C# side lays it out: type at 0, string pointer at 4, int and float at 8,
- * 16 bytes a value. */
-enum { VALUE_SIZE = 16, TYPE_STRING = 0, TYPE_INT = 1, TYPE_FLOAT = 2 };
+/* ScaleformAPI.ScaleformValue as the C# side lays it out: the type, the string pointer, then int and float
+ * sharing one slot, each at its natural alignment. */
+enum { TYPE_STRING = 0, TYPE_INT = 1, TYPE_FLOAT = 2 };
 
-int scaleformInvoke(unsigned movieID, const char *route, unsigned char *result, const unsigned char *args, int argc)
+typedef struct value {
+    int type;
+    const char *s;
+    union { int i; float f; };
+} value;
+
+int scaleformInvoke(unsigned movieID, const char *route, value *result, const value *args, int argc)
 {
     size_t size = strlen(route) + 1, used;
     char *line = malloc(size);
     strcpy(line, route);
     for (int n = 0; n < argc; n++) {
-        const unsigned char *value = args + n * VALUE_SIZE;
-        int type, i;
-        float f;
         const char *s;
         char number[32];
-        memcpy(&type, value, sizeof type);
-        if (type == TYPE_STRING) {
-            memcpy(&s, value + 4, sizeof s);
-        } else if (type == TYPE_FLOAT) {
-            memcpy(&f, value + 8, sizeof f);
-            snprintf(number, sizeof number, "%g", f);
+        if (args[n].type == TYPE_STRING) {
+            s = args[n].s;
+        } else if (args[n].type == TYPE_FLOAT) {
+            snprintf(number, sizeof number, "%g", args[n].f);
             s = number;
         } else {
-            memcpy(&i, value + 8, sizeof i);
-            snprintf(number, sizeof number, "%d", i);
+            snprintf(number, sizeof number, "%d", args[n].i);
             s = number;
         }
         if (!s) s = "";
@@ -86,9 +86,8 @@ int scaleformInvoke(unsigned movieID, const char *route, unsigned char *result, 
     print_line(line);
     free(line);
     /* The movie answers nothing: an int 0, as for an ActionScript function without a return value. */
-    int type = TYPE_INT, zero = 0;
-    memcpy(result, &type, sizeof type);
-    memcpy(result + 8, &zero, sizeof zero);
+    result->type = TYPE_INT;
+    result->i = 0;
     return 1;
 }
 
