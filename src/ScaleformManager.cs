@@ -68,7 +68,7 @@ class ScaleformManager
             {
                 if (t.fingerId == currentFingerID)
                 {
-                    if (t.phase == TouchPhase.Ended)
+                    if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
                     {
                         ScaleformAPI.scaleformMouseUp(t.position.x, t.position.y, 0);
                         currentFingerID = InvalidFingerID;
@@ -78,8 +78,8 @@ class ScaleformManager
                         ScaleformAPI.scaleformMouseMove(t.position.x, t.position.y);
                     }
 
-                    // Stationary or Canceled phases send nothing but keep tracking until the touch
-                    // ends or vanishes.
+                    // A Stationary phase sends nothing but keeps tracking until the touch ends, is
+                    // cancelled or vanishes.
                     return true;
                 }
             }
