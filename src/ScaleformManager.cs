@@ -122,6 +122,7 @@ class ScaleformManager
             else
             {
                 Debug.LogError("Scaleform plugin can only run in OpenGL mode");
+                return false;
             }
         }
 
@@ -138,9 +139,9 @@ class ScaleformManager
     void DestroyMovieImpl(uint movieID)
     {
         ScaleformAPI.scaleformDestroyMovie(movieID);
-        // Keeps the count from going negative when more movies are destroyed than were created.
-        if (myMovieCount > 0) --myMovieCount;
-        if (myMovieCount == 0)
+        // Only the last created movie shuts the runtime down; a movie whose creation failed
+        // neither counts nor shuts down a runtime that was not initialised.
+        if (myMovieCount > 0 && --myMovieCount == 0)
         {
             // Destroying Scaleform if last movie is destroyed - needs to be reinitialised to create new movies!
             ScaleformAPI.scaleformShutdown();
