@@ -126,8 +126,13 @@ public class PopupsManager : MonoBehaviour
             Destroy(popup.transform.root.gameObject);
         }
 
-        // Clearing does not restore Time.timeScale or the volume; that restore only happens in
-        // ClosePopup.
+        // Closing them all unfreezes the game and restores the volume, as closing the last one in
+        // ClosePopup does.
+        if(popups.Count > 0)
+        {
+            Time.timeScale = m_savedTimeScale;
+            AudioManager.Instance.SetVolumeAllSound(1f);
+        }
         popups.Clear();
 
         // The HUD comes back only while the match status is Playing.

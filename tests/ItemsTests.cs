@@ -45,6 +45,10 @@ public class ItemsTests
 			// The app going to the background opens it too.
 			game.Run("pause on");
 			Xunit.Assert.True(PopupsManager.instance.isPopupActive);
+			// Closing all popups, as the arcade checkpoint does, unfreezes and unmutes it too.
+			PopupsManager.instance.CloseAllPopups();
+			Xunit.Assert.Equal(1f, Time.timeScale);
+			Xunit.Assert.Equal(1f, AudioListener.volume);
 		}
 	}
 
