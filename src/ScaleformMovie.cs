@@ -129,6 +129,11 @@ public class ScaleformMovie : MonoBehaviour
             string fileName = textAsset.name;
 
             ret = LoadBuffer(textAsset.bytes , fileName);
+            // LoadBuffer clears the source; the loaded asset is the movie's source.
+            if (ret)
+            {
+                this.movieTextAsset = textAsset;
+            }
         }
 
         return(ret);
