@@ -297,7 +297,7 @@ public class Menu : MonoBehaviour
             MenuSounds.StopVoiceover();
             // Music resumes only when neither the level-up screen nor the forced-upgrade or
             // game-finished box took over.
-            if (!CheckForNextChapter() && CheckForcedUpgradeOrGameFinished())
+            if (!CheckForNextChapter() && !CheckForcedUpgradeOrGameFinished())
             {
                 MusicController.Instance.enabled = true;
             }
