@@ -60,9 +60,10 @@ public class Rotator : MonoBehaviour
     /// </summary>
     static void MoveObjectCenterToZero( GameObject target , string objectToIgnore )
     {
-        // Starting from a zero box at the origin means the origin is always inside the
-        // encapsulated bounds.
+        // The box starts as the first mesh's bounds, so the origin is not drawn in; with no mesh
+        // it stays a zero box at the origin.
         Bounds b = new Bounds( Vector3.zero, Vector3.zero );
+        bool first = true;
         MeshFilter[] meshes = target.GetComponentsInChildren<MeshFilter>();
 
         foreach ( MeshFilter mf in meshes )
@@ -70,7 +71,7 @@ public class Rotator : MonoBehaviour
             if ( mf.name.Equals( objectToIgnore ) )
                 continue;
 
-            Bounds currentBounds = mf.mesh.bounds;
+            Bounds currentBounds = mf.sharedMesh.bounds;
 
             Debug.Log("-------------------------------");
 
@@ -82,7 +83,11 @@ public class Rotator : MonoBehaviour
 
             currentBounds.center += t;
 
-            b.Encapsulate( currentBounds );
+            if ( first )
+                b = currentBounds;
+            else
+                b.Encapsulate( currentBounds );
+            first = false;
         }
         
         // The offset is applied to world position, so it assumes the parent sits at the origin.

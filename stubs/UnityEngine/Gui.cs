@@ -114,6 +114,8 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh;
+        // The stand-in makes no per-object copy for mesh, so both read the same mesh.
+        public Mesh sharedMesh { get { return mesh; } }
     }
 
     public class Renderer : Component
