@@ -68,7 +68,7 @@ class ScaleformManager
             {
                 if (t.fingerId == currentFingerID)
                 {
-                    if (t.phase == TouchPhase.Ended)
+                    if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
                     {
                         ScaleformAPI.scaleformMouseUp(t.position.x, t.position.y, 0);
                         currentFingerID = InvalidFingerID;
@@ -78,8 +78,8 @@ class ScaleformManager
                         ScaleformAPI.scaleformMouseMove(t.position.x, t.position.y);
                     }
 
-                    // Stationary or Canceled phases send nothing but keep tracking until the touch
-                    // ends or vanishes.
+                    // A Stationary phase sends nothing but keeps tracking until the touch ends, is
+                    // cancelled or vanishes.
                     return true;
                 }
             }
@@ -122,6 +122,7 @@ class ScaleformManager
             else
             {
                 Debug.LogError("Scaleform plugin can only run in OpenGL mode");
+                return false;
             }
         }
 
@@ -138,9 +139,9 @@ class ScaleformManager
     void DestroyMovieImpl(uint movieID)
     {
         ScaleformAPI.scaleformDestroyMovie(movieID);
-        // Keeps the count from going negative when more movies are destroyed than were created.
-        if (myMovieCount > 0) --myMovieCount;
-        if (myMovieCount == 0)
+        // Only the last created movie shuts the runtime down; a movie whose creation failed
+        // neither counts nor shuts down a runtime that was not initialised.
+        if (myMovieCount > 0 && --myMovieCount == 0)
         {
             // Destroying Scaleform if last movie is destroyed - needs to be reinitialised to create new movies!
             ScaleformAPI.scaleformShutdown();
