@@ -31,7 +31,7 @@ public class GarvaNixNetworkTests
 	/// </summary>
 	private static DateTime _awakeDateTime = DateTime.MaxValue;
 	/// <summary>
-	/// MinValue means no valid interval has been configured.
+	/// MinValue means no valid config (interval and the other settings) has been configured.
 	/// </summary>
 	private static TimeSpan _awakeFrequency = TimeSpan.MinValue;
 	private static IAsyncNetworking _asyncNetworking;
@@ -322,13 +322,14 @@ public class GarvaNixNetworkTests
                 }
                 else
                 {
+                    _awakeFrequency = TimeSpan.MinValue;
                 }
             }
         }
 
         public void StartPending()
         {
-            // MinValue means no valid interval is configured. The timer is then left as it is, so
+            // MinValue means no valid config is set. The timer is then left as it is, so
             // after StopPending nothing runs.
             if (_awakeFrequency != TimeSpan.MinValue)
             {

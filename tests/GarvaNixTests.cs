@@ -149,4 +149,27 @@ public class GarvaNixTests : IClassFixture<GarvaNixServer>
 			Xunit.Assert.Contains("data size=256", CFlurry.Events.Skip(from).ElementAt(2));
 		}
 	}
+
+	[Fact]
+	public void TheGamesTestCycleStaysOffAfterAResumeWhenItsSettingsLackTheIdPrefix()
+	{
+		using (Game game = new Game())
+		{
+			Assets.Register();
+			XmlNode settings = Config.instance.GarvaNixTestConfigNode;
+			settings.Attributes["server_url"].Value = server.Url;
+			settings.Attributes["restart_interval_sec"].Value = "0.1";
+			settings.Attributes.RemoveNamedItem("id_prefix");
+			int from = CFlurry.Events.Count;
+			game.Start("menu");
+			game.Run("pause on", "pause off");
+			for (int i = 0; i < 20; i++)
+			{
+				game.Run("frames 1");
+				Thread.Sleep(20);
+			}
+			Xunit.Assert.DoesNotContain("[exception]", game.Output);
+			Xunit.Assert.DoesNotContain(CFlurry.Events.Skip(from), e => e.StartsWith("GSNT"));
+		}
+	}
 }
