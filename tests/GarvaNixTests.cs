@@ -125,6 +125,27 @@ public class GarvaNixTests : IClassFixture<GarvaNixServer>
 		Xunit.Assert.Null(read.data);
 	}
 
+	/// <summary>A sequence of one child request, done when the child succeeds.</summary>
+	sealed class OneStep : CompositeRequest
+	{
+		readonly Request child;
+		public OneStep(Request child) { this.child = child; }
+		public override void StartRequestSequence() { WrapChildRequestExecution(child, () => status = RequestStatus.Success); }
+	}
+
+	[Fact]
+	public void ACompositeRequestCancelledBeforeItsFirstChildStillRuns()
+	{
+		OneStep sequence = new OneStep((Request)net.CreateUserCreationRequest("s" + Guid.NewGuid().ToString("N"), "pw"));
+		sequence.Cancel();
+		sequence.Reset();
+		Xunit.Assert.Equal(RequestStatus.NotStarted, sequence.status);
+		sequence.Execute();
+		for (int i = 0; i < 500 && sequence.status == RequestStatus.Pending; i++)
+			Thread.Sleep(10);
+		Xunit.Assert.Equal(RequestStatus.Success, sequence.status);
+	}
+
 	[Fact]
 	public void TheGamesTestCycleLogsInWhenItsUserExists()
 	{

@@ -53,9 +53,11 @@ namespace Zenmetor.AsyncNetworking.GarvaNix
 		public void Cancel() 
 		{
 			_status = RequestStatus.NotStarted;
-			// Throws when no child has been started, because _currentRequest is still null.
-			_currentRequest.FinishRequest = null;
-			_currentRequest.Cancel();
+			if (_currentRequest != null)
+			{
+				_currentRequest.FinishRequest = null;
+				_currentRequest.Cancel();
+			}
 		}
 
 		public void Reset() 
