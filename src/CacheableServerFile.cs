@@ -73,6 +73,10 @@ abstract internal class CacheableServerTextDocument	// abstract class
 		try
 		{
 			WWW defaultRequest = new WWW(DLC_Manager.ConstructDefaultFilenameforPackage(m_filename));
+			while (!defaultRequest.isDone)
+			{
+				System.Threading.Thread.Sleep(10);
+			}
 			
 			byte[] keyBytes = Encoding.ASCII.GetBytes("KEY_PLACEHOLDER_");
 			
