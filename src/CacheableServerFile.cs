@@ -116,7 +116,7 @@ abstract internal class CacheableServerTextDocument	// abstract class
 
 	public void ClearCache()
 	{
-		string cacheFilename = DLC_Manager.ConstructCacheFilenameforPackage(m_filename);
+		string cacheFilename = DLC_Manager.ConstructCacheFilenameforPackage(m_cacheFolder + "/" + m_filename);
 		if (File.Exists(cacheFilename))
 		{	
 			File.Delete(cacheFilename);
