@@ -76,7 +76,7 @@ public class DailyBonusConfig
 				do {
 					i++;
 					rnd_value -= m_possibleRewards[i].Probabililty;
-				} while (rnd_value > 0 && (i < (m_possibleRewards.Length-1)));
+				} while (rnd_value >= 0 && (i < (m_possibleRewards.Length-1)));
 				
 				return m_possibleRewards[i];
 			}
