@@ -20,11 +20,10 @@ public class SNTP_Test_Script : MonoBehaviour {
             });
         }
 
-        System.DateTime dtClient = System.DateTime.UtcNow;
+        System.DateTime dtClient = System.DateTime.Now;
         GUILayout.Label("server based true local time: " + dt);
         GUILayout.Label("client local time: " + dtClient);
-        // This difference mixes UtcNow with a local time, and before the first reply dt is
-        // DateTime.MinValue.
+        // Before the first reply dt is DateTime.MinValue.
         System.TimeSpan ts = (dtClient - dt);
         GUILayout.Label("delta: " + ts);
     }
