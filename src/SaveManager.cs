@@ -310,7 +310,7 @@ public class SaveManager : MonoBehaviour {
 				newIndex++;
 			}
 			else {
-				currentMissionIndex = Config.instance.GetLocationArcadeMissions(location_id).Count - 1;
+				newIndex = Config.instance.GetLocationArcadeMissions(location_id).Count - 1;
 			}
 		}
 		else {
@@ -318,7 +318,7 @@ public class SaveManager : MonoBehaviour {
 				newIndex++;
 			}
 			else {
-				currentMissionIndex = Config.instance.GetLocationMissions(location_id).Count - 1;
+				newIndex = Config.instance.GetLocationMissions(location_id).Count - 1;
 			}
 		}
 
