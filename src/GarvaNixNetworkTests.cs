@@ -86,7 +86,7 @@ public class GarvaNixNetworkTests
     }
 
 	/// <summary>
-	/// Returns the first adapter's address as a string, or empty when there are no adapters.
+	/// Returns the first non-empty adapter address as a string, or empty when there is none.
 	/// </summary>
 	private static string GetMacAddress()
 	{
@@ -97,7 +97,7 @@ public class GarvaNixNetworkTests
 			foreach (System.Net.NetworkInformation.NetworkInterface adapter in nics)
 			{
 				System.Net.NetworkInformation.PhysicalAddress address = adapter.GetPhysicalAddress();
-				if (address.ToString() != null)
+				if (address.ToString() != string.Empty)
 				{
 					macAddress = address.ToString();
 					break;
@@ -266,9 +266,7 @@ public class GarvaNixNetworkTests
                 {
                     try
                     {
-                        // Double.Parse uses the current culture, so the decimal separator accepted
-                        // depends on the device locale.
-                        _awakeFrequency = TimeSpan.FromSeconds(Double.Parse(configNode.Attributes["restart_interval_sec"].Value));
+                        _awakeFrequency = TimeSpan.FromSeconds(Double.Parse(configNode.Attributes["restart_interval_sec"].Value, CultureInfo.InvariantCulture));
                     }
                     catch (Exception)
                     {

@@ -154,7 +154,7 @@ public class GarvaNixTests : IClassFixture<GarvaNixServer>
 			Assets.Register();
 			XmlNode settings = Config.instance.GarvaNixTestConfigNode;
 			settings.Attributes["server_url"].Value = server.Url;
-			settings.Attributes["restart_interval_sec"].Value = 0.1.ToString();
+			settings.Attributes["restart_interval_sec"].Value = "0.1";
 			int from = CFlurry.Events.Count;
 			game.Start("menu");
 			for (int i = 0; i < 500 && !CFlurry.Events.Skip(from).Any(e => e.StartsWith("GSNT_USER_LOGIN")); i++)
