@@ -73,6 +73,10 @@ abstract internal class CacheableServerTextDocument	// abstract class
 		try
 		{
 			WWW defaultRequest = new WWW(DLC_Manager.ConstructDefaultFilenameforPackage(m_filename));
+			while (!defaultRequest.isDone)
+			{
+				System.Threading.Thread.Sleep(10);
+			}
 			
 			byte[] keyBytes = Encoding.ASCII.GetBytes("KEY_PLACEHOLDER_");
 			
@@ -112,7 +116,7 @@ abstract internal class CacheableServerTextDocument	// abstract class
 
 	public void ClearCache()
 	{
-		string cacheFilename = DLC_Manager.ConstructCacheFilenameforPackage(m_filename);
+		string cacheFilename = DLC_Manager.ConstructCacheFilenameforPackage(m_cacheFolder + "/" + m_filename);
 		if (File.Exists(cacheFilename))
 		{	
 			File.Delete(cacheFilename);

@@ -125,6 +125,27 @@ public class GarvaNixTests : IClassFixture<GarvaNixServer>
 		Xunit.Assert.Null(read.data);
 	}
 
+	/// <summary>A sequence of one child request, done when the child succeeds.</summary>
+	sealed class OneStep : CompositeRequest
+	{
+		readonly Request child;
+		public OneStep(Request child) { this.child = child; }
+		public override void StartRequestSequence() { WrapChildRequestExecution(child, () => status = RequestStatus.Success); }
+	}
+
+	[Fact]
+	public void ACompositeRequestCancelledBeforeItsFirstChildStillRuns()
+	{
+		OneStep sequence = new OneStep((Request)net.CreateUserCreationRequest("s" + Guid.NewGuid().ToString("N"), "pw"));
+		sequence.Cancel();
+		sequence.Reset();
+		Xunit.Assert.Equal(RequestStatus.NotStarted, sequence.status);
+		sequence.Execute();
+		for (int i = 0; i < 500 && sequence.status == RequestStatus.Pending; i++)
+			Thread.Sleep(10);
+		Xunit.Assert.Equal(RequestStatus.Success, sequence.status);
+	}
+
 	[Fact]
 	public void TheGamesTestCycleLogsInWhenItsUserExists()
 	{
@@ -133,7 +154,7 @@ public class GarvaNixTests : IClassFixture<GarvaNixServer>
 			Assets.Register();
 			XmlNode settings = Config.instance.GarvaNixTestConfigNode;
 			settings.Attributes["server_url"].Value = server.Url;
-			settings.Attributes["restart_interval_sec"].Value = 0.1.ToString();
+			settings.Attributes["restart_interval_sec"].Value = "0.1";
 			int from = CFlurry.Events.Count;
 			game.Start("menu");
 			for (int i = 0; i < 500 && !CFlurry.Events.Skip(from).Any(e => e.StartsWith("GSNT_USER_LOGIN")); i++)
@@ -147,6 +168,29 @@ public class GarvaNixTests : IClassFixture<GarvaNixServer>
 			Xunit.Assert.Equal(new[] { "GSNT_USER_CREATION", "GSNT_WRITE_DATA__4_64", "GSNT_READ_DATA__4_64",
 				"GSNT_USER_CREATION", "GSNT_USER_LOGIN", "GSNT_WRITE_DATA__4_64", "GSNT_READ_DATA__4_64" }, events);
 			Xunit.Assert.Contains("data size=256", CFlurry.Events.Skip(from).ElementAt(2));
+		}
+	}
+
+	[Fact]
+	public void TheGamesTestCycleStaysOffAfterAResumeWhenItsSettingsLackTheIdPrefix()
+	{
+		using (Game game = new Game())
+		{
+			Assets.Register();
+			XmlNode settings = Config.instance.GarvaNixTestConfigNode;
+			settings.Attributes["server_url"].Value = server.Url;
+			settings.Attributes["restart_interval_sec"].Value = "0.1";
+			settings.Attributes.RemoveNamedItem("id_prefix");
+			int from = CFlurry.Events.Count;
+			game.Start("menu");
+			game.Run("pause on", "pause off");
+			for (int i = 0; i < 20; i++)
+			{
+				game.Run("frames 1");
+				Thread.Sleep(20);
+			}
+			Xunit.Assert.DoesNotContain("[exception]", game.Output);
+			Xunit.Assert.DoesNotContain(CFlurry.Events.Skip(from), e => e.StartsWith("GSNT"));
 		}
 	}
 }
