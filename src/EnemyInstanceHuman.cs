@@ -147,12 +147,15 @@ public class EnemyInstanceHuman : EnemyInstance
 	}
 
 	/// <summary>
-	/// Both reserved nodes are released before deactivation so later placements can use them again.
+	/// The reserved nodes, and the node it fires from on the way, are released before deactivation
+	/// so later placements can use them again.
 	/// </summary>
 	public void OnDead()
 	{
 		this.m_spawnNode.RemoveOccupant(this);
 		this.m_fireNode.RemoveOccupant(this);
+		if (this.m_walkState == EnemyInstanceHuman.WalkState.AtNode)
+			this.m_targetNode.RemoveOccupant(this);
 		EnemiesManager.Instance.DeactivateEnemy(this);
 	}
 
@@ -363,11 +366,13 @@ public class EnemyInstanceHuman : EnemyInstance
 			this.m_timeLeftToChangePosition = this.m_enemyType.ChangePositionsTime;
 			return false;
 		}
-		// The current node is released and the new one reserved before the path is built, so no
-		// other enemy can claim it on the way.
+		// The current node and the fire node are released and the new one reserved as the fire node
+		// before the path is built, so no other enemy can claim it on the way.
 		NavigationNode targetNode = this.m_targetNode;
 		targetNode.RemoveOccupant(this);
+		this.m_fireNode.RemoveOccupant(this);
 		navigationNode.AddOccupant(this);
+		this.m_fireNode = navigationNode;
 		this.m_movingPath = this.m_navigationMesh.GetPath(targetNode, navigationNode);
 		this.m_targetNodeID = 1;
 		this.m_targetNode = this.m_movingPath[this.m_targetNodeID];

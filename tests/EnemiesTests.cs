@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -209,6 +210,34 @@ public class EnemiesTests
 			Xunit.Assert.False(node(-24, 62).IsOccupied() || node(-11, 28).IsOccupied());
 			Xunit.Assert.NotNull(place());
 			Xunit.Assert.True(node(-24, 62).IsOccupied() && node(-11, 28).IsOccupied());
+		}
+	}
+
+	// Waits for a soldier standing on a node that at accepts, kills it and waits until it is gone; returns the node.
+	static NavigationNode KillAt(Game game, Func<EnemyInstance, NavigationNode, bool> at)
+	{
+		EnemyInstance soldier = null;
+		Until(game, () => (soldier = Manager.ActiveEnemies.Find(e => !e.IsDead() && e.GetCurrentNavigationNode() != null
+			&& at(e, e.GetCurrentNavigationNode()))) != null);
+		NavigationNode node = soldier.GetCurrentNavigationNode();
+		Shoot(Zone(soldier, "Bip01 Spine2"), 100f);
+		Until(game, () => !Manager.ActiveEnemies.Contains(soldier));
+		return node;
+	}
+
+	[Fact]
+	public void ADeadSoldierLeavesFreeTheFireNodeItStoodOn()
+	{
+		using (Game game = Mission())
+		{
+			// wave_1: three rebels on two paths, so one of them moves to its path's other medium node after 12 s.
+			Dictionary<EnemyInstance, NavigationNode> reached = new Dictionary<EnemyInstance, NavigationNode>();
+			Xunit.Assert.False(KillAt(game, (e, n) => !reached.TryAdd(e, n) && reached[e] != n).IsOccupied());
+			// wave_2: rebels that fire from each fire node they pass (the far one on the way to a medium one).
+			((XmlElement)Manager.GetDataXmlNode("rebel")).SetAttribute("shoot_during_pass", "yes");
+			ClearWave(game);
+			Xunit.Assert.False(KillAt(game, (e, n) => e.GetEnemyType().name == "rebel"
+				&& n.m_nodeDistanceType == NavigationNode.NodeDistanceType.Far).IsOccupied());
 		}
 	}
 
