@@ -211,16 +211,10 @@ public class NavigationPath : BasePath
 				
 				int j = 0;
 				
-				// Keeps opened sorted ascending; the step back below places the new node one slot
-				// earlier when not appended at the end.
+				// Keeps opened sorted ascending: the new node goes before the first node whose
+				// estimate is not smaller.
 				while ( j < opened.Count && opened[ j ].m_euristic < ln.m_euristic )
 					j++;
-				
-				if ( j < opened.Count )
-				{
-					if ( ( --j ) < 0 )
-						j = 0;
-				}
 				
 				ln.m_pathParentNode = curNode;
 				opened.Insert( j, ln );

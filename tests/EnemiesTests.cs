@@ -242,6 +242,34 @@ public class EnemiesTests
 	}
 
 	[Fact]
+	public void APathSearchTakesTheShortestWay()
+	{
+		using (new Game())
+		{
+			// From the start to the finish 20 m ahead by a node 2 m aside, a far one or one 8 m aside (linked in that order).
+			GameObject root = new GameObject("path");
+			Func<float, float, NavigationNode> node = (x, z) =>
+			{
+				GameObject o = new GameObject("node");
+				o.active = false;
+				o.transform.parent = root.transform;
+				o.transform.position = new Vector3(x, 0, z);
+				return o.AddComponent<NavigationNode>();
+			};
+			NavigationNode start = node(0, 0), near = node(10, 2), far = node(0, -30), aside = node(10, 8), finish = node(20, 0);
+			foreach (NavigationNode way in new[] { near, far, aside })
+			{
+				start.AddLinkedNode(way);
+				way.AddLinkedNode(finish);
+			}
+			foreach (NavigationNode n in new[] { start, near, far, aside, finish })
+				n.gameObject.active = true;
+			NavigationPath path = root.AddComponent<NavigationPath>();
+			Xunit.Assert.Equal(new[] { start, near, finish }, path.GetPath(start, finish));
+		}
+	}
+
+	[Fact]
 	public void AHeadshotDoesDoubleTheDamageOfABodyHit()
 	{
 		using (Game game = Mission())
