@@ -188,9 +188,7 @@ public abstract class EnemyTypeData : ScriptableObject
 			XmlAttribute xmlAttribute = node.Attributes[attrName];
 			if (xmlAttribute != null && xmlAttribute.Value.Length > 0)
 			{
-				// float.Parse uses the current culture, so a comma decimal separator may be
-				// expected on some systems.
-				param = float.Parse(xmlAttribute.Value);
+				param = float.Parse(xmlAttribute.Value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		catch (FormatException exception)
@@ -208,7 +206,7 @@ public abstract class EnemyTypeData : ScriptableObject
 			{
 				// Parsed as a float and rounded, so "2.5" is accepted; Mathf.RoundToInt rounds
 				// halves to even, so it gives 2.
-				param = Mathf.RoundToInt(float.Parse(xmlAttribute.Value));
+				param = Mathf.RoundToInt(float.Parse(xmlAttribute.Value, System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 		catch (FormatException exception)

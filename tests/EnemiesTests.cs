@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -266,6 +267,27 @@ public class EnemiesTests
 				n.gameObject.active = true;
 			NavigationPath path = root.AddComponent<NavigationPath>();
 			Xunit.Assert.Equal(new[] { start, near, finish }, path.GetPath(start, finish));
+		}
+	}
+
+	[Fact]
+	public void EnemyDataReadsDecimalsWithADotInEveryCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			using (Game game = Mission())
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				((XmlElement)Manager.GetDataXmlNode("rebel")).SetAttribute("health", "20.5");
+				EnemyTypeData rebel = (EnemyTypeData)Resources.Load("Enemy/Type/rebel", typeof(EnemyTypeData));
+				rebel.Create(Manager);
+				Xunit.Assert.Equal(20.5f, rebel.Health);
+			}
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 
