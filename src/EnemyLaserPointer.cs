@@ -66,7 +66,7 @@ public class EnemyLaserPointer : MonoBehaviour
 		{
 			Debug.Log("!!!!!!!!!!!!!!!!!!!!! m_playerModelBehaviour");
 		}
-		// Without a material no line is made and Update does nothing.
+		// Without a material no line is made and Update and the state changes do nothing.
 		if (this.m_lineRendererMaterial != null)
 		{
 			GameObject gameObject = new GameObject("lineRendererObject");
@@ -189,7 +189,7 @@ public class EnemyLaserPointer : MonoBehaviour
 
 	private void onEnemySetState(EnemyBehaviourHuman.State state)
 	{
-		if (this.m_enemyBehaviour == null)
+		if (this.m_enemyBehaviour == null || this.m_lineRenderer == null)
 		{
 			return;
 		}

@@ -292,6 +292,17 @@ public class EnemiesTests
 	}
 
 	[Fact]
+	public void ALaserPointerWithoutALineMaterialLeavesTheSoldierBe()
+	{
+		using (Game game = Mission())
+		{
+			EnemyInstanceHuman soldier = Enemy<EnemyInstanceHuman>(game);
+			soldier.gameObject.AddComponent<EnemyLaserPointer>();
+			Xunit.Assert.DoesNotContain("[exception]", game.Run("wait 5"));
+		}
+	}
+
+	[Fact]
 	public void AHeadshotDoesDoubleTheDamageOfABodyHit()
 	{
 		using (Game game = Mission())
