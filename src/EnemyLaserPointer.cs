@@ -108,6 +108,7 @@ public class EnemyLaserPointer : MonoBehaviour
 			{
 				this.m_timeToTarget = 0f;
 			}
+			this.m_fullTimeToTarget = this.m_timeToTarget;
 			break;
 		case EnemyLaserPointer.State.FLASH:
 			LaserFlareManager.Instance.ShowLaserFlare(this.m_model.Weapon.position, this.m_flashDuration);
