@@ -191,6 +191,7 @@ public class EnemyBehaviourJeep : EnemyBehaviour, IEnemyTarget
     // действия
     public void DoMove(Vector3 targetPosition)
     {
+        m_targetPos = targetPosition;
         SetState(State.Moving);
         m_driverBehaviour.DoDrive();
         m_shooterBehaviour.DoIdle();
