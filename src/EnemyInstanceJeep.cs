@@ -108,7 +108,7 @@ public class EnemyInstanceJeep : EnemyInstance
 	}
 
 	/// <summary>
-	/// Walks the links from a random spawn node, taking the first link unless that leads straight
+	/// Walks the links from the spawn node the jeep was placed at, taking the first link unless that leads straight
 	/// back to the previous node. The walk is capped at the node count, so a cyclic graph still
 	/// ends; reaching the spawn node again marks the route as a loop.
 	/// </summary>
@@ -117,7 +117,7 @@ public class EnemyInstanceJeep : EnemyInstance
 		this.m_loopPath = false;
 		List<Vector3> list = new List<Vector3>();
 		int num = this.m_navigationMesh.Nodes.Count;
-		NavigationNode randomSpawnNode = this.m_navigationMesh.GetRandomSpawnNode();
+		NavigationNode randomSpawnNode = this.m_spawnNode;
 		NavigationNode navigationNode = randomSpawnNode;
 		NavigationNode navigationNode2 = randomSpawnNode;
 		NavigationNode navigationNode3 = randomSpawnNode;
