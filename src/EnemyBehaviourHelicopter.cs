@@ -183,10 +183,11 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
         if (m_gunShootingTime > 0f)
         {
             m_timeBetweenShots -= Time.deltaTime;
-            // m_timeBetweenShots is only reset inside DoShoot. If a shot is blocked by sight, the
-            // counter stays at or below zero, and each following frame uses up one more shot.
+            // The interval restarts with each shot taken, so a shot blocked by sight uses up its
+            // interval too.
             if (m_timeBetweenShots <= 0f)
             {
+                m_timeBetweenShots = 1f / m_enemyType.m_bulletsPerSecond;
                 --m_shotsLeft;
                 if (m_shotsLeft > 0)
                 {
