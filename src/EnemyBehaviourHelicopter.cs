@@ -295,10 +295,10 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
         float z = UnityEngine.Random.Range(m_shootingDeltaY.x, m_shootingDeltaY.y);
         if (UnityEngine.Random.Range(0f, 1f) > 0.5f )
             z = -z;
-        m_shootingCurPos.y += z;
         // The aim moves along the line in proportion to the shots already fired. With 70 shots and
-        // 35 left it is at the midpoint. This assignment replaces the y jitter added just above.
+        // 35 left it is at the midpoint. The y jitter is added on top.
         m_shootingCurPos = m_shootingStartPos + ((m_shootingEndPos - m_shootingStartPos) * (1 - ((float)m_shotsLeft / (float)m_shotsCount)));
+        m_shootingCurPos.y += z;
         
         // On the last shot of a burst the line is reversed, so the next burst, after reloading,
         // sweeps back the other way.
