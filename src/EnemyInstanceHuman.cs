@@ -162,6 +162,7 @@ public class EnemyInstanceHuman : EnemyInstance
 	public void Update()
 	{
 		this.UpdateWalkState();
+		this.UpdateTweak();
 	}
 
 	private void SetWalkState(EnemyInstanceHuman.WalkState state)
