@@ -183,10 +183,11 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
         if (m_gunShootingTime > 0f)
         {
             m_timeBetweenShots -= Time.deltaTime;
-            // m_timeBetweenShots is only reset inside DoShoot. If a shot is blocked by sight, the
-            // counter stays at or below zero, and each following frame uses up one more shot.
+            // The interval restarts with each shot taken, so a shot blocked by sight uses up its
+            // interval too.
             if (m_timeBetweenShots <= 0f)
             {
+                m_timeBetweenShots = 1f / m_enemyType.m_bulletsPerSecond;
                 --m_shotsLeft;
                 if (m_shotsLeft > 0)
                 {
@@ -294,10 +295,10 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
         float z = UnityEngine.Random.Range(m_shootingDeltaY.x, m_shootingDeltaY.y);
         if (UnityEngine.Random.Range(0f, 1f) > 0.5f )
             z = -z;
-        m_shootingCurPos.y += z;
         // The aim moves along the line in proportion to the shots already fired. With 70 shots and
-        // 35 left it is at the midpoint. This assignment replaces the y jitter added just above.
+        // 35 left it is at the midpoint. The y jitter is added on top.
         m_shootingCurPos = m_shootingStartPos + ((m_shootingEndPos - m_shootingStartPos) * (1 - ((float)m_shotsLeft / (float)m_shotsCount)));
+        m_shootingCurPos.y += z;
         
         // On the last shot of a burst the line is reversed, so the next burst, after reloading,
         // sweeps back the other way.

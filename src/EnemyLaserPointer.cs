@@ -66,7 +66,7 @@ public class EnemyLaserPointer : MonoBehaviour
 		{
 			Debug.Log("!!!!!!!!!!!!!!!!!!!!! m_playerModelBehaviour");
 		}
-		// Without a material no line is made and Update does nothing.
+		// Without a material no line is made and Update and the state changes do nothing.
 		if (this.m_lineRendererMaterial != null)
 		{
 			GameObject gameObject = new GameObject("lineRendererObject");
@@ -108,6 +108,7 @@ public class EnemyLaserPointer : MonoBehaviour
 			{
 				this.m_timeToTarget = 0f;
 			}
+			this.m_fullTimeToTarget = this.m_timeToTarget;
 			break;
 		case EnemyLaserPointer.State.FLASH:
 			LaserFlareManager.Instance.ShowLaserFlare(this.m_model.Weapon.position, this.m_flashDuration);
@@ -189,7 +190,7 @@ public class EnemyLaserPointer : MonoBehaviour
 
 	private void onEnemySetState(EnemyBehaviourHuman.State state)
 	{
-		if (this.m_enemyBehaviour == null)
+		if (this.m_enemyBehaviour == null || this.m_lineRenderer == null)
 		{
 			return;
 		}

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -209,6 +211,94 @@ public class EnemiesTests
 			Xunit.Assert.False(node(-24, 62).IsOccupied() || node(-11, 28).IsOccupied());
 			Xunit.Assert.NotNull(place());
 			Xunit.Assert.True(node(-24, 62).IsOccupied() && node(-11, 28).IsOccupied());
+		}
+	}
+
+	// Waits for a soldier standing on a node that at accepts, kills it and waits until it is gone; returns the node.
+	static NavigationNode KillAt(Game game, Func<EnemyInstance, NavigationNode, bool> at)
+	{
+		EnemyInstance soldier = null;
+		Until(game, () => (soldier = Manager.ActiveEnemies.Find(e => !e.IsDead() && e.GetCurrentNavigationNode() != null
+			&& at(e, e.GetCurrentNavigationNode()))) != null);
+		NavigationNode node = soldier.GetCurrentNavigationNode();
+		Shoot(Zone(soldier, "Bip01 Spine2"), 100f);
+		Until(game, () => !Manager.ActiveEnemies.Contains(soldier));
+		return node;
+	}
+
+	[Fact]
+	public void ADeadSoldierLeavesFreeTheFireNodeItStoodOn()
+	{
+		using (Game game = Mission())
+		{
+			// wave_1: three rebels on two paths, so one of them moves to its path's other medium node after 12 s.
+			Dictionary<EnemyInstance, NavigationNode> reached = new Dictionary<EnemyInstance, NavigationNode>();
+			Xunit.Assert.False(KillAt(game, (e, n) => !reached.TryAdd(e, n) && reached[e] != n).IsOccupied());
+			// wave_2: rebels that fire from each fire node they pass (the far one on the way to a medium one).
+			((XmlElement)Manager.GetDataXmlNode("rebel")).SetAttribute("shoot_during_pass", "yes");
+			ClearWave(game);
+			Xunit.Assert.False(KillAt(game, (e, n) => e.GetEnemyType().name == "rebel"
+				&& n.m_nodeDistanceType == NavigationNode.NodeDistanceType.Far).IsOccupied());
+		}
+	}
+
+	[Fact]
+	public void APathSearchTakesTheShortestWay()
+	{
+		using (new Game())
+		{
+			// From the start to the finish 20 m ahead by a node 2 m aside, a far one or one 8 m aside (linked in that order).
+			GameObject root = new GameObject("path");
+			Func<float, float, NavigationNode> node = (x, z) =>
+			{
+				GameObject o = new GameObject("node");
+				o.active = false;
+				o.transform.parent = root.transform;
+				o.transform.position = new Vector3(x, 0, z);
+				return o.AddComponent<NavigationNode>();
+			};
+			NavigationNode start = node(0, 0), near = node(10, 2), far = node(0, -30), aside = node(10, 8), finish = node(20, 0);
+			foreach (NavigationNode way in new[] { near, far, aside })
+			{
+				start.AddLinkedNode(way);
+				way.AddLinkedNode(finish);
+			}
+			foreach (NavigationNode n in new[] { start, near, far, aside, finish })
+				n.gameObject.active = true;
+			NavigationPath path = root.AddComponent<NavigationPath>();
+			Xunit.Assert.Equal(new[] { start, near, finish }, path.GetPath(start, finish));
+		}
+	}
+
+	[Fact]
+	public void EnemyDataReadsDecimalsWithADotInEveryCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			using (Game game = Mission())
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				((XmlElement)Manager.GetDataXmlNode("rebel")).SetAttribute("health", "20.5");
+				EnemyTypeData rebel = (EnemyTypeData)Resources.Load("Enemy/Type/rebel", typeof(EnemyTypeData));
+				rebel.Create(Manager);
+				Xunit.Assert.Equal(20.5f, rebel.Health);
+			}
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
+	public void ALaserPointerWithoutALineMaterialLeavesTheSoldierBe()
+	{
+		using (Game game = Mission())
+		{
+			EnemyInstanceHuman soldier = Enemy<EnemyInstanceHuman>(game);
+			soldier.gameObject.AddComponent<EnemyLaserPointer>();
+			Xunit.Assert.DoesNotContain("[exception]", game.Run("wait 5"));
 		}
 	}
 
