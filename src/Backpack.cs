@@ -83,11 +83,14 @@ public class Backpack : ItemCollection<InventoryItem> {
 			
 			if (wType != null){
 				// Inserting before the old weapon and then removing it keeps the new weapon in the
-				// same list position, so it stays in the same slot index.
+				// same list position, so it stays in the same slot index. A weapon already in another
+				// slot leaves that slot to the old weapon, so the two swap.
+				int oldIndex = Items.IndexOf(item);
 				Items.Insert(Items.IndexOf(wType), item);
 				Items.Remove(wType);
+				if (oldIndex >= 0 && wType != item) Items[oldIndex] = wType;
 			}
-			else {
+			else if (!Items.Contains(item)) {
 				Items.Add(item);
 			}
 

@@ -54,6 +54,17 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void AWeaponEquippedIntoTheOtherSlotSwapsWithTheWeaponThere()
+	{
+		using (Game game = StoreGame())
+		{
+			string equipped = game.Run("flash equip_weapon weapon_assault_rifle_01 0");
+			Xunit.Assert.Contains("_global.setPlayerBackpack | weapon_assault_rifle_01 | weapon_sniper_rifle_01 | armor_01", equipped);
+			Xunit.Assert.Single(SaveManager.backpack.Items.FindAll(item => item.ID == "weapon_assault_rifle_01"));
+		}
+	}
+
+	[Fact]
 	public void APackAddsEachOfItsItemsOnWhatIsOwnedAndArmourStopsAtAHundred()
 	{
 		using (Game game = StoreGame())
