@@ -972,7 +972,7 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
 
         // If the player is still shooting without the fire button held, shooting is stopped. This
         // covers releases the button never reported.
-        if (PlayerBehaviour.m_Instance.IsShooting() && !m_FireButtonPressed)
+        if (player != null && player.IsShooting() && !m_FireButtonPressed)
         {
             StopShoot();
         }

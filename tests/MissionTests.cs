@@ -174,6 +174,17 @@ public class MissionTests
 	}
 
 	[Fact]
+	public void TheHudSceneWithoutAPlayerUpdatesWithoutErrors()
+	{
+		using (Game game = new Game())
+		{
+			Assets.Register();
+			Xunit.Assert.NotNull(Config.instance);
+			Xunit.Assert.DoesNotContain("[exception]", game.Start("hud2_scene").Run("frames 3"));
+		}
+	}
+
+	[Fact]
 	public void BlastsInRangeHurtThePlayerAndZeroHealthFailsTheMission()
 	{
 		using (Game game = Mission(() => SaveManager.backpack.armor.Quantity = 0))
