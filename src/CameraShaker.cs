@@ -41,6 +41,12 @@ public class CameraShaker : MonoBehaviour
     /// </summary>
     public void Shake(float amplitude, float shakeTime, float frequency)
     {
+        // The pose before the shake is kept only when idle, as a shake in progress has moved it.
+        if (m_shakeTimeLeft == 0)
+        {
+            m_pos = transform.localPosition;
+            m_rot = transform.localRotation;
+        }
         m_shakeAmplitude = amplitude;
         m_shakeTime      = shakeTime;
         m_shakeTimeLeft  = shakeTime;
@@ -58,10 +64,9 @@ public class CameraShaker : MonoBehaviour
         if (m_shakeTimeLeft <= 0)
         {
             m_shakeTimeLeft = 0;
-            // Resets to identity, not the pose before the shake, so the camera must rest at its
-            // parent's origin.
-            m_transform.localPosition = Vector3.zero;
-			m_transform.localRotation = Quaternion.identity;
+            // Puts back the pose from before the shake.
+            m_transform.localPosition = m_pos;
+			m_transform.localRotation = m_rot;
             return;
         }
  

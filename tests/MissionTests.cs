@@ -174,6 +174,24 @@ public class MissionTests
 	}
 
 	[Fact]
+	public void ACameraShakeEndsOnThePoseBeforeIt()
+	{
+		using (Game game = Mission())
+		{
+			// A shaker on the camera, which a designer tilted down: a blast far ahead shakes it.
+			Transform camera = Camera.main.transform;
+			camera.gameObject.AddComponent<CameraShaker>();
+			Quaternion tilt = Quaternion.Euler(10f, 0f, 0f);
+			camera.localRotation = tilt;
+			UnityEngine.Object.Instantiate(Assets.Explosion, new Vector3(0f, 1f, 60f), Quaternion.identity);
+			game.Run("frames 2");
+			Xunit.Assert.NotEqual(tilt, camera.localRotation);
+			game.Run("wait 1");
+			Xunit.Assert.Equal(tilt, camera.localRotation);
+		}
+	}
+
+	[Fact]
 	public void TheHudSceneWithoutAPlayerUpdatesWithoutErrors()
 	{
 		using (Game game = new Game())
