@@ -652,9 +652,10 @@ public class WeaponBehaviour : MonoBehaviour {
         {
             Vector3 screenPos = HUD_ControlsEventsHandling.Instance.CrosshairScreenPos();
 
-            // The renderer is enabled every frame, then hidden again for cover, running, reload,
-            // or the end of a round. As a result, visibility is recomputed each frame.
-            enableLaunchPathRenderer(true);
+            // The renderer is shown every frame it is always shown or the weapon is shooting, then
+            // hidden again for cover, running, reload, or the end of a round. As a result,
+            // visibility is recomputed each frame.
+            enableLaunchPathRenderer(m_alwaysShowLaunchPath || m_isShooting);
 
             if (PlayerBehaviour.m_Instance.IsInCover() ||
                 PlayerBehaviour.m_Instance.IsRunning() ||

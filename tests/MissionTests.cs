@@ -174,6 +174,23 @@ public class MissionTests
 	}
 
 	[Fact]
+	public void ALauncherShowsItsPathOnlyWhileShooting()
+	{
+		using (Game game = Mission(() =>
+		{
+			SaveManager.inventory.AddItem("weapon_grenade_launcher_01", 1);
+			SaveManager.backpack.EquipWeapon("weapon_grenade_launcher_01", 0);
+		}))
+		{
+			Renderer path = GameObject.Find("lineRendererObject").renderer;
+			game.Run("frames 2");
+			Xunit.Assert.False(path.enabled);
+			game.Run(Shot, "frames 1");
+			Xunit.Assert.True(path.enabled);
+		}
+	}
+
+	[Fact]
 	public void ACameraShakeEndsOnThePoseBeforeIt()
 	{
 		using (Game game = Mission())
