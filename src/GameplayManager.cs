@@ -485,8 +485,7 @@ public class GameplayManager : MonoBehaviour
             savemanager.incArcadeStatsForLocation(locId, "kills", data.kill_human);
             savemanager.incArcadeStatsForLocation(locId, "maximum_multikill", data.max_multikills);
             savemanager.incArcadeStatsForLocation(locId, "headshots", data.headshots_total);
-            // Adds the same multikill value as maximum_multikill, not a headshot count.
-            savemanager.incArcadeStatsForLocation(locId, "headshots_in_a_row", data.max_multikills);
+            savemanager.incArcadeStatsForLocation(locId, "headshots_in_a_row", data.HeadshotsOnly);
         }
     }
     

@@ -305,6 +305,22 @@ public class EndTests
 	}
 
 	[Fact]
+	public void AnArcadeWinAddsItsHeadshotsInARowAndNotItsMultikill()
+	{
+		using (Game game = Menu(3))
+		{
+			Play(game, "location_0 arcade");
+			// Three soldiers shot in the body at once: a multikill, and no headshot.
+			Until(game, () => Manager.ActiveEnemies.Count == 3);
+			foreach (EnemyInstance soldier in Manager.ActiveEnemies.ToArray())
+				Shoot(soldier, "Bip01 Spine2", 200f);
+			game.Run(InstantWin, Debug, "frames 1", Win, "wait 1");
+			Xunit.Assert.True(Save.getArcadeStatsForLocation("location_0", "maximum_multikill") > 0);
+			Xunit.Assert.Equal(0, Save.getArcadeStatsForLocation("location_0", "headshots_in_a_row"));
+		}
+	}
+
+	[Fact]
 	public void TheLastCheckpointsWinEndsTheRunAndARestartStartsOver()
 	{
 		using (Game game = Menu(3, 1))
