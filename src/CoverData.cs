@@ -1,4 +1,5 @@
 using AJavaTools;
+using System.Globalization;
 using System.Xml;
 
 public class CoverData {
@@ -9,8 +10,7 @@ public class CoverData {
 	int m_count;
 	
 	/// <summary>
-	/// Missing or unparsable attributes keep count 0 and both coefficients at 1, but a failed
-	/// TryParse resets its field to 0.
+	/// Missing or unparsable attributes keep count 0 and both coefficients at 1.
 	/// </summary>
 	public CoverData(XmlNode node) {
 
@@ -25,11 +25,12 @@ public class CoverData {
 			if(node.Attributes["count"] != null) {
 				int.TryParse(node.Attributes["count"].Value, out m_count);
 			}
+			float coeff;
 			if(node.Attributes["defenceCoeff"] != null) {
-				float.TryParse(node.Attributes["defenceCoeff"].Value, out m_defenceCoeff);
+				if(float.TryParse(node.Attributes["defenceCoeff"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out coeff)) m_defenceCoeff = coeff;
 			}
 			if(node.Attributes["healthCoeff"] != null) {
-				float.TryParse(node.Attributes["healthCoeff"].Value, out m_healthCoeff);
+				if(float.TryParse(node.Attributes["healthCoeff"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out coeff)) m_healthCoeff = coeff;
 			}
 		}
 	}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -422,7 +423,7 @@ public class MissionData
         XmlNode n = node.SelectSingleNode("time_limit");
         if (n != null)
         {
-            m_timeLimitValue = float.Parse(n.Attributes["time"].Value);
+            m_timeLimitValue = float.Parse(n.Attributes["time"].Value, CultureInfo.InvariantCulture);
 
             // Matching is case-sensitive. Any other condition keeps NotUsed even though the time
             // value has already been parsed.

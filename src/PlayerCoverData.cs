@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -43,16 +44,18 @@ public class PlayerCoverData
                 m_controllerName = node.Attributes["name"].Value;
             }
 
+            float coeff;
             if (node.Attributes["defenceCoeff"] != null)
             {
-                // TryParse writes 0 on failure, so malformed text sets the coefficient to 0 rather
-                // than leaving it at 1.
-                float.TryParse(node.Attributes["defenceCoeff"].Value, out m_defenceCoeff);
+                // Malformed text leaves the coefficient at 1.
+                if (float.TryParse(node.Attributes["defenceCoeff"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out coeff))
+                    m_defenceCoeff = coeff;
             }
 
             if (node.Attributes["healthCoeff"] != null)
             {
-                float.TryParse(node.Attributes["healthCoeff"].Value, out m_healthCoeff);
+                if (float.TryParse(node.Attributes["healthCoeff"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out coeff))
+                    m_healthCoeff = coeff;
             }
         }
     }

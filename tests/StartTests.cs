@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Xml;
 using UnityEngine;
@@ -111,6 +112,46 @@ public class StartTests
 			for (int i = 1; i < missions.Count; i++)
 				Xunit.Assert.True(missions[i - 1].chapter_index <= missions[i].chapter_index);
 			Xunit.Assert.Null(Config.instance.GetLocationMissions("location_9"));
+		}
+	}
+
+	[Fact]
+	public void DotDecimalsOfTheSettingsReadTheSameInACommaDecimalCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			using (new Game())
+			{
+				Assets.Register();
+				Xunit.Assert.NotNull(Config.instance);
+				XmlDocument settings = (XmlDocument)DLC_Manager.instance.GetPackageXML("modwarsniper_settings.xml").Clone();
+				XmlDocument store = DLC_Manager.instance.GetPackageXML("modwarsniper_store.xml");
+				// The city's second mission holds out for 90.5 s, with covers at half defence (a malformed health
+				// coefficient keeps 1); a hit of 5.5 is the least that shows.
+				XmlElement timed = (XmlElement)settings.SelectSingleNode("//mission[time_limit]");
+				timed.SelectSingleNode("time_limit").Attributes["time"].Value = "90.5";
+				foreach (string cover in new[] { "cover", "playerCover" })
+				{
+					XmlElement node = (XmlElement)timed.AppendChild(settings.CreateElement(cover));
+					node.SetAttribute("name", "sandbags");
+					node.SetAttribute("defenceCoeff", "0.5");
+					node.SetAttribute("healthCoeff", "1,5x");
+				}
+				((XmlElement)settings.SelectSingleNode("//player_hits_reactions")).SetAttribute("min_hit_damage_level", "5.5");
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				typeof(Config).GetMethod("Parse", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Config.instance, new object[] { settings, store });
+				MissionData mission = Config.instance.GetLocationMissions("location_1")[1];
+				Xunit.Assert.Equal(90.5f, mission.TimeLimitValue);
+				Xunit.Assert.Equal(new[] { 0.5f, 1f }, new[] { mission.covers[0].defenceCoeff, mission.covers[0].healthCoeff });
+				PlayerCoverData playerCover = mission.getPlayerCoverDataByName("sandbags");
+				Xunit.Assert.Equal(new[] { 0.5f, 1f }, new[] { playerCover.defenceCoeff, playerCover.healthCoeff });
+				Xunit.Assert.Equal(5.5f, Config.playerHitsReactionData.m_min_hit_damage_level);
+			}
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 }
