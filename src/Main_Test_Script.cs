@@ -116,7 +116,7 @@ public class Main_Test_Script : MonoBehaviour
             int levelNumber = SaveManager.instance.currentChapter.number;
             foreach (LocationData loc in Config.instance.allLocationData)
             {
-                while (loc.currentMission.chapter_index <= levelNumber)
+                while (loc.currentMission.chapter_index <= levelNumber && loc.currentMission != loc.missions[loc.missions.Count - 1])
                 {
                     SaveManager.instance.IncreaseLocationCurrentMissionIndex(loc.location_id, MissionData.Type.Base);
                 }
