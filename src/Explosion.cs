@@ -102,12 +102,12 @@ public class Explosion : MonoBehaviour
             if (expl)
 			{
 				// An explosive absorbs damage equal to its health. The explosion loses that much,
-				// and a share (0.2 by default) comes back as extra damage. Example: damage 30 with
-				// health 10 leaves 20, plus 2 extra.
+				// and a share (0.2 by default) comes back as extra damage, summed over the
+				// explosives. Example: damage 30 with health 10 leaves 20, plus 2 extra.
 				m_explosionDamage -= expl.m_health;
 				if (m_explosionDamage < 0)
 					m_explosionDamage = 0;
-				m_additionalDamage = (tmp - m_explosionDamage) * m_coeffForDamageFromCover;
+				m_additionalDamage += (tmp - m_explosionDamage) * m_coeffForDamageFromCover;
 			}
 
 			// The object receives the damage from before the reduction.

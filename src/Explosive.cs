@@ -105,8 +105,9 @@ public class Explosive : MonoBehaviour
         {
             int index = Random.Range(0, m_burntObjects.Length);
             GameObject burntObject = (GameObject)Instantiate(m_burntObjects[index], transform.position, transform.rotation);
-            // Burnt remains take the same parent so they stay in the same hierarchy.
-            burntObject.transform.parent = transform.parent;
+            // Burnt remains take the same parent so they stay in the same hierarchy, unless that
+            // hierarchy is destroyed below with the root.
+            burntObject.transform.parent = m_destroyRoot ? null : transform.parent;
 
             if (burntObject.animation != null && m_burntObjectAnim != null && m_burntObjectAnim.Length > 0)
             {
