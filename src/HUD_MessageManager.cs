@@ -286,7 +286,7 @@ public class HUD_MessageManager : MonoBehaviour
 			else
 			{
                 SimpleSprite imageSprite = (SimpleSprite)message.transform.FindChild("image").GetComponent<SimpleSprite>();
-                imageSprite.renderer.enabled = true;
+                imageSprite.renderer.enabled = false;
 			}
 			
 			Destroy(message, 1.5f);
@@ -312,8 +312,8 @@ public class HUD_MessageManager : MonoBehaviour
 			}
 			else
 			{
-				// Removing while indexing forward skips the next entry until the next frame.
-				messageList.RemoveAt(iList);
+				// The next entry moves into this index, so it is visited next.
+				messageList.RemoveAt(iList--);
 			}
 		}
 	}
