@@ -610,9 +610,9 @@ public class GameplayManager : MonoBehaviour
 			break;
 		case GameEvent.InstantLose:
             Fail("recap_fail_reason_forfeit");
-            // Logged after Fail, which may already have ended the mission; needs mission data to
-            // be present.
-            GlobalManager.LogEvent("FC_MISSION_QUIT", SessionData.instance.missionData.id_string, SaveManager.instance.currentChapter.number);
+            // Logged after Fail, which may already have ended the mission; only with mission data.
+            if (SessionData.instance.missionData != null)
+                GlobalManager.LogEvent("FC_MISSION_QUIT", SessionData.instance.missionData.id_string, SaveManager.instance.currentChapter.number);
             break;
                 
         case GameEvent.Headshot:

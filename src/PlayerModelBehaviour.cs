@@ -332,7 +332,8 @@ public class PlayerModelBehaviour : MonoBehaviour
     public void DoWin(float animationTime)
     {        
         var animation = "normal_win";
-        m_anim[animation].speed = m_anim[animation].length / animationTime;
+        // Zero plays the clip at normal speed instead of dividing by zero.
+        m_anim[animation].speed = animationTime == 0.0f ? 1.0f : m_anim[animation].length / animationTime;
         StartCoroutine(DoFrameDelayedAnim(animation));
     }
     public void DoLose(float animationTime)

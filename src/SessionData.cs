@@ -237,7 +237,8 @@ public class SessionData : MonoBehaviour
             }
         }
 
-        GlobalManager.LogEvent("FC_ELITE_MISSION_STARTED", instance.missionData.id_string, SaveManager.instance.currentChapter.number);
+        if ( m_isElite )
+            GlobalManager.LogEvent("FC_ELITE_MISSION_STARTED", instance.missionData.id_string, SaveManager.instance.currentChapter.number);
 
         // Sets the arcade reset flag for this location as the level starts. OnWinLevel clears it
         // only when an arcade checkpoint is reached.
@@ -353,7 +354,7 @@ public class SessionData : MonoBehaviour
         // The mission index is read before the win is applied. The arcade branch further down
         // compares against it to tell whether this win moved the location on to its next
         // checkpoint mission.
-        int current_mission_index = SaveManager.instance.GetLocationCurrentMissionIndex( missionData.location_id, missionType );
+        int current_mission_index = missionData != null ? SaveManager.instance.GetLocationCurrentMissionIndex( missionData.location_id, missionType ) : 0;
         SaveManager save_manager = SaveManager.instance;
 
         isWon = true;
