@@ -66,7 +66,7 @@ public class RewardData
         if (m_hard > 0)
         {
             if (m_soft > 0)
-                res += ", ";
+                res += ",";
 
             if (m_soft > 0)
                 res += " ";
