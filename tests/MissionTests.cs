@@ -174,6 +174,52 @@ public class MissionTests
 	}
 
 	[Fact]
+	public void ALauncherShowsItsPathOnlyWhileShooting()
+	{
+		using (Game game = Mission(() =>
+		{
+			SaveManager.inventory.AddItem("weapon_grenade_launcher_01", 1);
+			SaveManager.backpack.EquipWeapon("weapon_grenade_launcher_01", 0);
+		}))
+		{
+			Renderer path = GameObject.Find("lineRendererObject").renderer;
+			game.Run("frames 2");
+			Xunit.Assert.False(path.enabled);
+			game.Run(Shot, "frames 1");
+			Xunit.Assert.True(path.enabled);
+		}
+	}
+
+	[Fact]
+	public void ACameraShakeEndsOnThePoseBeforeIt()
+	{
+		using (Game game = Mission())
+		{
+			// A shaker on the camera, which a designer tilted down: a blast far ahead shakes it.
+			Transform camera = Camera.main.transform;
+			camera.gameObject.AddComponent<CameraShaker>();
+			Quaternion tilt = Quaternion.Euler(10f, 0f, 0f);
+			camera.localRotation = tilt;
+			UnityEngine.Object.Instantiate(Assets.Explosion, new Vector3(0f, 1f, 60f), Quaternion.identity);
+			game.Run("frames 2");
+			Xunit.Assert.NotEqual(tilt, camera.localRotation);
+			game.Run("wait 1");
+			Xunit.Assert.Equal(tilt, camera.localRotation);
+		}
+	}
+
+	[Fact]
+	public void TheHudSceneWithoutAPlayerUpdatesWithoutErrors()
+	{
+		using (Game game = new Game())
+		{
+			Assets.Register();
+			Xunit.Assert.NotNull(Config.instance);
+			Xunit.Assert.DoesNotContain("[exception]", game.Start("hud2_scene").Run("frames 3"));
+		}
+	}
+
+	[Fact]
 	public void BlastsInRangeHurtThePlayerAndZeroHealthFailsTheMission()
 	{
 		using (Game game = Mission(() => SaveManager.backpack.armor.Quantity = 0))
