@@ -484,9 +484,9 @@ public class Menu : MonoBehaviour
 			argsSplit = args.Split(new char[] {' '});
 			// Map drag moves the Unity background here, and also tells the Flash layer to move its
 			// own map by the same raw pixel offsets.
-			ScrollMap(float.Parse(argsSplit[0]), float.Parse(argsSplit[1]));
+			ScrollMap(float.Parse(argsSplit[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(argsSplit[1], System.Globalization.CultureInfo.InvariantCulture));
 			//hacky
-			CallScaleform("_root.MoveMap", float.Parse(argsSplit[0]), float.Parse(argsSplit[1]));
+			CallScaleform("_root.MoveMap", float.Parse(argsSplit[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(argsSplit[1], System.Globalization.CultureInfo.InvariantCulture));
 			break;
 		case "enable_map":
 			// Any positive number enables the map, and zero or a negative number disables it.
