@@ -74,21 +74,21 @@ public class Backpack : ItemCollection<InventoryItem> {
 
 		InventoryItem item = SaveManager.inventory.GetItemByID(id);
 		if (item != null && Config.weaponsCollection.GetItemByID(id) != null) {
-			InventoryItem[] attWeap = this.weapons;
-			InventoryItem wType = null;
+			InventoryItem[] equippedWeapons = this.weapons;
+			InventoryItem slotWeapon = null;
 			
 			// A slot at or past the current weapon count appends instead, so slot 5 with two
 			// weapons lands in slot 2.
-			if (slot < attWeap.Length) wType = attWeap[slot];
+			if (slot < equippedWeapons.Length) slotWeapon = equippedWeapons[slot];
 			
-			if (wType != null){
+			if (slotWeapon != null){
 				// Inserting before the old weapon and then removing it keeps the new weapon in the
 				// same list position, so it stays in the same slot index. A weapon already in another
 				// slot leaves that slot to the old weapon, so the two swap.
 				int oldIndex = Items.IndexOf(item);
-				Items.Insert(Items.IndexOf(wType), item);
-				Items.Remove(wType);
-				if (oldIndex >= 0 && wType != item) Items[oldIndex] = wType;
+				Items.Insert(Items.IndexOf(slotWeapon), item);
+				Items.Remove(slotWeapon);
+				if (oldIndex >= 0 && slotWeapon != item) Items[oldIndex] = slotWeapon;
 			}
 			else if (!Items.Contains(item)) {
 				Items.Add(item);
