@@ -283,10 +283,10 @@ public class Config : MonoBehaviour
 		{
 			// With recommendations, the store is rebuilt so that only recommended VIP and IAP
 			// items appear, in recommendation order, followed by the exchange items.
-			Store temp = new Store(docStore.SelectSingleNode("store_items"));
+			Store parsedStore = new Store(docStore.SelectSingleNode("store_items"));
 			m_store = new Store();
 
-			foreach (StoreItem item in temp.Items)
+			foreach (StoreItem item in parsedStore.Items)
 			{
 				if (!item.ID.StartsWith("android_vip") && !item.ID.StartsWith("android_iap") && !item.ID.StartsWith("android_hc_to_sc_exchange"))
 				{
@@ -296,7 +296,7 @@ public class Config : MonoBehaviour
 				
 			for (int i = 0; i < GWalletHelper.combined_recommendations.Length; i++)
 			{
-				foreach (StoreItem item in temp.Items)
+				foreach (StoreItem item in parsedStore.Items)
 				{
 					if (GWalletHelper.combined_recommendations[i].isSubscription)
 					{
@@ -327,7 +327,7 @@ public class Config : MonoBehaviour
 				}
 			}
 
-			foreach (StoreItem item in temp.Items) 
+			foreach (StoreItem item in parsedStore.Items) 
 			{
 				if(item.ID.StartsWith("android_hc_to_sc_exchange"))
 				{
@@ -424,10 +424,10 @@ public class Config : MonoBehaviour
 	public int GetMissionIndex(MissionData mission_data)
 	{
 		int index = 0;
-		List<MissionData> m_missionList = m_missionListPerLocationID[mission_data.location_id];
-		for(index = 0; index < m_missionList.Count; index ++)
+		List<MissionData> missionList = m_missionListPerLocationID[mission_data.location_id];
+		for(index = 0; index < missionList.Count; index ++)
 		{
-			if(mission_data == m_missionList[index])
+			if(mission_data == missionList[index])
 				break;
 		}
 		return index;
@@ -439,10 +439,10 @@ public class Config : MonoBehaviour
 	public int GetArcadeMissionIndex(MissionData mission_data)
 	{
 		int index = 0;
-		List<MissionData> m_arcadeMissionList = m_arcadeMissionListPerLocationID[mission_data.location_id];
-		for(index = 0; index < m_arcadeMissionList.Count; index ++)
+		List<MissionData> arcadeMissionList = m_arcadeMissionListPerLocationID[mission_data.location_id];
+		for(index = 0; index < arcadeMissionList.Count; index ++)
 		{
-			if(mission_data == m_arcadeMissionList[index])
+			if(mission_data == arcadeMissionList[index])
 				break;
 		}
 		return index;
