@@ -341,8 +341,7 @@ public class Config : MonoBehaviour
 
 		}
 
-		XmlNode weaponInstNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/weapons_items");
-		m_initialWeponsInstancesNode = weaponInstNode;
+		m_initialWeponsInstancesNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/weapons_items");
 
 		XmlNode rewardNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/initial_reward");
 		m_initialReward = new RewardData(rewardNode);
@@ -355,9 +354,7 @@ public class Config : MonoBehaviour
 		{
 			m_dailyBonusConfig = new DailyBonusConfig(dailyBonusNode);
 		}
-		// The weaponInstNode variable is reused here for the inventory node.
-		weaponInstNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/inventory_items");
-		m_initialInventoryNode = weaponInstNode;
+		m_initialInventoryNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/inventory_items");
 		
 		m_initialBackpackNode = doc.SelectSingleNode("modwarsniper_settings/initial_values/backpack_items");
 
