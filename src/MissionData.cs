@@ -321,8 +321,7 @@ public class MissionData
 
         // Waves may be separated by spaces, commas or semicolons. Consecutive separators produce
         // empty entries, which are removed below.
-        string[] wavesarr = node.Attributes["waves"].Value.Split(new char[] { ' ', ',', ';', });
-        m_waves = new List<string>(wavesarr);
+        m_waves = new List<string>(node.Attributes["waves"].Value.Split(new char[] { ' ', ',', ';', }));
 
         // remove empty entries if any
         while (m_waves.Contains(string.Empty)) m_waves.Remove(string.Empty);
