@@ -83,12 +83,12 @@ public class GameStatistics : MonoBehaviour
 				// This is logged on every call while the target is met, not only the first time.
 				GlobalManager.LogEvent("FC_ACHIEVEMENT_EARNED", item.Name, SaveManager.instance.currentChapter.number);
 			}
-			float pr = 100.0f;
+			float percent = 100.0f;
 			if (maxVal != 0 && curVal < maxVal)
 			{
-				pr = (float)curVal / (float)maxVal * 100.0f;
+				percent = (float)curVal / (float)maxVal * 100.0f;
 			}
-			GlobalManager.instance.ReportAchievement(item.AchievementId, pr);
+			GlobalManager.instance.ReportAchievement(item.AchievementId, percent);
 			
 		}		
 	}
