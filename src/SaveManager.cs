@@ -134,7 +134,7 @@ public class SaveManager : MonoBehaviour {
 	void Awake()
 	{
 		if (Application.platform == RuntimePlatform.IPhonePlayer) {
-			m_saveFilename = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/modwarsniper_save.dat";
+			m_saveFilename = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/" + Const.SAVE_FILENAME;
 		} else if (Application.platform == RuntimePlatform.Android) {
 			using( AndroidJavaClass unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer") )
 			{
@@ -146,9 +146,9 @@ public class SaveManager : MonoBehaviour {
 		           }
 		       }
 			}
-			m_saveFilename = Path.Combine(m_saveFilename, "modwarsniper_save.dat");
+			m_saveFilename = Path.Combine(m_saveFilename, Const.SAVE_FILENAME);
 	    } else {
-			m_saveFilename = "modwarsniper_save.dat";
+			m_saveFilename = Const.SAVE_FILENAME;
 		}
         m_doc = new XmlDocument();
         m_doc.XmlResolver = null;
