@@ -74,7 +74,7 @@ namespace Zenmetor.AsyncNetworking.GarvaNix
             get.collections = new List<string>();
             get.collections.Add("ApprovedFriendsCollection");
             
-            return (Message) message;
+            return message;
         }
         
         /// <summary>

@@ -71,7 +71,7 @@ namespace Zenmetor.AsyncNetworking.GarvaNix
             get.collections = new List<string>();
             get.collections.Add("RequestedFriendsCollection");
             
-            return (Message) message;
+            return message;
         }
         
         /// <summary>

@@ -84,7 +84,7 @@ namespace Zenmetor.AsyncNetworking.GarvaNix
             get.collections = new List<string>();
             get.collections.Add("SaveCollection");
             
-            return (Message) message;
+            return message;
         }
 
         /// <summary>
