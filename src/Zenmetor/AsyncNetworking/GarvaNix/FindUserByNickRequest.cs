@@ -8,21 +8,21 @@ namespace Zenmetor.AsyncNetworking.GarvaNix
 		/// </summary>
 		public const string USER_DOESNT_EXISTS_FAILURE_CODE_STRING = "GARVANIX_USER_DOESNT_EXISTS";
 		
-		private UserIdentity _userIdentity;
+		private UserIdentity _executingUser;
 		private UserIdentity _user;
 		private GarvaNixAsyncNetworking _networkingInstance;
 		private string _uniqueGameNick;
 
-		public FindUserByNickRequest(GarvaNixAsyncNetworking networkingInstance, UserIdentity userIdentity, string uniqueGameNick)
+		public FindUserByNickRequest(GarvaNixAsyncNetworking networkingInstance, UserIdentity executingUser, string uniqueGameNick)
 		: base(networkingInstance)
 		{
 			_networkingInstance = networkingInstance;
-			_userIdentity = userIdentity;
+			_executingUser = executingUser;
 			_uniqueGameNick = uniqueGameNick;
 		}
 
 		public IUserIdentity userIdentity {
-			get { return _userIdentity; }
+			get { return _executingUser; }
 		}
 
 		public IUserIdentity user {
