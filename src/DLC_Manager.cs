@@ -140,17 +140,17 @@ public class DLC_Manager : MonoBehaviour
 		}
 	}
 
-	public XmlDocument GetPackageXML(string settings_xml_name)
+	public XmlDocument GetPackageXML(string packageName)
 	{
-		return m_packages[settings_xml_name].XmlDoc;
+		return m_packages[packageName].XmlDoc;
 	}
 
 	/// <summary>
 	/// Drops the parsed document; the next GetPackageXML parses the package again.
 	/// </summary>
-	public void UnloadXML(string settings_xml_name)
+	public void UnloadXML(string packageName)
 	{
-		m_packages[settings_xml_name].UnloadDoc();
+		m_packages[packageName].UnloadDoc();
 	}
 
 	/// <summary>
