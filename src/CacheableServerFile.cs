@@ -89,9 +89,7 @@ abstract internal class CacheableServerTextDocument	// abstract class
 			CryptoStream cs = new CryptoStream(_Stream, decryptor, CryptoStreamMode.Read);
 			MemoryStream plain = new MemoryStream();
 			cs.CopyTo(plain);
-			byte[] bytes = plain.ToArray();
-			
-			byte[] bytes_with_default_values = bytes;
+			byte[] bytes_with_default_values = plain.ToArray();
 			
 			if(OnApplyData(bytes_with_default_values))
 			{
