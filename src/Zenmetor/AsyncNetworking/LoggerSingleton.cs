@@ -8,14 +8,14 @@ namespace Zenmetor.AsyncNetworking
 		private static string _loggerName;
 		private static int _level;
 
-		public static void SetLoggerName(string n)
+		public static void SetLoggerName(string name)
 		{
-			_loggerName = n;
+			_loggerName = name;
 		}
 
-		public static void SetLevel(int l)
+		public static void SetLevel(int level)
 		{
-			_level = l;
+			_level = level;
 		}
 	}
 }
