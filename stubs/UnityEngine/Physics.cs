@@ -188,7 +188,6 @@ namespace UnityEngine
             if (col.Capsule(out a, out b, out r))
             {
                 float best = -1;
-                Vector3 bn;
                 foreach (Vector3 s in new[] { a, b })
                 {
                     float t = RaySphere(o, d, s, r);
@@ -206,8 +205,7 @@ namespace UnityEngine
                         if (t >= 0 && s >= 0 && s <= len && (best < 0 || t < best))
                         {
                             best = t;
-                            bn = o + d * t - (a + u * s);
-                            n = bn.normalized;
+                            n = (o + d * t - (a + u * s)).normalized;
                         }
                     }
                 }
