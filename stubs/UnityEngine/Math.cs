@@ -14,7 +14,7 @@ namespace UnityEngine
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
         public override bool Equals(object o) { return o is Vector2 && this == (Vector2)o; }
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2; }
-        public override string ToString() { return "(" + F.F1(x) + ", " + F.F1(y) + ")"; }
+        public override string ToString() { return "(" + Helpers.F1(x) + ", " + Helpers.F1(y) + ")"; }
     }
 
     public struct Vector3
@@ -43,7 +43,7 @@ namespace UnityEngine
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp(t, 0, 1); return a + (b - a) * t; }
         public static float Angle(Vector3 a, Vector3 b)
         {
-            return (float)Math.Acos(Mathf.Clamp(Dot(a.normalized, b.normalized), -1, 1)) * F.Rad2Deg;
+            return (float)Math.Acos(Mathf.Clamp(Dot(a.normalized, b.normalized), -1, 1)) * Helpers.Rad2Deg;
         }
         internal static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         internal static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
@@ -61,7 +61,7 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
         public override bool Equals(object o) { return o is Vector3 && this == (Vector3)o; }
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
-        public override string ToString() { return "(" + F.F1(x) + ", " + F.F1(y) + ", " + F.F1(z) + ")"; }
+        public override string ToString() { return "(" + Helpers.F1(x) + ", " + Helpers.F1(y) + ", " + Helpers.F1(z) + ")"; }
     }
 
     public struct Quaternion
@@ -111,13 +111,13 @@ namespace UnityEngine
             get
             {
                 Vector3 f = this * Vector3.fwd, u = this * Vector3.up, r = this * Vector3.right;
-                float ex = (float)Math.Asin(Mathf.Clamp(-f.y, -1, 1)) * F.Rad2Deg, ey, ez;
+                float ex = (float)Math.Asin(Mathf.Clamp(-f.y, -1, 1)) * Helpers.Rad2Deg, ey, ez;
                 if (Math.Abs(f.y) < 0.9999f)
                 {
-                    ey = (float)Math.Atan2(f.x, f.z) * F.Rad2Deg;
-                    ez = (float)Math.Atan2(r.y, u.y) * F.Rad2Deg;
+                    ey = (float)Math.Atan2(f.x, f.z) * Helpers.Rad2Deg;
+                    ez = (float)Math.Atan2(r.y, u.y) * Helpers.Rad2Deg;
                 }
-                else { ey = (float)Math.Atan2(-r.z, r.x) * F.Rad2Deg; ez = 0; }
+                else { ey = (float)Math.Atan2(-r.z, r.x) * Helpers.Rad2Deg; ez = 0; }
                 return new Vector3(Mathf.Repeat(ex, 360), Mathf.Repeat(ey, 360), Mathf.Repeat(ez, 360));
             }
             set { this = Euler(value.x, value.y, value.z); }
@@ -139,7 +139,7 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
 
-        public override string ToString() { return "(" + F.F1(x) + ", " + F.F1(y) + ", " + F.F1(z) + ", " + F.F1(w) + ")"; }
+        public override string ToString() { return "(" + Helpers.F1(x) + ", " + Helpers.F1(y) + ", " + Helpers.F1(z) + ", " + Helpers.F1(w) + ")"; }
     }
 
     public static class Mathf
@@ -175,7 +175,7 @@ namespace UnityEngine
     }
 
     // Helpers shared by the stand-in.
-    static class F
+    static class Helpers
     {
         public const float Rad2Deg = 180f / (float)Math.PI;
         public static string F1(float f) { return f.ToString("F1", System.Globalization.CultureInfo.InvariantCulture); }
@@ -191,7 +191,7 @@ namespace UnityEngine
         public static Color red { get { return new Color(1, 0, 0, 1); } }
         public static Color green { get { return new Color(0, 1, 0, 1); } }
         public static Color blue { get { return new Color(0, 0, 1, 1); } }
-        public override string ToString() { return "RGBA(" + F.F3(r) + ", " + F.F3(g) + ", " + F.F3(b) + ", " + F.F3(a) + ")"; }
+        public override string ToString() { return "RGBA(" + Helpers.F3(r) + ", " + Helpers.F3(g) + ", " + Helpers.F3(b) + ", " + Helpers.F3(a) + ")"; }
     }
 
     public struct Rect
@@ -202,7 +202,7 @@ namespace UnityEngine
         public static bool operator !=(Rect a, Rect b) { return !(a == b); }
         public override bool Equals(object o) { return o is Rect && this == (Rect)o; }
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() ^ width.GetHashCode() ^ height.GetHashCode(); }
-        public override string ToString() { return "(x:" + F.F1(x) + ", y:" + F.F1(y) + ", width:" + F.F1(width) + ", height:" + F.F1(height) + ")"; }
+        public override string ToString() { return "(x:" + Helpers.F1(x) + ", y:" + Helpers.F1(y) + ", width:" + Helpers.F1(width) + ", height:" + Helpers.F1(height) + ")"; }
     }
 
     public struct Bounds

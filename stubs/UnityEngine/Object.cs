@@ -308,8 +308,8 @@ namespace UnityEngine
         public void Rotate(Vector3 eulerAngles) { lr = lr * Quaternion.Euler(eulerAngles.x, eulerAngles.y, eulerAngles.z); }
         public void Rotate(Vector3 axis, float angle) { lr = lr * Quaternion.AngleAxis(angle, axis); }
         // The old API takes radians: around a world axis, and around a local axis.
-        public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle * F.Rad2Deg, axis) * rotation; }
-        public void RotateAroundLocal(Vector3 axis, float angle) { lr = lr * Quaternion.AngleAxis(angle * F.Rad2Deg, axis); }
+        public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle * Helpers.Rad2Deg, axis) * rotation; }
+        public void RotateAroundLocal(Vector3 axis, float angle) { lr = lr * Quaternion.AngleAxis(angle * Helpers.Rad2Deg, axis); }
         public void Translate(float x, float y, float z) { position += TransformDirection(new Vector3(x, y, z)); }
     }
 

@@ -103,7 +103,7 @@ namespace UnityEngine
             Transform t = transform;
             t.position += velocity * dt;
             float w = angularVelocity.magnitude;
-            if (w > 0) t.rotation = Quaternion.AngleAxis(w * dt * F.Rad2Deg, angularVelocity) * t.rotation;
+            if (w > 0) t.rotation = Quaternion.AngleAxis(w * dt * Helpers.Rad2Deg, angularVelocity) * t.rotation;
         }
     }
 
