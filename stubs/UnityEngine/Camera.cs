@@ -16,7 +16,7 @@ namespace UnityEngine
             get
             {
                 foreach (GameObject go in Engine.objects)
-                    if (go.self && go.tag == "MainCamera")
+                    if (go.activeSelf && go.tag == "MainCamera")
                         foreach (Component c in go.comps) if (c is Camera && ((Camera)c).enabled) return (Camera)c;
                 return null;
             }

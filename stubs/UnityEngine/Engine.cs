@@ -93,7 +93,7 @@ namespace UnityEngine
             RunRoutines(false);
             Each(snap, "LateUpdate");
             foreach (GameObject go in objects.ToArray())
-                if (go.self)
+                if (go.activeSelf)
                     foreach (Component c in go.comps.ToArray())
                     {
                         if (c is Animation && ((Animation)c).enabled) ((Animation)c).Tick(Time.deltaTime);
@@ -157,12 +157,12 @@ namespace UnityEngine
             finally { building--; }
             Component[] woken = pendingWake.ToArray();
             pendingWake.Clear();
-            foreach (Component c in woken) if (c.go.self) Wake(c);
+            foreach (Component c in woken) if (c.go.activeSelf) Wake(c);
             loading--;
             if (!ok) Debug.LogError("Level '" + name + "' couldn't be loaded because it is not in the scene table");
         }
 
-        static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.awoken && mb.enabled && mb.go.self; }
+        static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.awoken && mb.enabled && mb.go.activeSelf; }
 
         static void Each(Component[] list, string message)
         {
@@ -232,7 +232,7 @@ namespace UnityEngine
         internal static void Send(GameObject go, string name, object value, bool hasArg, SendMessageOptions options)
         {
             bool received = false;
-            if (go.self)
+            if (go.activeSelf)
                 foreach (Component c in go.comps.ToArray())
                 {
                     MonoBehaviour mb = c as MonoBehaviour;
@@ -291,7 +291,7 @@ namespace UnityEngine
         {
             foreach (Coroutine co in routines.ToArray())
             {
-                if (co.owner.destroyed || !co.owner.go.self) co.done = true;
+                if (co.owner.destroyed || !co.owner.go.activeSelf) co.done = true;
                 if (!co.done)
                 {
                     object w = co.wait;
@@ -336,7 +336,7 @@ namespace UnityEngine
                 MonoBehaviour mb = c as MonoBehaviour;
                 if (mb != null && mb.awoken)
                 {
-                    if (mb.enabled && mb.go.self) Call(mb, "OnDisable");
+                    if (mb.enabled && mb.go.activeSelf) Call(mb, "OnDisable");
                     Call(mb, "OnDestroy");
                 }
                 c.destroyed = true;
@@ -359,7 +359,7 @@ namespace UnityEngine
             foreach (Object o in pool)
             {
                 GameObject go = o as GameObject;
-                if (go != null && !all && !go.self) continue;
+                if (go != null && !all && !go.activeSelf) continue;
                 if (type.IsInstanceOfType(o)) found.Add(o);
                 if (go != null) foreach (Component c in go.comps) if (type.IsInstanceOfType(c)) found.Add(c);
             }
@@ -374,11 +374,11 @@ namespace UnityEngine
             bool rootOnly = name.StartsWith("/");
             string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
             foreach (GameObject go in objects)
-                if (go.self && go.name == parts[0] && (!rootOnly || go.tr.par == null))
+                if (go.activeSelf && go.name == parts[0] && (!rootOnly || go.tr.par == null))
                 {
                     if (parts.Length == 1) return go;
                     Transform t = go.tr.Find(parts[1]);
-                    if (t != null && t.go.self) return t.go;
+                    if (t != null && t.go.activeSelf) return t.go;
                 }
             return null;
         }
@@ -401,7 +401,7 @@ namespace UnityEngine
             List<Component> comps = new List<Component>();
             foreach (GameObject g in gos)
             {
-                GameObject n = new GameObject(g.name, true) { layer = g.layer, tag = g.tag, self = g.self };
+                GameObject n = new GameObject(g.name, true) { layer = g.layer, tag = g.tag, activeSelf = g.activeSelf };
                 map[g] = n;
                 foreach (Component c in g.comps)
                 {
@@ -434,7 +434,7 @@ namespace UnityEngine
             foreach (GameObject g in gos)
             {
                 GameObject n = (GameObject)map[g];
-                if (n.self) foreach (Component c in n.comps.ToArray()) Wake(c);
+                if (n.activeSelf) foreach (Component c in n.comps.ToArray()) Wake(c);
             }
             return map[original];
         }

@@ -48,7 +48,7 @@ namespace UnityEngine
         [NonSerialized] internal List<Component> comps = new List<Component>();
         [NonSerialized] internal Transform tr;
         [NonSerialized] internal bool asset, keep;
-        internal bool self = true;
+        internal bool activeSelf = true;
         string m_tag = "Untagged";
         public int layer;
 
@@ -74,11 +74,11 @@ namespace UnityEngine
         // The Unity 3 activity: each object has its own flag.
         public bool active
         {
-            get { return self; }
+            get { return activeSelf; }
             set
             {
-                if (self == value) return;
-                self = value;
+                if (activeSelf == value) return;
+                activeSelf = value;
                 if (asset || destroyed) return;
                 foreach (Component c in comps.ToArray())
                 {
@@ -106,7 +106,7 @@ namespace UnityEngine
             if (!asset)
             {
                 if (c is MonoBehaviour) Engine.scripts.Add((MonoBehaviour)c);
-                if (self) Engine.Wake(c);
+                if (activeSelf) Engine.Wake(c);
             }
             return c;
         }
@@ -136,7 +136,7 @@ namespace UnityEngine
         }
         void Collect<T>(List<T> into, bool first)
         {
-            if (self) foreach (Component c in comps) if (c is T && !c.destroyed) { into.Add((T)(object)c); if (first) return; }
+            if (activeSelf) foreach (Component c in comps) if (c is T && !c.destroyed) { into.Add((T)(object)c); if (first) return; }
             foreach (Transform t in tr.kids) { t.go.Collect(into, first); if (first && into.Count > 0) return; }
         }
 
@@ -147,7 +147,7 @@ namespace UnityEngine
         public static GameObject Find(string name) { return Engine.FindObject(name); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
-            return Engine.objects.FindAll(g => g.self && g.m_tag == tag).ToArray();
+            return Engine.objects.FindAll(g => g.activeSelf && g.m_tag == tag).ToArray();
         }
     }
 
@@ -192,7 +192,7 @@ namespace UnityEngine
             {
                 if (m_enabled == value) return;
                 m_enabled = value;
-                if (this is MonoBehaviour && awoken && go.self && !destroyed) Engine.Call((MonoBehaviour)this, value ? "OnEnable" : "OnDisable");
+                if (this is MonoBehaviour && awoken && go.activeSelf && !destroyed) Engine.Call((MonoBehaviour)this, value ? "OnEnable" : "OnDisable");
             }
         }
     }
@@ -204,7 +204,7 @@ namespace UnityEngine
         internal override void Wake()
         {
             Engine.Call(this, "Awake");
-            if (enabled && go.self && !destroyed) Engine.Call(this, "OnEnable");
+            if (enabled && go.activeSelf && !destroyed) Engine.Call(this, "OnEnable");
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }

@@ -175,7 +175,7 @@ namespace UnityEngine
         {
             List<Collider> list = new List<Collider>();
             foreach (GameObject go in Engine.objects)
-                if (go.self) foreach (Component c in go.comps) if (c is Collider && ((Collider)c).enabled) list.Add((Collider)c);
+                if (go.activeSelf) foreach (Component c in go.comps) if (c is Collider && ((Collider)c).enabled) list.Add((Collider)c);
             return list;
         }
 
@@ -244,7 +244,7 @@ namespace UnityEngine
         internal static void Simulate(float dt)
         {
             foreach (GameObject go in Engine.objects.ToArray())
-                if (go.self) foreach (Component c in go.comps.ToArray()) if (c is Rigidbody && !((Rigidbody)c).isKinematic) ((Rigidbody)c).Move(dt);
+                if (go.activeSelf) foreach (Component c in go.comps.ToArray()) if (c is Rigidbody && !((Rigidbody)c).isKinematic) ((Rigidbody)c).Move(dt);
             List<Collider> cols = Colliders();
             Rigidbody[] bodies = cols.ConvertAll(c => c.body).ToArray();
             HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
