@@ -165,9 +165,9 @@ public static class Items
 		collider.size = new Vector3(2, 2, 2);
 		collider.center = new Vector3(0, 1, 0);
 		box.AddComponent<AudioSource>().clip = Assets.Clip("box_fall", 0.5f);
-		Animation clips = box.AddComponent<Animation>();
+		Animation animation = box.AddComponent<Animation>();
 		foreach (string clip in new[] { "fall_1", "fall_2", "burn_1", "burn_2" })
-			clips.AddClip(new AnimationClip { name = clip, length = clip == "fall_2" ? 2f : 1.5f }, clip);
+			animation.AddClip(new AnimationClip { name = clip, length = clip == "fall_2" ? 2f : 1.5f }, clip);
 		box.AddComponent<Explosive>();
 		ESDManager manager = drops.AddComponent<ESDManager>();
 		manager.Box = box;
