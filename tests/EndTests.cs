@@ -62,7 +62,7 @@ public class EndTests
 		return game.Output.Substring(from);
 	}
 
-	const string InstantWin = "press pauseButton", Debug = "tap buttonDebug", Win = "tap buttonInstantWin";
+	const string Pause = "press pauseButton", Debug = "tap buttonDebug", Win = "tap buttonInstantWin";
 
 	static void Shoot(Component enemy, string zone, float damage)
 	{
@@ -244,7 +244,7 @@ public class EndTests
 		{
 			int hard = Save.hardCurrency;
 			Play(game, "location_0 elite");
-			game.Run(InstantWin, Debug, "frames 1", Win);
+			game.Run(Pause, Debug, "frames 1", Win);
 			string map = Back(game);
 			Xunit.Assert.Equal(hard + 5, Save.hardCurrency);
 			Xunit.Assert.Equal(3, Save.GetLocationCurrentMissionIndex("location_0", MissionData.Type.Base));
@@ -260,7 +260,7 @@ public class EndTests
 		{
 			Play(game, "location_0 normal");
 			int from = game.Output.Length;
-			game.Run(InstantWin, Debug, "frames 1", Win);
+			game.Run(Pause, Debug, "frames 1", Win);
 			Until(game, "[scene] menu", from);
 			game.Run("flash get_locations");
 			Play(game, "location_0 normal");
@@ -278,7 +278,7 @@ public class EndTests
 				game.Run("flash arcade_location_selected location_0"));
 			Play(game, "location_0 arcade");
 			SessionData.instance.incScores(100);
-			game.Run(InstantWin, Debug, "frames 1", Win, "wait 1");
+			game.Run(Pause, Debug, "frames 1", Win, "wait 1");
 			// The checkpoint popup holds the game until it is closed.
 			Xunit.Assert.NotNull(GameObject.Find("popupArcadeCheckpoint(Clone)"));
 			Xunit.Assert.Equal(0f, Time.timeScale);
@@ -314,7 +314,7 @@ public class EndTests
 			Until(game, () => Manager.ActiveEnemies.Count == 3);
 			foreach (EnemyInstance soldier in Manager.ActiveEnemies.ToArray())
 				Shoot(soldier, "Bip01 Spine2", 200f);
-			game.Run(InstantWin, Debug, "frames 1", Win, "wait 1");
+			game.Run(Pause, Debug, "frames 1", Win, "wait 1");
 			Xunit.Assert.True(Save.getArcadeStatsForLocation("location_0", "maximum_multikill") > 0);
 			Xunit.Assert.Equal(0, Save.getArcadeStatsForLocation("location_0", "headshots_in_a_row"));
 		}
@@ -327,7 +327,7 @@ public class EndTests
 		{
 			Play(game, "location_0 arcade");
 			SessionData.instance.incScores(70);
-			string won = game.Run(InstantWin, Debug, "frames 1", Win, "wait 1");
+			string won = game.Run(Pause, Debug, "frames 1", Win, "wait 1");
 			Xunit.Assert.Contains("[hud] messageVeryHigh: " + TextManager.getString("arcade_you_win"), won);
 			Xunit.Assert.Null(GameObject.Find("popupArcadeCheckpoint(Clone)"));
 			Xunit.Assert.Equal(1, GameStatistics.getValue("complete_arcade_location_0"));
