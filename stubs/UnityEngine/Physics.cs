@@ -103,7 +103,7 @@ namespace UnityEngine
             Transform t = transform;
             t.position += velocity * dt;
             float w = angularVelocity.magnitude;
-            if (w > 0) t.rotation = Quaternion.AngleAxis(w * dt * F.Rad2Deg, angularVelocity) * t.rotation;
+            if (w > 0) t.rotation = Quaternion.AngleAxis(w * dt * Helpers.Rad2Deg, angularVelocity) * t.rotation;
         }
     }
 
@@ -175,7 +175,7 @@ namespace UnityEngine
         {
             List<Collider> list = new List<Collider>();
             foreach (GameObject go in Engine.objects)
-                if (go.self) foreach (Component c in go.comps) if (c is Collider && ((Collider)c).enabled) list.Add((Collider)c);
+                if (go.activeSelf) foreach (Component c in go.comps) if (c is Collider && ((Collider)c).enabled) list.Add((Collider)c);
             return list;
         }
 
@@ -188,7 +188,6 @@ namespace UnityEngine
             if (col.Capsule(out a, out b, out r))
             {
                 float best = -1;
-                Vector3 bn;
                 foreach (Vector3 s in new[] { a, b })
                 {
                     float t = RaySphere(o, d, s, r);
@@ -206,8 +205,7 @@ namespace UnityEngine
                         if (t >= 0 && s >= 0 && s <= len && (best < 0 || t < best))
                         {
                             best = t;
-                            bn = o + d * t - (a + u * s);
-                            n = bn.normalized;
+                            n = (o + d * t - (a + u * s)).normalized;
                         }
                     }
                 }
@@ -246,7 +244,7 @@ namespace UnityEngine
         internal static void Simulate(float dt)
         {
             foreach (GameObject go in Engine.objects.ToArray())
-                if (go.self) foreach (Component c in go.comps.ToArray()) if (c is Rigidbody && !((Rigidbody)c).isKinematic) ((Rigidbody)c).Move(dt);
+                if (go.activeSelf) foreach (Component c in go.comps.ToArray()) if (c is Rigidbody && !((Rigidbody)c).isKinematic) ((Rigidbody)c).Move(dt);
             List<Collider> cols = Colliders();
             Rigidbody[] bodies = cols.ConvertAll(c => c.body).ToArray();
             HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
