@@ -55,9 +55,9 @@ public class CarShooterBehaviour : MonoBehaviour, IEnemyTarget
     public void SetIdleTime(float shooterIdleTime) { m_idleTime = shooterIdleTime; }
     public void SetShootingTime(float shooterShootingTime) { m_shootingTime = shooterShootingTime; }
     public void SetShotDamage(float shotDamage) { m_shotDamage = shotDamage; }
-    public void SetBulletsPerSecod(int bulletsPerSecond) { m_bulletsPerSecond = bulletsPerSecond; }
+    public void SetBulletsPerSecond(int bulletsPerSecond) { m_bulletsPerSecond = bulletsPerSecond; }
     public void SetShotsCount(int burstShotsCount) { m_shotsCount = burstShotsCount; }
-    public void SetBulletTrialType(BulletTrailsManager.ETrailType trailType) { m_trailType = trailType; }
+    public void SetBulletTrailType(BulletTrailsManager.ETrailType trailType) { m_trailType = trailType; }
 
     public bool Dead()
     {

@@ -255,9 +255,9 @@ public class EnemyBehaviourJeep : EnemyBehaviour, IEnemyTarget
             m_shooterBehaviour.SetIdleTime(m_enemyType.m_shooterIdleTime);
             m_shooterBehaviour.SetShootingTime(m_enemyType.m_shooterShootingTime);
             m_shooterBehaviour.SetShotDamage(m_enemyType.m_shotDamage);
-            m_shooterBehaviour.SetBulletsPerSecod(m_enemyType.m_bulletsPerSecond);
+            m_shooterBehaviour.SetBulletsPerSecond(m_enemyType.m_bulletsPerSecond);
             m_shooterBehaviour.SetShotsCount(m_enemyType.m_burstShotsCount);
-            m_shooterBehaviour.SetBulletTrialType(m_enemyType.TrailType);
+            m_shooterBehaviour.SetBulletTrailType(m_enemyType.TrailType);
         }
     }
     
