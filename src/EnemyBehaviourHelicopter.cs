@@ -52,9 +52,9 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
     Transform m_playerTargetTransform;
     
     int m_collisionGeometryMask;
-    int m_playerMask;
+    int m_playerLayer;
     int m_playerLayerMask;
-    int m_splashesMask;
+    int m_splashesLayer;
     int m_splashesLayerMask;
     
     HitParametersObject m_hitParams;
@@ -119,10 +119,10 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
         // Collision Geometry and Player are combined into ray masks, so walls can block line of
         // sight to the player.
         m_collisionGeometryMask = 1 << LayerMask.NameToLayer("Collision Geometry");
-        m_playerMask = LayerMask.NameToLayer("Player");
-        m_playerLayerMask = 1 << m_playerMask;
-        m_splashesMask = LayerMask.NameToLayer("Splashes Collision Geometry");
-        m_splashesLayerMask = 1 << m_splashesMask;
+        m_playerLayer = LayerMask.NameToLayer("Player");
+        m_playerLayerMask = 1 << m_playerLayer;
+        m_splashesLayer = LayerMask.NameToLayer("Splashes Collision Geometry");
+        m_splashesLayerMask = 1 << m_splashesLayer;
         m_hitParams = ScriptableObject.CreateInstance<HitParametersObject>();
     }
     
@@ -234,7 +234,7 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
         Vector3 to = helicopterPosition;
         RaycastHit res;
         bool hit = Physics.Raycast(to, from - to, out res, Mathf.Infinity, m_collisionGeometryMask | m_playerLayerMask);
-        if (hit && res.collider.gameObject.layer == m_playerMask)
+        if (hit && res.collider.gameObject.layer == m_playerLayer)
             return true;
         return false;
     }
@@ -326,7 +326,7 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
             m_hitParams.m_hit = res;
 
             // process hit
-            if (res.collider.gameObject.layer == m_splashesMask)
+            if (res.collider.gameObject.layer == m_splashesLayer)
             {
                 m_hitParams.m_hit.transform.SendMessage("onHit", m_hitParams, SendMessageOptions.DontRequireReceiver);
             }
