@@ -464,19 +464,19 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
     {
         if (Dead)
             return;
-        bool dts = false;
+        bool damaged = false;
         if (hitParams.m_bodyPart == HitParametersObject.BodyPart.Body)
         {
             if (hitParams.m_weaponType == WeaponParameters.WeaponType.Launcher)
             {
                 m_health -= hitParams.m_damage;
-                dts = true;
+                damaged = true;
             }
         }
         else
         {
             m_health -= hitParams.m_damage;
-            dts = true;
+            damaged = true;
         }
         if (m_health <= 0)
         {
@@ -514,7 +514,7 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
 
             DoDeath();
         }
-        if (Debug.isDebugBuild && dts && SessionData.instance.missionType != MissionData.Type.Arcade)
+        if (Debug.isDebugBuild && damaged && SessionData.instance.missionType != MissionData.Type.Arcade)
         {
             Utils.ShowEnemiesValue(transform.position, hitParams.m_damage);
         }
