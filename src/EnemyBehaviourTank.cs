@@ -406,12 +406,12 @@ public class EnemyBehaviourTank : EnemyBehaviour, IEnemyTarget
         if (IsDead())
             return;
         // Only Launcher hits do damage to the tank; other weapons are ignored.
-        bool here_is_melee_hit = false;
+        bool damaged = false;
         
         if (hitParams.m_weaponType == WeaponParameters.WeaponType.Launcher)
         {
             m_health -= hitParams.m_damage;
-            here_is_melee_hit = true;
+            damaged = true;
 
             if (m_health <= 0)
             {
@@ -448,7 +448,7 @@ public class EnemyBehaviourTank : EnemyBehaviour, IEnemyTarget
             }
         }
 
-        if (Debug.isDebugBuild && here_is_melee_hit && SessionData.instance.missionType != MissionData.Type.Arcade)
+        if (Debug.isDebugBuild && damaged && SessionData.instance.missionType != MissionData.Type.Arcade)
             Utils.ShowEnemiesValue(transform.position, hitParams.m_damage);
     }
 
