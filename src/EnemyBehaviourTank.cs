@@ -203,11 +203,11 @@ public class EnemyBehaviourTank : EnemyBehaviour, IEnemyTarget
             // After the horizontal turn ends, the pitch is measured against the stored look vector
             // and gets a sign from height.
             m_verticalAngle = Vector3.Angle(m_lookVector, m_tankGunDummyVertTransform.forward);
-            Vector3 posUp = m_tankGunDummyVertTransform.position + m_tankGunDummyVertTransform.forward;
-            Vector3 posDown = m_tankGunDummyVertTransform.position + m_lookVector;
+            Vector3 barrelTip = m_tankGunDummyVertTransform.position + m_tankGunDummyVertTransform.forward;
+            Vector3 aimPoint = m_tankGunDummyVertTransform.position + m_lookVector;
 
             // If the current barrel tip is lower than the aim point the angle is made negative.
-            if (posUp.y < posDown.y)
+            if (barrelTip.y < aimPoint.y)
             {
                 m_verticalAngle = -m_verticalAngle;
             }
@@ -324,14 +324,14 @@ public class EnemyBehaviourTank : EnemyBehaviour, IEnemyTarget
         m_lookVector = m_rocketTarget - m_tankGunDummyHorizTransform.position;
         m_lookVector.Normalize();
 
-        Vector3 v1 = m_tankGunDummyHorizTransform.forward;
+        Vector3 gunForward = m_tankGunDummyHorizTransform.forward;
         // Both vectors are flattened so the horizontal angle ignores pitch; pitch is handled later
         // in the vertical rotation.
-        Vector3 v2 = new Vector3(m_lookVector.x, 0, m_lookVector.z);
-        Vector3 v3 = new Vector3(v1.x, 0, v1.z);
-        Vector3 cross = Vector3.Cross(v3, v2);
+        Vector3 flatLook = new Vector3(m_lookVector.x, 0, m_lookVector.z);
+        Vector3 flatGunForward = new Vector3(gunForward.x, 0, gunForward.z);
+        Vector3 cross = Vector3.Cross(flatGunForward, flatLook);
 
-        m_horizontalAngle = Vector3.Angle(v2, v3);
+        m_horizontalAngle = Vector3.Angle(flatLook, flatGunForward);
 
         if(cross.y < 0)
             m_horizontalAngle = -m_horizontalAngle;
@@ -468,17 +468,17 @@ public class EnemyBehaviourTank : EnemyBehaviour, IEnemyTarget
         Vector3 origin = m_tankTransform.position;
         // Four extra explosions are placed one unit around the tank along x and z to cover a wider
         // area.
-        Vector3 up = new Vector3(origin.x - 1.0F, origin.y, origin.z);
-        Vector3 down = new Vector3(origin.x, origin.y, origin.z - 1.0F);
-        Vector3 upDown = new Vector3(origin.x - 1.0F, origin.y, origin.z - 1.0F);
-        Vector3 upUp = new Vector3(origin.x + 1.0F, origin.y, origin.z);
+        Vector3 minusX = new Vector3(origin.x - 1.0F, origin.y, origin.z);
+        Vector3 minusZ = new Vector3(origin.x, origin.y, origin.z - 1.0F);
+        Vector3 minusXZ = new Vector3(origin.x - 1.0F, origin.y, origin.z - 1.0F);
+        Vector3 plusX = new Vector3(origin.x + 1.0F, origin.y, origin.z);
         
 
         Instantiate(EnemiesManager.Data.JeepExplosionPrefab, origin, Quaternion.identity);
-        Instantiate(EnemiesManager.Data.JeepExplosionPrefab, up, Quaternion.identity);
-        Instantiate(EnemiesManager.Data.JeepExplosionPrefab, down, Quaternion.identity);
-        Instantiate(EnemiesManager.Data.JeepExplosionPrefab, upDown, Quaternion.identity);
-        Instantiate(EnemiesManager.Data.JeepExplosionPrefab, upUp, Quaternion.identity);
+        Instantiate(EnemiesManager.Data.JeepExplosionPrefab, minusX, Quaternion.identity);
+        Instantiate(EnemiesManager.Data.JeepExplosionPrefab, minusZ, Quaternion.identity);
+        Instantiate(EnemiesManager.Data.JeepExplosionPrefab, minusXZ, Quaternion.identity);
+        Instantiate(EnemiesManager.Data.JeepExplosionPrefab, plusX, Quaternion.identity);
 
         GameObject destroyedTankObject = (GameObject)Instantiate(
             m_enemyModelTank.m_destroyedTank,
