@@ -387,8 +387,8 @@ public class EnemyInstanceHuman : EnemyInstance
 		Vector3 a = this.m_tweakTarget - this.m_transform.position;
 		// Speed is chosen so the offset is covered in 0.5 seconds, for example a 1 unit gap moves
 		// at 2 units per second.
-		this.m_tweakSpeed = a / 0.5f;
-		this.m_tweakTimeLeft = 0.5f;
+		this.m_tweakSpeed = a / TWEAK_TIME;
+		this.m_tweakTimeLeft = TWEAK_TIME;
 	}
 
 	private void UpdateTweak()
