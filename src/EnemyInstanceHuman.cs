@@ -281,10 +281,10 @@ public class EnemyInstanceHuman : EnemyInstance
 			break;
 		case EnemyInstanceHuman.WalkState.Moving:
 		{
-			float num = Vector3.SqrMagnitude(this.m_transform.position - this.m_targetNode.transform.position);
+			float distanceToTarget = Vector3.SqrMagnitude(this.m_transform.position - this.m_targetNode.transform.position);
 			// Counts as arrived when within about 0.32 units (squared distance 0.1) or when the
 			// distance starts growing, which stops an overshoot from running away from the node.
-			if (num < 0.1f || num > this.m_prevDistanceToTarget)
+			if (distanceToTarget < 0.1f || distanceToTarget > this.m_prevDistanceToTarget)
 			{
 				if (this.m_targetNodeID == this.m_movingPath.Count - 1)
 				{
@@ -299,7 +299,7 @@ public class EnemyInstanceHuman : EnemyInstance
 			}
 			else
 			{
-				this.m_prevDistanceToTarget = num;
+				this.m_prevDistanceToTarget = distanceToTarget;
 			}
 			break;
 		}
@@ -349,18 +349,18 @@ public class EnemyInstanceHuman : EnemyInstance
 			return false;
 		}
 		NavigationNode navigationNode = null;
-		List<NavigationNode> list = NavigationPath.FilterNodesByDistance(this.m_navigationMesh.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
+		List<NavigationNode> candidates = NavigationPath.FilterNodesByDistance(this.m_navigationMesh.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
 		if (this.m_enemyType.AllowCovers)
 		{
-			List<NavigationNode> list2 = list.FindAll((NavigationNode node) => node.HaveCover());
-			if (list2.Count > 0)
+			List<NavigationNode> coverCandidates = candidates.FindAll((NavigationNode node) => node.HaveCover());
+			if (coverCandidates.Count > 0)
 			{
-				navigationNode = list2[UnityEngine.Random.Range(0, list2.Count)];
+				navigationNode = coverCandidates[UnityEngine.Random.Range(0, coverCandidates.Count)];
 			}
 		}
-		if (navigationNode == null && list.Count > 0)
+		if (navigationNode == null && candidates.Count > 0)
 		{
-			navigationNode = list[UnityEngine.Random.Range(0, list.Count)];
+			navigationNode = candidates[UnityEngine.Random.Range(0, candidates.Count)];
 		}
 		if (navigationNode == null)
 		{
@@ -384,10 +384,10 @@ public class EnemyInstanceHuman : EnemyInstance
 	private void SetPositionTweak(Vector3 targetPos)
 	{
 		this.m_tweakTarget = targetPos;
-		Vector3 a = this.m_tweakTarget - this.m_transform.position;
+		Vector3 offset = this.m_tweakTarget - this.m_transform.position;
 		// Speed is chosen so the offset is covered in 0.5 seconds, for example a 1 unit gap moves
 		// at 2 units per second.
-		this.m_tweakSpeed = a / TWEAK_TIME;
+		this.m_tweakSpeed = offset / TWEAK_TIME;
 		this.m_tweakTimeLeft = TWEAK_TIME;
 	}
 
