@@ -38,7 +38,7 @@ public class EnemyInstanceHuman : EnemyInstance
 
 	private EnemyTypeDataHuman m_enemyType;
 
-	private NavigationPath m_navigationMesh;
+	private NavigationPath m_navigationPath;
 
 	private EnemyBehaviourHuman m_behaviour;
 
@@ -60,7 +60,7 @@ public class EnemyInstanceHuman : EnemyInstance
 
 	protected override void SetPath(BasePath path)
 	{
-		this.m_navigationMesh = (path as NavigationPath);
+		this.m_navigationPath = (path as NavigationPath);
 	}
 
 	private void Awake()
@@ -88,18 +88,18 @@ public class EnemyInstanceHuman : EnemyInstance
 	public override bool TryToPlace()
 	{
 		Vector3 position = PlayerBehaviour.m_Instance.transform.position;
-		this.m_spawnNode = NavigationPath.GetFarestNode(this.m_navigationMesh.GetUnoccupiedSpawnNodes(), position);
+		this.m_spawnNode = NavigationPath.GetFarestNode(this.m_navigationPath.GetUnoccupiedSpawnNodes(), position);
 		List<NavigationNode> nodes = null;
 		EnemyTypeData.ThreatStatusType threatStatus = this.m_enemyType.ThreatStatus;
 		// Spies take fire nodes without a known distance; every other status keeps only fire nodes
 		// that match the type's target distance.
 		if (threatStatus != EnemyTypeData.ThreatStatusType.Spy)
 		{
-			nodes = NavigationPath.FilterNodesByDistance(this.m_navigationMesh.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
+			nodes = NavigationPath.FilterNodesByDistance(this.m_navigationPath.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
 		}
 		else
 		{
-			nodes = NavigationPath.FilterUnknownDistanceNodes(this.m_navigationMesh.GetUnoccupiedFireNodes());
+			nodes = NavigationPath.FilterUnknownDistanceNodes(this.m_navigationPath.GetUnoccupiedFireNodes());
 		}
 		this.m_fireNode = NavigationPath.GetClosestNode(nodes, position);
 		if (!this.m_spawnNode || !this.m_fireNode)
@@ -188,7 +188,7 @@ public class EnemyInstanceHuman : EnemyInstance
 	/// </summary>
 	private void Attack()
 	{
-		this.m_movingPath = this.m_navigationMesh.GetPath(this.m_spawnNode, this.m_fireNode);
+		this.m_movingPath = this.m_navigationPath.GetPath(this.m_spawnNode, this.m_fireNode);
 		this.m_targetNodeID = 1;
 		this.m_targetNode = this.m_movingPath[this.m_targetNodeID];
 		this.SetWalkState(EnemyInstanceHuman.WalkState.Moving);
@@ -349,7 +349,7 @@ public class EnemyInstanceHuman : EnemyInstance
 			return false;
 		}
 		NavigationNode navigationNode = null;
-		List<NavigationNode> candidates = NavigationPath.FilterNodesByDistance(this.m_navigationMesh.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
+		List<NavigationNode> candidates = NavigationPath.FilterNodesByDistance(this.m_navigationPath.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
 		if (this.m_enemyType.AllowCovers)
 		{
 			List<NavigationNode> coverCandidates = candidates.FindAll((NavigationNode node) => node.HaveCover());
@@ -374,7 +374,7 @@ public class EnemyInstanceHuman : EnemyInstance
 		this.m_fireNode.RemoveOccupant(this);
 		navigationNode.AddOccupant(this);
 		this.m_fireNode = navigationNode;
-		this.m_movingPath = this.m_navigationMesh.GetPath(targetNode, navigationNode);
+		this.m_movingPath = this.m_navigationPath.GetPath(targetNode, navigationNode);
 		this.m_targetNodeID = 1;
 		this.m_targetNode = this.m_movingPath[this.m_targetNodeID];
 		this.SetWalkState(EnemyInstanceHuman.WalkState.Moving);

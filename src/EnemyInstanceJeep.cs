@@ -29,7 +29,7 @@ public class EnemyInstanceJeep : EnemyInstance
 
 	private EnemyTypeDataJeep m_enemyType;
 
-	private NavigationPath m_navigationMesh;
+	private NavigationPath m_navigationPath;
 
 	private GameObject m_splineRoot;
 
@@ -61,7 +61,7 @@ public class EnemyInstanceJeep : EnemyInstance
 
 	protected override void SetPath(BasePath path)
 	{
-		this.m_navigationMesh = (path as NavigationPath);
+		this.m_navigationPath = (path as NavigationPath);
 	}
 
 	public override bool Firing()
@@ -116,7 +116,7 @@ public class EnemyInstanceJeep : EnemyInstance
 	{
 		this.m_loopPath = false;
 		List<Vector3> list = new List<Vector3>();
-		int num = this.m_navigationMesh.Nodes.Count;
+		int num = this.m_navigationPath.Nodes.Count;
 		NavigationNode randomSpawnNode = this.m_spawnNode;
 		NavigationNode navigationNode = randomSpawnNode;
 		NavigationNode navigationNode2 = randomSpawnNode;
@@ -201,7 +201,7 @@ public class EnemyInstanceJeep : EnemyInstance
 
 	public override bool TryToPlace()
 	{
-		this.m_spawnNode = this.m_navigationMesh.GetRandomSpawnNode();
+		this.m_spawnNode = this.m_navigationPath.GetRandomSpawnNode();
 		return true;
 	}
 
