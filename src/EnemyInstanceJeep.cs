@@ -115,35 +115,35 @@ public class EnemyInstanceJeep : EnemyInstance
 	private void GetJeepPath()
 	{
 		this.m_loopPath = false;
-		List<Vector3> list = new List<Vector3>();
-		int num = this.m_navigationPath.Nodes.Count;
+		List<Vector3> points = new List<Vector3>();
+		int stepsLeft = this.m_navigationPath.Nodes.Count;
 		NavigationNode randomSpawnNode = this.m_spawnNode;
-		NavigationNode navigationNode = randomSpawnNode;
-		NavigationNode navigationNode2 = randomSpawnNode;
-		NavigationNode navigationNode3 = randomSpawnNode;
-		list.Add(randomSpawnNode.transform.position);
-		while (num > 0 && navigationNode.LinkedNodes.Count > 0)
+		NavigationNode currentNode = randomSpawnNode;
+		NavigationNode previousNode = randomSpawnNode;
+		NavigationNode nextNode = randomSpawnNode;
+		points.Add(randomSpawnNode.transform.position);
+		while (stepsLeft > 0 && currentNode.LinkedNodes.Count > 0)
 		{
-			navigationNode3 = navigationNode.LinkedNodes[0];
-			if (navigationNode3 == navigationNode2 && navigationNode.LinkedNodes.Count > 1)
+			nextNode = currentNode.LinkedNodes[0];
+			if (nextNode == previousNode && currentNode.LinkedNodes.Count > 1)
 			{
-				navigationNode3 = navigationNode.LinkedNodes[1];
+				nextNode = currentNode.LinkedNodes[1];
 			}
 			// The last step of the walk adds no point, so the route has at most as many points as
 			// there are nodes.
-			if (num > 1)
+			if (stepsLeft > 1)
 			{
-				list.Add(navigationNode3.transform.position);
+				points.Add(nextNode.transform.position);
 			}
-			if (navigationNode3 == randomSpawnNode)
+			if (nextNode == randomSpawnNode)
 			{
 				this.m_loopPath = true;
 			}
-			navigationNode2 = navigationNode;
-			navigationNode = navigationNode3;
-			num--;
+			previousNode = currentNode;
+			currentNode = nextNode;
+			stepsLeft--;
 		}
-		this.m_jeepPath = list.ToArray();
+		this.m_jeepPath = points.ToArray();
 	}
 
 	private void DestroyJeepPath()
