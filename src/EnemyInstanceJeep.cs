@@ -94,8 +94,7 @@ public class EnemyInstanceJeep : EnemyInstance
 			this.m_splineRoot = new GameObject("JeepSplinePath" + this.m_numberJeepPath.ToString());
 			for (int i = 0; i < path.Length; i++)
 			{
-				string name = i.ToString();
-				GameObject gameObject = new GameObject("Node" + name);
+				GameObject gameObject = new GameObject("Node" + i.ToString());
 				gameObject.transform.position = path[i];
 				gameObject.transform.parent = this.m_splineRoot.transform;
 			}
