@@ -94,9 +94,9 @@ public class EnemyInstanceJeep : EnemyInstance
 			this.m_splineRoot = new GameObject("JeepSplinePath" + this.m_numberJeepPath.ToString());
 			for (int i = 0; i < path.Length; i++)
 			{
-				GameObject gameObject = new GameObject("Node" + i.ToString());
-				gameObject.transform.position = path[i];
-				gameObject.transform.parent = this.m_splineRoot.transform;
+				GameObject splineNode = new GameObject("Node" + i.ToString());
+				splineNode.transform.position = path[i];
+				splineNode.transform.parent = this.m_splineRoot.transform;
 			}
 			this.m_splineController.SplineRoot = this.m_splineRoot;
 			this.m_splineController.Duration = this.m_enemyType.m_jeepDrivingTime;
