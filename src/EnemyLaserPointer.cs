@@ -196,8 +196,7 @@ public class EnemyLaserPointer : MonoBehaviour
 		}
 		// Every enemy state change resets the sweep clock to that state's time left.
 		this.m_enemyFullStateTime = this.m_enemyBehaviour.StateTimeLeft;
-		EnemyBehaviourHuman.State state2 = state;
-		if (state2 != EnemyBehaviourHuman.State.Aim)
+		if (state != EnemyBehaviourHuman.State.Aim)
 		{
 			this.m_timeToTarget = 0f;
 			if (this.m_lineRenderer.gameObject.active)
