@@ -69,10 +69,10 @@ public class EnemyLaserPointer : MonoBehaviour
 		// Without a material no line is made and Update and the state changes do nothing.
 		if (this.m_lineRendererMaterial != null)
 		{
-			GameObject gameObject = new GameObject("lineRendererObject");
-			gameObject.transform.parent = base.gameObject.transform;
-			this.m_lineRenderer = gameObject.AddComponent<LineRenderer>();
-			gameObject.renderer.material = this.m_lineRendererMaterial;
+			GameObject lineObject = new GameObject("lineRendererObject");
+			lineObject.transform.parent = base.gameObject.transform;
+			this.m_lineRenderer = lineObject.AddComponent<LineRenderer>();
+			lineObject.renderer.material = this.m_lineRendererMaterial;
 			this.m_lineRenderer.SetVertexCount(2);
 			this.m_lineRenderer.SetWidth(this.m_startWidth, this.m_endWidth);
 			this.m_lineRenderer.SetPosition(0, Vector3.zero);
@@ -164,10 +164,10 @@ public class EnemyLaserPointer : MonoBehaviour
 				// Lerp factor runs 0 to 1 as time to target falls from the full time to zero.
 				this.m_currentPos = Vector3.Lerp(this.m_startLinePos, this.m_targetPos, (this.m_fullTimeToTarget - this.m_timeToTarget) / this.m_fullTimeToTarget);
 			}
-			Vector3 normalized = (this.m_currentPos - this.m_model.Weapon.position).normalized;
+			Vector3 direction = (this.m_currentPos - this.m_model.Weapon.position).normalized;
 			this.m_lineRenderer.SetPosition(0, this.m_model.Weapon.position);
 			// The beam is drawn 10 units past the aim point so it reaches beyond the target.
-			this.m_lineRenderer.SetPosition(1, this.m_currentPos + normalized * 10f);
+			this.m_lineRenderer.SetPosition(1, this.m_currentPos + direction * 10f);
 		}
 		else if (this.m_lineRenderer.gameObject.active)
 		{
@@ -179,11 +179,11 @@ public class EnemyLaserPointer : MonoBehaviour
 	{
 		Vector3 position = this.m_playerModelBehaviour.headCollider.transform.position;
 		this.m_startLinePos = this.m_currentPos;
-		float num = UnityEngine.Random.Range(-this.m_maxDeltaX, this.m_maxDeltaX);
-		float num2 = UnityEngine.Random.Range(-this.m_maxDeltaY, this.m_maxDeltaY);
+		float deltaX = UnityEngine.Random.Range(-this.m_maxDeltaX, this.m_maxDeltaX);
+		float deltaY = UnityEngine.Random.Range(-this.m_maxDeltaY, this.m_maxDeltaY);
 		// Only x and y are offset; z keeps the value from the previous target.
-		this.m_targetPos.x = position.x + num;
-		this.m_targetPos.y = position.y + num2;
+		this.m_targetPos.x = position.x + deltaX;
+		this.m_targetPos.y = position.y + deltaY;
 		this.m_fullTimeToTarget = UnityEngine.Random.Range(this.m_minMovingTime, this.m_maxMovingTime);
 		this.m_timeToTarget = this.m_fullTimeToTarget;
 	}
