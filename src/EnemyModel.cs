@@ -29,8 +29,7 @@ public abstract class EnemyModel : MonoBehaviour
 		this.m_model.transform.localRotation = Quaternion.identity;
 		int layer = LayerMask.NameToLayer("Enemy");
 		// Runs after the model is parented so its children are moved to the layer as well.
-		Transform[] componentsInChildren = base.GetComponentsInChildren<Transform>();
-		foreach (Transform transform in componentsInChildren)
+		foreach (Transform transform in base.GetComponentsInChildren<Transform>())
 		{
 			transform.gameObject.layer = layer;
 		}
