@@ -61,7 +61,7 @@ public class EnemyModelJeep : EnemyModel
         CreateSteerColumn(frontWheelLTransform);
         CreateSteerColumn(frontWheelRTransform);
 
-        SplineController controller = gameObject.AddComponent<SplineController>() as SplineController;
+        SplineController controller = gameObject.AddComponent<SplineController>();
         controller.AutoStart = false;
     }
 
@@ -117,7 +117,7 @@ public class EnemyModelJeep : EnemyModel
     /// </summary>
     private void AttachRigidBody(GameObject gameObject)
     {
-        Rigidbody rgb = gameObject.AddComponent<Rigidbody>() as Rigidbody;
+        Rigidbody rgb = gameObject.AddComponent<Rigidbody>();
         rgb.isKinematic = true;
     }
 
@@ -128,13 +128,13 @@ public class EnemyModelJeep : EnemyModel
     /// </summary>
     private void AttachCollider(GameObject gameObject)
     {
-        BoxCollider collider = gameObject.AddComponent<BoxCollider>() as BoxCollider;
+        BoxCollider collider = gameObject.AddComponent<BoxCollider>();
         collider.tag = "Enemy";
         collider.gameObject.layer = LayerMask.NameToLayer("Enemy");
 
         AttachRigidBody(gameObject);
 
-        HitEffect hitEffect = gameObject.AddComponent<HitEffect>() as HitEffect;
+        HitEffect hitEffect = gameObject.AddComponent<HitEffect>();
         hitEffect.m_hitEffectPrefab = m_jeepHitEffectObject;
     }
 
@@ -153,7 +153,7 @@ public class EnemyModelJeep : EnemyModel
         {
             AttachCollider(engineColliderTransform.gameObject);
 
-            EnemyTargetBehaviour targetBehaviour = engineColliderTransform.gameObject.AddComponent<EnemyTargetBehaviour>() as EnemyTargetBehaviour;
+            EnemyTargetBehaviour targetBehaviour = engineColliderTransform.gameObject.AddComponent<EnemyTargetBehaviour>();
             targetBehaviour.bodyPart = HitParametersObject.BodyPart.Body;
             targetBehaviour.enemyBase = GetComponent<EnemyBehaviourJeep>();
         }
@@ -189,8 +189,8 @@ public class EnemyModelJeep : EnemyModel
         // returning null here throws on .gameObject.
         m_shooter = Utils.FindTransform(transform, "jeep_shooter").gameObject;
 
-        CarShooterBehaviour carShooter = m_shooter.AddComponent<CarShooterBehaviour>() as CarShooterBehaviour;
-        AudioSource audioSource = m_shooter.AddComponent<AudioSource>() as AudioSource;
+        CarShooterBehaviour carShooter = m_shooter.AddComponent<CarShooterBehaviour>();
+        AudioSource audioSource = m_shooter.AddComponent<AudioSource>();
         audioSource.clip = m_shooterShotSound;
         audioSource.minDistance = 1.0f;
         audioSource.maxDistance = 100;
@@ -205,24 +205,24 @@ public class EnemyModelJeep : EnemyModel
         AttachRigidBody(bip01);
 
         // The collider values are in the bone's local space and are tuned to the shooter model.
-        SphereCollider bodyCollider = bip01.AddComponent<SphereCollider>() as SphereCollider;
+        SphereCollider bodyCollider = bip01.AddComponent<SphereCollider>();
         bodyCollider.center = new Vector3(0, 0.0f, 0.0370820481f);
         bodyCollider.radius = 0.5f;
         bodyCollider.tag = "Enemy";
         bodyCollider.gameObject.layer = LayerMask.NameToLayer("Enemy");
 
-        EnemyTargetBehaviour targetBehaviour = bip01.AddComponent<EnemyTargetBehaviour>() as EnemyTargetBehaviour;
+        EnemyTargetBehaviour targetBehaviour = bip01.AddComponent<EnemyTargetBehaviour>();
         targetBehaviour.bodyPart = HitParametersObject.BodyPart.Body;
         targetBehaviour.enemyBase = carShooter;
 
-        HitEffect hitEffect = bip01.AddComponent<HitEffect>() as HitEffect;
+        HitEffect hitEffect = bip01.AddComponent<HitEffect>();
         hitEffect.m_hitEffectPrefab = m_enemyHitEffectObject;
 
         GameObject bip01Head = Utils.FindTransform(bip01.transform, "Bip01 Head").gameObject;
 
         AttachRigidBody(bip01Head);
 
-        SphereCollider headCollider = bip01Head.AddComponent<SphereCollider>() as SphereCollider;
+        SphereCollider headCollider = bip01Head.AddComponent<SphereCollider>();
         headCollider.radius = 0.15f;
         headCollider.center = new Vector3(-0.07f, 0, 0);
         // Head hits are told apart from body hits by the "Enemy Head" tag and by BodyPart.Head.
@@ -230,11 +230,11 @@ public class EnemyModelJeep : EnemyModel
         headCollider.tag = "Enemy Head";
         headCollider.gameObject.layer = LayerMask.NameToLayer("Enemy");
 
-        targetBehaviour = bip01Head.AddComponent<EnemyTargetBehaviour>() as EnemyTargetBehaviour;
+        targetBehaviour = bip01Head.AddComponent<EnemyTargetBehaviour>();
         targetBehaviour.bodyPart = HitParametersObject.BodyPart.Head;
         targetBehaviour.enemyBase = carShooter;
 
-        hitEffect = bip01Head.AddComponent<HitEffect>() as HitEffect;
+        hitEffect = bip01Head.AddComponent<HitEffect>();
         hitEffect.m_hitEffectPrefab = m_enemyHitEffectObject;
 
         Transform dummyJeepFire = Utils.FindTransform(m_shooter.transform,"dummy_car_fire");
@@ -263,10 +263,10 @@ public class EnemyModelJeep : EnemyModel
         // DriverBehaviour has to supply one.
         m_driver = Utils.FindTransform(transform, "jeep_driver").gameObject;
 
-        DriverBehaviour driver = m_driver.AddComponent<DriverBehaviour>() as DriverBehaviour;
+        DriverBehaviour driver = m_driver.AddComponent<DriverBehaviour>();
         driver.m_jeep = gameObject;
 
-        AudioSource audioSource = m_driver.AddComponent<AudioSource>() as AudioSource;
+        AudioSource audioSource = m_driver.AddComponent<AudioSource>();
         audioSource.minDistance = 1.0f;
         audioSource.maxDistance = 100;
         audioSource.rolloffMode = AudioRolloffMode.Linear;
@@ -279,7 +279,7 @@ public class EnemyModelJeep : EnemyModel
 
         AttachRigidBody(bip01);
 
-        CapsuleCollider bodyCollider = bip01.AddComponent<CapsuleCollider>() as CapsuleCollider;
+        CapsuleCollider bodyCollider = bip01.AddComponent<CapsuleCollider>();
         bodyCollider.center = new Vector3(0, 0.0f, 0.350000024f);
         bodyCollider.radius = 0.220000014f;
         bodyCollider.height = 0.470000029f;
@@ -289,28 +289,28 @@ public class EnemyModelJeep : EnemyModel
         bodyCollider.tag = "Enemy";
         bodyCollider.gameObject.layer = LayerMask.NameToLayer("Enemy");
 
-        EnemyTargetBehaviour targetBehaviour = bip01.AddComponent<EnemyTargetBehaviour>() as EnemyTargetBehaviour;
+        EnemyTargetBehaviour targetBehaviour = bip01.AddComponent<EnemyTargetBehaviour>();
         targetBehaviour.enemyBase = driver;
         targetBehaviour.bodyPart = HitParametersObject.BodyPart.Body;
 
-        HitEffect hitEffect = bip01.AddComponent<HitEffect>() as HitEffect;
+        HitEffect hitEffect = bip01.AddComponent<HitEffect>();
         hitEffect.m_hitEffectPrefab = m_enemyHitEffectObject;
 
         GameObject bip01Head = Utils.FindTransform(bip01.transform, "Bip01 Head").gameObject;
 
         AttachRigidBody(bip01Head);
 
-        SphereCollider headCollider = bip01Head.AddComponent<SphereCollider>() as SphereCollider;
+        SphereCollider headCollider = bip01Head.AddComponent<SphereCollider>();
         headCollider.radius = 0.13f;
         headCollider.center = new Vector3(-0.0899999961f, 0, 0);
         headCollider.tag = "Enemy Head";
         headCollider.gameObject.layer = LayerMask.NameToLayer("Enemy");
 
-        targetBehaviour = bip01Head.AddComponent<EnemyTargetBehaviour>() as EnemyTargetBehaviour;
+        targetBehaviour = bip01Head.AddComponent<EnemyTargetBehaviour>();
         targetBehaviour.enemyBase = driver;
         targetBehaviour.bodyPart = HitParametersObject.BodyPart.Head;
 
-        hitEffect = bip01Head.AddComponent<HitEffect>() as HitEffect;
+        hitEffect = bip01Head.AddComponent<HitEffect>();
         hitEffect.m_hitEffectPrefab = m_enemyHitEffectObject;
     }
 
