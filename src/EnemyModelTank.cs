@@ -43,7 +43,7 @@ public class EnemyModelTank : EnemyModel
         // have an Animation component.
         m_tank.animation.playAutomatically = false;
 
-        AudioSource audioSource = model.AddComponent<AudioSource>() as AudioSource;
+        AudioSource audioSource = model.AddComponent<AudioSource>();
         audioSource.clip = EnemiesManager.Data.TankMoveSound;
         audioSource.minDistance = 1.0f;
         audioSource.maxDistance = 100;
@@ -92,20 +92,20 @@ public class EnemyModelTank : EnemyModel
         // The collider mesh is hidden and used only for hits. convex is set on the MeshCollider
         // because it shares the object with a Rigidbody.
         tankCollider.renderer.enabled = false;
-        MeshCollider collider = tankCollider.AddComponent<MeshCollider>() as MeshCollider;
+        MeshCollider collider = tankCollider.AddComponent<MeshCollider>();
         collider.convex = true;
         collider.tag = "Enemy";
         collider.gameObject.layer = LayerMask.NameToLayer("Enemy");
 
-        EnemyTargetBehaviour targetBehaviour = tankCollider.AddComponent<EnemyTargetBehaviour>() as EnemyTargetBehaviour;
+        EnemyTargetBehaviour targetBehaviour = tankCollider.AddComponent<EnemyTargetBehaviour>();
         targetBehaviour.bodyPart = HitParametersObject.BodyPart.Body;
         targetBehaviour.enemyBase = GetComponent<EnemyBehaviourTank>();
 
-        HitEffect hitEffect = tankCollider.AddComponent<HitEffect>() as HitEffect;
+        HitEffect hitEffect = tankCollider.AddComponent<HitEffect>();
         hitEffect.m_hitEffectPrefab = m_hitEffectObject;
 
         // Kinematic and gravity off, so the hull collider follows the animated model.
-        Rigidbody rgb = tankCollider.AddComponent<Rigidbody>() as Rigidbody;
+        Rigidbody rgb = tankCollider.AddComponent<Rigidbody>();
         rgb.isKinematic = true;
         rgb.useGravity = false;
 
@@ -119,19 +119,19 @@ public class EnemyModelTank : EnemyModel
         GameObject tankGunColldier = Utils.FindTransform(transform,"tank_tower_collider").gameObject;
 
         tankGunColldier.renderer.enabled = false;
-        MeshCollider collider = tankGunColldier.AddComponent<MeshCollider>() as MeshCollider;
+        MeshCollider collider = tankGunColldier.AddComponent<MeshCollider>();
         collider.convex = true;
         collider.tag = "Enemy";
         collider.gameObject.layer = LayerMask.NameToLayer("Enemy");
 
-        EnemyTargetBehaviour targetBehaviour = tankGunColldier.AddComponent<EnemyTargetBehaviour>() as EnemyTargetBehaviour;
+        EnemyTargetBehaviour targetBehaviour = tankGunColldier.AddComponent<EnemyTargetBehaviour>();
         targetBehaviour.bodyPart = HitParametersObject.BodyPart.Body;
         targetBehaviour.enemyBase = GetComponent<EnemyBehaviourTank>();
 
-        HitEffect hitEffect = tankGunColldier.AddComponent<HitEffect>() as HitEffect;
+        HitEffect hitEffect = tankGunColldier.AddComponent<HitEffect>();
         hitEffect.m_hitEffectPrefab = m_hitEffectObject;
 
-        Rigidbody rgb = tankGunColldier.AddComponent<Rigidbody>() as Rigidbody;
+        Rigidbody rgb = tankGunColldier.AddComponent<Rigidbody>();
         rgb.isKinematic = true;
         rgb.useGravity = false;
 
@@ -140,7 +140,7 @@ public class EnemyModelTank : EnemyModel
         m_tankGunDummyVert = Utils.FindTransform(transform, "ctrl_gun_vert").gameObject;
         m_tankFireDummy = Utils.FindTransform(transform, "fire_dummy").gameObject;
 
-        AudioSource barrelAudio = m_tankGunBarrel.AddComponent<AudioSource>() as AudioSource;
+        AudioSource barrelAudio = m_tankGunBarrel.AddComponent<AudioSource>();
         barrelAudio.clip = EnemiesManager.Data.TankShotSound;
         barrelAudio.minDistance = 1.0f;
         barrelAudio.maxDistance = 100;
@@ -150,7 +150,7 @@ public class EnemyModelTank : EnemyModel
 
         // The gun-turn sound loops and sits on the horizontal pivot. The shot sound plays once
         // from the barrel.
-        AudioSource gunAudio = m_tankGunDummyHoriz.AddComponent<AudioSource>() as AudioSource;
+        AudioSource gunAudio = m_tankGunDummyHoriz.AddComponent<AudioSource>();
         gunAudio.clip = EnemiesManager.Data.TankGunMoveSound;
         gunAudio.minDistance = 1.0f;
         gunAudio.maxDistance = 100;
@@ -165,7 +165,7 @@ public class EnemyModelTank : EnemyModel
         // A 270 degree yaw lines the flash prefab up with fire_dummy's forward. It is applied
         // after parenting and scaling, so it turns around the dummy's local up axis.
         muzzleFlashObject.transform.Rotate(Vector3.up,270);
-        m_muzzleFlash = muzzleFlashObject.AddComponent<MuzzleFlash>() as MuzzleFlash;
+        m_muzzleFlash = muzzleFlashObject.AddComponent<MuzzleFlash>();
     }
 
 
