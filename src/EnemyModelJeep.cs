@@ -44,7 +44,7 @@ public class EnemyModelJeep : EnemyModel
         // Exactly one driving mode is built. Throttle, steer and velocity accessors use m_jeepCar
         // or the jeep's rigidbody, so they only work when m_usePhysics is true.
         if (m_usePhysics)
-            CreateJeepPhycis();
+            CreateJeepPhysics();
         else
             CreateJeepControls();
     }
@@ -69,7 +69,7 @@ public class EnemyModelJeep : EnemyModel
     /// Physics mode: every wheel is wrapped in a steer column and the columns, not the wheel
     /// meshes, are handed to Car as its wheel transforms.
     /// </summary>
-    private void CreateJeepPhycis()
+    private void CreateJeepPhysics()
     {
         Transform frontWheelLTransform = Utils.FindTransform(transform, "Wheel_F_L");
         Transform frontWheelRTransform = Utils.FindTransform(transform, "Wheel_F_R");
