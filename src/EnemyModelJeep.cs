@@ -117,8 +117,8 @@ public class EnemyModelJeep : EnemyModel
     /// </summary>
     private void AttachRigidBody(GameObject gameObject)
     {
-        Rigidbody rgb = gameObject.AddComponent<Rigidbody>();
-        rgb.isKinematic = true;
+        Rigidbody body = gameObject.AddComponent<Rigidbody>();
+        body.isKinematic = true;
     }
 
     /// <summary>

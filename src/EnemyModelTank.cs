@@ -105,9 +105,9 @@ public class EnemyModelTank : EnemyModel
         hitEffect.m_hitEffectPrefab = m_hitEffectObject;
 
         // Kinematic and gravity off, so the hull collider follows the animated model.
-        Rigidbody rgb = tankCollider.AddComponent<Rigidbody>();
-        rgb.isKinematic = true;
-        rgb.useGravity = false;
+        Rigidbody body = tankCollider.AddComponent<Rigidbody>();
+        body.isKinematic = true;
+        body.useGravity = false;
 
         m_tankArmor = Utils.FindTransform(transform,"ctrl_armor").gameObject;
     }
@@ -131,9 +131,9 @@ public class EnemyModelTank : EnemyModel
         HitEffect hitEffect = tankGunColldier.AddComponent<HitEffect>();
         hitEffect.m_hitEffectPrefab = m_hitEffectObject;
 
-        Rigidbody rgb = tankGunColldier.AddComponent<Rigidbody>();
-        rgb.isKinematic = true;
-        rgb.useGravity = false;
+        Rigidbody body = tankGunColldier.AddComponent<Rigidbody>();
+        body.isKinematic = true;
+        body.useGravity = false;
 
         m_tankGunBarrel = Utils.FindTransform(transform,"ctrl_barrel").gameObject;
         m_tankGunDummyHoriz = Utils.FindTransform(transform, "ctrl_gun_horiz").gameObject;
