@@ -116,22 +116,22 @@ public class EnemyModelTank : EnemyModel
     {
         // The tower collider is set up the same way as the hull and routes to the same
         // EnemyBehaviourTank.
-        GameObject tankGunColldier = Utils.FindTransform(transform,"tank_tower_collider").gameObject;
+        GameObject tankGunCollider = Utils.FindTransform(transform,"tank_tower_collider").gameObject;
 
-        tankGunColldier.renderer.enabled = false;
-        MeshCollider collider = tankGunColldier.AddComponent<MeshCollider>();
+        tankGunCollider.renderer.enabled = false;
+        MeshCollider collider = tankGunCollider.AddComponent<MeshCollider>();
         collider.convex = true;
         collider.tag = "Enemy";
         collider.gameObject.layer = LayerMask.NameToLayer("Enemy");
 
-        EnemyTargetBehaviour targetBehaviour = tankGunColldier.AddComponent<EnemyTargetBehaviour>();
+        EnemyTargetBehaviour targetBehaviour = tankGunCollider.AddComponent<EnemyTargetBehaviour>();
         targetBehaviour.bodyPart = HitParametersObject.BodyPart.Body;
         targetBehaviour.enemyBase = GetComponent<EnemyBehaviourTank>();
 
-        HitEffect hitEffect = tankGunColldier.AddComponent<HitEffect>();
+        HitEffect hitEffect = tankGunCollider.AddComponent<HitEffect>();
         hitEffect.m_hitEffectPrefab = m_hitEffectObject;
 
-        Rigidbody body = tankGunColldier.AddComponent<Rigidbody>();
+        Rigidbody body = tankGunCollider.AddComponent<Rigidbody>();
         body.isKinematic = true;
         body.useGravity = false;
 
