@@ -224,8 +224,7 @@ public abstract class EnemyTypeData : ScriptableObject
 		XmlAttribute xmlAttribute = node.Attributes[attrName];
 		if (xmlAttribute != null)
 		{
-			string value = xmlAttribute.Value;
-			switch (value.ToLower())
+			switch (xmlAttribute.Value.ToLower())
 			{
 			case "1":
 			case "yes":
