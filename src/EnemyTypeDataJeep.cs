@@ -81,29 +81,29 @@ public class EnemyTypeDataJeep : EnemyTypeData
     protected override void InitComponents(GameObject enemy, EnemiesManager em)
     {
         enemy.AddComponent<EnemyInstanceJeep>();
-        EnemyBehaviourJeep eb = enemy.AddComponent<EnemyBehaviourJeep>();
+        EnemyBehaviourJeep behaviour = enemy.AddComponent<EnemyBehaviourJeep>();
         // The destroyed jeep stays on screen for 5 seconds after death. This value is fixed and is
         // not taken from the type data.
-        eb.m_layAfterDeathTime = 5;
-        EnemyModelJeep em_jeep = enemy.AddComponent<EnemyModelJeep>();
-        em_jeep.m_modelData = m_model;
-        em_jeep.m_jeepHitEffectObject = em.m_machineHitEffectPrefab;
-        em_jeep.m_enemyHitEffectObject = em.m_humanHitEffectPrefab;
-        em_jeep.m_burnJeepObject = em.m_jeepDestroyedPrefab;
-        em_jeep.m_muzzleSplashScale = m_muzzleSplashScale;
-        em_jeep.m_muzzleSplashTime = m_muzzleSplashTime;
-        em_jeep.m_shooterShotSound = EnemiesManager.Data.ShotSound;
+        behaviour.m_layAfterDeathTime = 5;
+        EnemyModelJeep jeepModel = enemy.AddComponent<EnemyModelJeep>();
+        jeepModel.m_modelData = m_model;
+        jeepModel.m_jeepHitEffectObject = em.m_machineHitEffectPrefab;
+        jeepModel.m_enemyHitEffectObject = em.m_humanHitEffectPrefab;
+        jeepModel.m_burnJeepObject = em.m_jeepDestroyedPrefab;
+        jeepModel.m_muzzleSplashScale = m_muzzleSplashScale;
+        jeepModel.m_muzzleSplashTime = m_muzzleSplashTime;
+        jeepModel.m_shooterShotSound = EnemiesManager.Data.ShotSound;
 
-        AudioSource au = enemy.AddComponent<AudioSource>();
-        au.clip = EnemiesManager.Data.VehicleSound;
-        au.minDistance = 1;
-        au.maxDistance = 60;
+        AudioSource audioSource = enemy.AddComponent<AudioSource>();
+        audioSource.clip = EnemiesManager.Data.VehicleSound;
+        audioSource.minDistance = 1;
+        audioSource.maxDistance = 60;
         // With linear rolloff the engine sound fades from full volume at 1 unit to silence at 60
         // units.
-        au.rolloffMode = AudioRolloffMode.Linear;
-        au.playOnAwake = false;
-        au.bypassEffects = true;
-        au.loop = true;
+        audioSource.rolloffMode = AudioRolloffMode.Linear;
+        audioSource.playOnAwake = false;
+        audioSource.bypassEffects = true;
+        audioSource.loop = true;
     }
     
     protected override void AppendFromXML(XmlNode node)

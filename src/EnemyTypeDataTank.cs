@@ -52,13 +52,13 @@ public class EnemyTypeDataTank : EnemyTypeData
     protected override void InitComponents(GameObject enemy, EnemiesManager em)
     {
         enemy.AddComponent<EnemyInstanceTank>();
-        EnemyBehaviourTank eb = enemy.AddComponent<EnemyBehaviourTank>();
-        eb.m_layAfterDeathTime = 5;
-        EnemyModelTank em_tank = enemy.AddComponent<EnemyModelTank>();
-        em_tank.m_modelData = m_model;
-        em_tank.m_hitEffectObject = em.m_machineHitEffectPrefab;
-        em_tank.m_destroyedTank = em.m_tankDestroyedPrefab;
-        em_tank.m_muzzleFlashScale = m_muzzleSplashScale;
+        EnemyBehaviourTank behaviour = enemy.AddComponent<EnemyBehaviourTank>();
+        behaviour.m_layAfterDeathTime = 5;
+        EnemyModelTank tankModel = enemy.AddComponent<EnemyModelTank>();
+        tankModel.m_modelData = m_model;
+        tankModel.m_hitEffectObject = em.m_machineHitEffectPrefab;
+        tankModel.m_destroyedTank = em.m_tankDestroyedPrefab;
+        tankModel.m_muzzleFlashScale = m_muzzleSplashScale;
     }
     
     /// <summary>
