@@ -157,7 +157,7 @@ public class NavigationNode : MonoBehaviour
 		m_linkedNodeDistances = new float[ m_linkedNodes.Count ];
 		int i = 0;
 		foreach ( NavigationNode n in m_linkedNodes )
-			m_linkedNodeDistances[ i++ ] = SqrMagToNode( n );
+			m_linkedNodeDistances[ i++ ] = DistanceToNode( n );
 	}
 	
 	public void Start()
@@ -168,7 +168,7 @@ public class NavigationNode : MonoBehaviour
 	/// <summary>
 	/// Returns the plain distance, not its square, so path costs add up in world units.
 	/// </summary>
-	public float SqrMagToNode( NavigationNode node )
+	public float DistanceToNode( NavigationNode node )
 	{
 		return Vector3.Magnitude( transform.position - node.transform.position);
 	}

@@ -178,7 +178,7 @@ public class NavigationPath : BasePath
 		
 		nodeStart.m_passedDistance = 0.0f;
 		// Finish distance is straight line, so the total is travelled plus remaining.
-		nodeStart.m_distanceToFinish = nodeStart.SqrMagToNode( nodeFinish );
+		nodeStart.m_distanceToFinish = nodeStart.DistanceToNode( nodeFinish );
 		nodeStart.m_euristic = nodeStart.m_passedDistance + nodeStart.m_distanceToFinish;
 		
 		List<NavigationNode> opened = new List<NavigationNode>();
@@ -206,7 +206,7 @@ public class NavigationPath : BasePath
 				}
 				
 				ln.m_passedDistance = curNode.m_passedDistance + curNode.m_linkedNodeDistances[ i ];
-				ln.m_distanceToFinish = ln.SqrMagToNode( nodeFinish );
+				ln.m_distanceToFinish = ln.DistanceToNode( nodeFinish );
 				ln.m_euristic = ln.m_passedDistance + ln.m_distanceToFinish;
 				
 				int j = 0;
