@@ -124,13 +124,13 @@ public class NavigationNode : MonoBehaviour
 		// Forces cover regardless of the nearby cover objects.
 		if (m_alwaysCover) return true;
 		
-		foreach (GameObject ngo in m_nodeCovers)
+		foreach (GameObject coverObject in m_nodeCovers)
 		{
 			// Destroyed covers remain in the list as null entries and are skipped.
-			if (ngo == null) continue;
+			if (coverObject == null) continue;
 			
-			EnemyCover c = ngo.GetComponent<EnemyCover>();
-            if (c != null && !c.Exploded)
+			EnemyCover cover = coverObject.GetComponent<EnemyCover>();
+            if (cover != null && !cover.Exploded)
                 return true;
 		}
 		
