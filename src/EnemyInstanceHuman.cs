@@ -88,7 +88,7 @@ public class EnemyInstanceHuman : EnemyInstance
 	public override bool TryToPlace()
 	{
 		Vector3 position = PlayerBehaviour.m_Instance.transform.position;
-		this.m_spawnNode = NavigationPath.GetFarestNode(this.m_navigationPath.GetUnoccupiedSpawnNodes(), position);
+		this.m_spawnNode = NavigationPath.GetFarthestNode(this.m_navigationPath.GetUnoccupiedSpawnNodes(), position);
 		List<NavigationNode> nodes = null;
 		EnemyTypeData.ThreatStatusType threatStatus = this.m_enemyType.ThreatStatus;
 		// Spies take fire nodes without a known distance; every other status keeps only fire nodes

@@ -87,19 +87,19 @@ public class NavigationPath : BasePath
 		
 	}
 	
-	private List<NavigationNode> FilterUnnocupiedNodes( List<NavigationNode> nodes )
+	private List<NavigationNode> FilterUnoccupiedNodes( List<NavigationNode> nodes )
 	{
 		return nodes.FindAll(node => !node.IsOccupied() );
 	}
 	
 	public List<NavigationNode> GetUnoccupiedSpawnNodes()
 	{
-		return FilterUnnocupiedNodes( m_spawnNodes );
+		return FilterUnoccupiedNodes( m_spawnNodes );
 	}
 	
 	public List<NavigationNode> GetUnoccupiedFireNodes()
 	{
-		return FilterUnnocupiedNodes( m_fireNodes );
+		return FilterUnoccupiedNodes( m_fireNodes );
 	}
 
 	public static List<NavigationNode> FilterUnknownDistanceNodes( List<NavigationNode> nodes )
@@ -117,7 +117,7 @@ public class NavigationPath : BasePath
 							|| node.m_nodeDistanceType == nodeDistanceType );
 	}
 	
-	public static NavigationNode GetFarestNode( List<NavigationNode> nodes, Vector3 posFrom )
+	public static NavigationNode GetFarthestNode( List<NavigationNode> nodes, Vector3 posFrom )
 	{
 		float maxDist = float.NegativeInfinity;
 		NavigationNode maxNode = null;
