@@ -351,15 +351,15 @@ public class NavigationPath : BasePath
 	{
 		// Counts child nodes now rather than the list cached in Awake.
 		NavigationNode[] nodes = GetComponentsInChildren<NavigationNode>();
-		int T = 0;
+		int count = 0;
 		
 		foreach (NavigationNode n in nodes)
 		{
 			if (n.m_nodeType == NavigationNode.NodeType.Fire)
-				T++;
+				count++;
 		}
 		
-		return T;
+		return count;
 	}
 
 	#endregion
