@@ -90,10 +90,9 @@ public class EnemyInstanceHuman : EnemyInstance
 		Vector3 position = PlayerBehaviour.m_Instance.transform.position;
 		this.m_spawnNode = NavigationPath.GetFarthestNode(this.m_navigationPath.GetUnoccupiedSpawnNodes(), position);
 		List<NavigationNode> nodes = null;
-		EnemyTypeData.ThreatStatusType threatStatus = this.m_enemyType.ThreatStatus;
 		// Spies take fire nodes without a known distance; every other status keeps only fire nodes
 		// that match the type's target distance.
-		if (threatStatus != EnemyTypeData.ThreatStatusType.Spy)
+		if (this.m_enemyType.ThreatStatus != EnemyTypeData.ThreatStatusType.Spy)
 		{
 			nodes = NavigationPath.FilterNodesByDistance(this.m_navigationPath.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
 		}

@@ -257,8 +257,7 @@ public class EnemyInstanceJeep : EnemyInstance
 
 	public void OnPathEnd()
 	{
-		EnemyTypeData.ThreatStatusType threatStatus = this.m_enemyType.ThreatStatus;
-		if (threatStatus == EnemyTypeData.ThreatStatusType.Spy)
+		if (this.m_enemyType.ThreatStatus == EnemyTypeData.ThreatStatusType.Spy)
 		{
 			GameplayManager.m_Instance.ProcessGameEvent(GameplayManager.GameEvent.CaravanReachedEnd);
 		}
