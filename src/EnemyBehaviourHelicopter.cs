@@ -230,10 +230,10 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
     /// </summary>
     public bool CanSeePlayer(Vector3 helicopterPosition)
     {
-        Vector3 from = m_playerTargetTransform.position;
-        Vector3 to = helicopterPosition;
+        Vector3 target = m_playerTargetTransform.position;
+        Vector3 origin = helicopterPosition;
         RaycastHit res;
-        bool hit = Physics.Raycast(to, from - to, out res, Mathf.Infinity, m_collisionGeometryMask | m_playerLayerMask);
+        bool hit = Physics.Raycast(origin, target - origin, out res, Mathf.Infinity, m_collisionGeometryMask | m_playerLayerMask);
         if (hit && res.collider.gameObject.layer == m_playerLayer)
             return true;
         return false;
