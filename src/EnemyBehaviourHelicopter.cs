@@ -52,9 +52,9 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
     Transform m_playerTargetTransform;
     
     int m_collisionGeometryMask;
-    int m_playerMask;
+    int m_playerLayer;
     int m_playerLayerMask;
-    int m_splashesMask;
+    int m_splashesLayer;
     int m_splashesLayerMask;
     
     HitParametersObject m_hitParams;
@@ -119,10 +119,10 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
         // Collision Geometry and Player are combined into ray masks, so walls can block line of
         // sight to the player.
         m_collisionGeometryMask = 1 << LayerMask.NameToLayer("Collision Geometry");
-        m_playerMask = LayerMask.NameToLayer("Player");
-        m_playerLayerMask = 1 << m_playerMask;
-        m_splashesMask = LayerMask.NameToLayer("Splashes Collision Geometry");
-        m_splashesLayerMask = 1 << m_splashesMask;
+        m_playerLayer = LayerMask.NameToLayer("Player");
+        m_playerLayerMask = 1 << m_playerLayer;
+        m_splashesLayer = LayerMask.NameToLayer("Splashes Collision Geometry");
+        m_splashesLayerMask = 1 << m_splashesLayer;
         m_hitParams = ScriptableObject.CreateInstance<HitParametersObject>();
     }
     
@@ -230,11 +230,11 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
     /// </summary>
     public bool CanSeePlayer(Vector3 helicopterPosition)
     {
-        Vector3 from = m_playerTargetTransform.position;
-        Vector3 to = helicopterPosition;
+        Vector3 target = m_playerTargetTransform.position;
+        Vector3 origin = helicopterPosition;
         RaycastHit res;
-        bool hit = Physics.Raycast(to, from - to, out res, Mathf.Infinity, m_collisionGeometryMask | m_playerLayerMask);
-        if (hit && res.collider.gameObject.layer == m_playerMask)
+        bool hit = Physics.Raycast(origin, target - origin, out res, Mathf.Infinity, m_collisionGeometryMask | m_playerLayerMask);
+        if (hit && res.collider.gameObject.layer == m_playerLayer)
             return true;
         return false;
     }
@@ -326,7 +326,7 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
             m_hitParams.m_hit = res;
 
             // process hit
-            if (res.collider.gameObject.layer == m_splashesMask)
+            if (res.collider.gameObject.layer == m_splashesLayer)
             {
                 m_hitParams.m_hit.transform.SendMessage("onHit", m_hitParams, SendMessageOptions.DontRequireReceiver);
             }
@@ -464,19 +464,19 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
     {
         if (Dead)
             return;
-        bool dts = false;
+        bool damaged = false;
         if (hitParams.m_bodyPart == HitParametersObject.BodyPart.Body)
         {
             if (hitParams.m_weaponType == WeaponParameters.WeaponType.Launcher)
             {
                 m_health -= hitParams.m_damage;
-                dts = true;
+                damaged = true;
             }
         }
         else
         {
             m_health -= hitParams.m_damage;
-            dts = true;
+            damaged = true;
         }
         if (m_health <= 0)
         {
@@ -514,7 +514,7 @@ public class EnemyBehaviourHelicopter : EnemyBehaviour, IEnemyTarget
 
             DoDeath();
         }
-        if (Debug.isDebugBuild && dts && SessionData.instance.missionType != MissionData.Type.Arcade)
+        if (Debug.isDebugBuild && damaged && SessionData.instance.missionType != MissionData.Type.Arcade)
         {
             Utils.ShowEnemiesValue(transform.position, hitParams.m_damage);
         }

@@ -38,7 +38,7 @@ public class EnemyInstanceHuman : EnemyInstance
 
 	private EnemyTypeDataHuman m_enemyType;
 
-	private NavigationPath m_navigationMesh;
+	private NavigationPath m_navigationPath;
 
 	private EnemyBehaviourHuman m_behaviour;
 
@@ -60,7 +60,7 @@ public class EnemyInstanceHuman : EnemyInstance
 
 	protected override void SetPath(BasePath path)
 	{
-		this.m_navigationMesh = (path as NavigationPath);
+		this.m_navigationPath = (path as NavigationPath);
 	}
 
 	private void Awake()
@@ -88,18 +88,17 @@ public class EnemyInstanceHuman : EnemyInstance
 	public override bool TryToPlace()
 	{
 		Vector3 position = PlayerBehaviour.m_Instance.transform.position;
-		this.m_spawnNode = NavigationPath.GetFarestNode(this.m_navigationMesh.GetUnoccupiedSpawnNodes(), position);
+		this.m_spawnNode = NavigationPath.GetFarthestNode(this.m_navigationPath.GetUnoccupiedSpawnNodes(), position);
 		List<NavigationNode> nodes = null;
-		EnemyTypeData.ThreatStatusType threatStatus = this.m_enemyType.ThreatStatus;
 		// Spies take fire nodes without a known distance; every other status keeps only fire nodes
 		// that match the type's target distance.
-		if (threatStatus != EnemyTypeData.ThreatStatusType.Spy)
+		if (this.m_enemyType.ThreatStatus != EnemyTypeData.ThreatStatusType.Spy)
 		{
-			nodes = NavigationPath.FilterNodesByDistance(this.m_navigationMesh.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
+			nodes = NavigationPath.FilterNodesByDistance(this.m_navigationPath.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
 		}
 		else
 		{
-			nodes = NavigationPath.FilterUnknownDistanceNodes(this.m_navigationMesh.GetUnoccupiedFireNodes());
+			nodes = NavigationPath.FilterUnknownDistanceNodes(this.m_navigationPath.GetUnoccupiedFireNodes());
 		}
 		this.m_fireNode = NavigationPath.GetClosestNode(nodes, position);
 		if (!this.m_spawnNode || !this.m_fireNode)
@@ -188,7 +187,7 @@ public class EnemyInstanceHuman : EnemyInstance
 	/// </summary>
 	private void Attack()
 	{
-		this.m_movingPath = this.m_navigationMesh.GetPath(this.m_spawnNode, this.m_fireNode);
+		this.m_movingPath = this.m_navigationPath.GetPath(this.m_spawnNode, this.m_fireNode);
 		this.m_targetNodeID = 1;
 		this.m_targetNode = this.m_movingPath[this.m_targetNodeID];
 		this.SetWalkState(EnemyInstanceHuman.WalkState.Moving);
@@ -281,10 +280,10 @@ public class EnemyInstanceHuman : EnemyInstance
 			break;
 		case EnemyInstanceHuman.WalkState.Moving:
 		{
-			float num = Vector3.SqrMagnitude(this.m_transform.position - this.m_targetNode.transform.position);
+			float distanceToTarget = Vector3.SqrMagnitude(this.m_transform.position - this.m_targetNode.transform.position);
 			// Counts as arrived when within about 0.32 units (squared distance 0.1) or when the
 			// distance starts growing, which stops an overshoot from running away from the node.
-			if (num < 0.1f || num > this.m_prevDistanceToTarget)
+			if (distanceToTarget < 0.1f || distanceToTarget > this.m_prevDistanceToTarget)
 			{
 				if (this.m_targetNodeID == this.m_movingPath.Count - 1)
 				{
@@ -299,7 +298,7 @@ public class EnemyInstanceHuman : EnemyInstance
 			}
 			else
 			{
-				this.m_prevDistanceToTarget = num;
+				this.m_prevDistanceToTarget = distanceToTarget;
 			}
 			break;
 		}
@@ -349,18 +348,18 @@ public class EnemyInstanceHuman : EnemyInstance
 			return false;
 		}
 		NavigationNode navigationNode = null;
-		List<NavigationNode> list = NavigationPath.FilterNodesByDistance(this.m_navigationMesh.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
+		List<NavigationNode> candidates = NavigationPath.FilterNodesByDistance(this.m_navigationPath.GetUnoccupiedFireNodes(), this.m_enemyType.TargetDistance);
 		if (this.m_enemyType.AllowCovers)
 		{
-			List<NavigationNode> list2 = list.FindAll((NavigationNode node) => node.HaveCover());
-			if (list2.Count > 0)
+			List<NavigationNode> coverCandidates = candidates.FindAll((NavigationNode node) => node.HaveCover());
+			if (coverCandidates.Count > 0)
 			{
-				navigationNode = list2[UnityEngine.Random.Range(0, list2.Count)];
+				navigationNode = coverCandidates[UnityEngine.Random.Range(0, coverCandidates.Count)];
 			}
 		}
-		if (navigationNode == null && list.Count > 0)
+		if (navigationNode == null && candidates.Count > 0)
 		{
-			navigationNode = list[UnityEngine.Random.Range(0, list.Count)];
+			navigationNode = candidates[UnityEngine.Random.Range(0, candidates.Count)];
 		}
 		if (navigationNode == null)
 		{
@@ -374,7 +373,7 @@ public class EnemyInstanceHuman : EnemyInstance
 		this.m_fireNode.RemoveOccupant(this);
 		navigationNode.AddOccupant(this);
 		this.m_fireNode = navigationNode;
-		this.m_movingPath = this.m_navigationMesh.GetPath(targetNode, navigationNode);
+		this.m_movingPath = this.m_navigationPath.GetPath(targetNode, navigationNode);
 		this.m_targetNodeID = 1;
 		this.m_targetNode = this.m_movingPath[this.m_targetNodeID];
 		this.SetWalkState(EnemyInstanceHuman.WalkState.Moving);
@@ -384,11 +383,11 @@ public class EnemyInstanceHuman : EnemyInstance
 	private void SetPositionTweak(Vector3 targetPos)
 	{
 		this.m_tweakTarget = targetPos;
-		Vector3 a = this.m_tweakTarget - this.m_transform.position;
+		Vector3 offset = this.m_tweakTarget - this.m_transform.position;
 		// Speed is chosen so the offset is covered in 0.5 seconds, for example a 1 unit gap moves
 		// at 2 units per second.
-		this.m_tweakSpeed = a / 0.5f;
-		this.m_tweakTimeLeft = 0.5f;
+		this.m_tweakSpeed = offset / TWEAK_TIME;
+		this.m_tweakTimeLeft = TWEAK_TIME;
 	}
 
 	private void UpdateTweak()

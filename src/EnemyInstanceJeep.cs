@@ -29,7 +29,7 @@ public class EnemyInstanceJeep : EnemyInstance
 
 	private EnemyTypeDataJeep m_enemyType;
 
-	private NavigationPath m_navigationMesh;
+	private NavigationPath m_navigationPath;
 
 	private GameObject m_splineRoot;
 
@@ -61,7 +61,7 @@ public class EnemyInstanceJeep : EnemyInstance
 
 	protected override void SetPath(BasePath path)
 	{
-		this.m_navigationMesh = (path as NavigationPath);
+		this.m_navigationPath = (path as NavigationPath);
 	}
 
 	public override bool Firing()
@@ -94,10 +94,9 @@ public class EnemyInstanceJeep : EnemyInstance
 			this.m_splineRoot = new GameObject("JeepSplinePath" + this.m_numberJeepPath.ToString());
 			for (int i = 0; i < path.Length; i++)
 			{
-				string name = i.ToString();
-				GameObject gameObject = new GameObject("Node" + name);
-				gameObject.transform.position = path[i];
-				gameObject.transform.parent = this.m_splineRoot.transform;
+				GameObject splineNode = new GameObject("Node" + i.ToString());
+				splineNode.transform.position = path[i];
+				splineNode.transform.parent = this.m_splineRoot.transform;
 			}
 			this.m_splineController.SplineRoot = this.m_splineRoot;
 			this.m_splineController.Duration = this.m_enemyType.m_jeepDrivingTime;
@@ -115,35 +114,35 @@ public class EnemyInstanceJeep : EnemyInstance
 	private void GetJeepPath()
 	{
 		this.m_loopPath = false;
-		List<Vector3> list = new List<Vector3>();
-		int num = this.m_navigationMesh.Nodes.Count;
+		List<Vector3> points = new List<Vector3>();
+		int stepsLeft = this.m_navigationPath.Nodes.Count;
 		NavigationNode randomSpawnNode = this.m_spawnNode;
-		NavigationNode navigationNode = randomSpawnNode;
-		NavigationNode navigationNode2 = randomSpawnNode;
-		NavigationNode navigationNode3 = randomSpawnNode;
-		list.Add(randomSpawnNode.transform.position);
-		while (num > 0 && navigationNode.LinkedNodes.Count > 0)
+		NavigationNode currentNode = randomSpawnNode;
+		NavigationNode previousNode = randomSpawnNode;
+		NavigationNode nextNode = randomSpawnNode;
+		points.Add(randomSpawnNode.transform.position);
+		while (stepsLeft > 0 && currentNode.LinkedNodes.Count > 0)
 		{
-			navigationNode3 = navigationNode.LinkedNodes[0];
-			if (navigationNode3 == navigationNode2 && navigationNode.LinkedNodes.Count > 1)
+			nextNode = currentNode.LinkedNodes[0];
+			if (nextNode == previousNode && currentNode.LinkedNodes.Count > 1)
 			{
-				navigationNode3 = navigationNode.LinkedNodes[1];
+				nextNode = currentNode.LinkedNodes[1];
 			}
 			// The last step of the walk adds no point, so the route has at most as many points as
 			// there are nodes.
-			if (num > 1)
+			if (stepsLeft > 1)
 			{
-				list.Add(navigationNode3.transform.position);
+				points.Add(nextNode.transform.position);
 			}
-			if (navigationNode3 == randomSpawnNode)
+			if (nextNode == randomSpawnNode)
 			{
 				this.m_loopPath = true;
 			}
-			navigationNode2 = navigationNode;
-			navigationNode = navigationNode3;
-			num--;
+			previousNode = currentNode;
+			currentNode = nextNode;
+			stepsLeft--;
 		}
-		this.m_jeepPath = list.ToArray();
+		this.m_jeepPath = points.ToArray();
 	}
 
 	private void DestroyJeepPath()
@@ -201,7 +200,7 @@ public class EnemyInstanceJeep : EnemyInstance
 
 	public override bool TryToPlace()
 	{
-		this.m_spawnNode = this.m_navigationMesh.GetRandomSpawnNode();
+		this.m_spawnNode = this.m_navigationPath.GetRandomSpawnNode();
 		return true;
 	}
 
@@ -258,8 +257,7 @@ public class EnemyInstanceJeep : EnemyInstance
 
 	public void OnPathEnd()
 	{
-		EnemyTypeData.ThreatStatusType threatStatus = this.m_enemyType.ThreatStatus;
-		if (threatStatus == EnemyTypeData.ThreatStatusType.Spy)
+		if (this.m_enemyType.ThreatStatus == EnemyTypeData.ThreatStatusType.Spy)
 		{
 			GameplayManager.m_Instance.ProcessGameEvent(GameplayManager.GameEvent.CaravanReachedEnd);
 		}

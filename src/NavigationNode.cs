@@ -124,13 +124,13 @@ public class NavigationNode : MonoBehaviour
 		// Forces cover regardless of the nearby cover objects.
 		if (m_alwaysCover) return true;
 		
-		foreach (GameObject ngo in m_nodeCovers)
+		foreach (GameObject coverObject in m_nodeCovers)
 		{
 			// Destroyed covers remain in the list as null entries and are skipped.
-			if (ngo == null) continue;
+			if (coverObject == null) continue;
 			
-			EnemyCover c = ngo.GetComponent<EnemyCover>();
-            if (c != null && !c.Exploded)
+			EnemyCover cover = coverObject.GetComponent<EnemyCover>();
+            if (cover != null && !cover.Exploded)
                 return true;
 		}
 		
@@ -157,7 +157,7 @@ public class NavigationNode : MonoBehaviour
 		m_linkedNodeDistances = new float[ m_linkedNodes.Count ];
 		int i = 0;
 		foreach ( NavigationNode n in m_linkedNodes )
-			m_linkedNodeDistances[ i++ ] = SqrMagToNode( n );
+			m_linkedNodeDistances[ i++ ] = DistanceToNode( n );
 	}
 	
 	public void Start()
@@ -168,7 +168,7 @@ public class NavigationNode : MonoBehaviour
 	/// <summary>
 	/// Returns the plain distance, not its square, so path costs add up in world units.
 	/// </summary>
-	public float SqrMagToNode( NavigationNode node )
+	public float DistanceToNode( NavigationNode node )
 	{
 		return Vector3.Magnitude( transform.position - node.transform.position);
 	}

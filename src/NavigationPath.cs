@@ -87,19 +87,19 @@ public class NavigationPath : BasePath
 		
 	}
 	
-	private List<NavigationNode> FilterUnnocupiedNodes( List<NavigationNode> nodes )
+	private List<NavigationNode> FilterUnoccupiedNodes( List<NavigationNode> nodes )
 	{
 		return nodes.FindAll(node => !node.IsOccupied() );
 	}
 	
 	public List<NavigationNode> GetUnoccupiedSpawnNodes()
 	{
-		return FilterUnnocupiedNodes( m_spawnNodes );
+		return FilterUnoccupiedNodes( m_spawnNodes );
 	}
 	
 	public List<NavigationNode> GetUnoccupiedFireNodes()
 	{
-		return FilterUnnocupiedNodes( m_fireNodes );
+		return FilterUnoccupiedNodes( m_fireNodes );
 	}
 
 	public static List<NavigationNode> FilterUnknownDistanceNodes( List<NavigationNode> nodes )
@@ -117,7 +117,7 @@ public class NavigationPath : BasePath
 							|| node.m_nodeDistanceType == nodeDistanceType );
 	}
 	
-	public static NavigationNode GetFarestNode( List<NavigationNode> nodes, Vector3 posFrom )
+	public static NavigationNode GetFarthestNode( List<NavigationNode> nodes, Vector3 posFrom )
 	{
 		float maxDist = float.NegativeInfinity;
 		NavigationNode maxNode = null;
@@ -178,7 +178,7 @@ public class NavigationPath : BasePath
 		
 		nodeStart.m_passedDistance = 0.0f;
 		// Finish distance is straight line, so the total is travelled plus remaining.
-		nodeStart.m_distanceToFinish = nodeStart.SqrMagToNode( nodeFinish );
+		nodeStart.m_distanceToFinish = nodeStart.DistanceToNode( nodeFinish );
 		nodeStart.m_euristic = nodeStart.m_passedDistance + nodeStart.m_distanceToFinish;
 		
 		List<NavigationNode> opened = new List<NavigationNode>();
@@ -206,7 +206,7 @@ public class NavigationPath : BasePath
 				}
 				
 				ln.m_passedDistance = curNode.m_passedDistance + curNode.m_linkedNodeDistances[ i ];
-				ln.m_distanceToFinish = ln.SqrMagToNode( nodeFinish );
+				ln.m_distanceToFinish = ln.DistanceToNode( nodeFinish );
 				ln.m_euristic = ln.m_passedDistance + ln.m_distanceToFinish;
 				
 				int j = 0;
@@ -351,15 +351,15 @@ public class NavigationPath : BasePath
 	{
 		// Counts child nodes now rather than the list cached in Awake.
 		NavigationNode[] nodes = GetComponentsInChildren<NavigationNode>();
-		int T = 0;
+		int count = 0;
 		
 		foreach (NavigationNode n in nodes)
 		{
 			if (n.m_nodeType == NavigationNode.NodeType.Fire)
-				T++;
+				count++;
 		}
 		
-		return T;
+		return count;
 	}
 
 	#endregion
