@@ -10,7 +10,7 @@ public class BulletTrail : MonoBehaviour
 
     void Awake()
     {
-        m_lineRenderer = gameObject.GetComponent<LineRenderer>() as LineRenderer;
+        m_lineRenderer = gameObject.GetComponent<LineRenderer>();
     }
 
 

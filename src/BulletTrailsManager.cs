@@ -114,7 +114,7 @@ public class BulletTrailsManager : MonoBehaviour
             {
                 GameObject trail = (GameObject)Instantiate(m_trailsPrefabs[i]);
                 trail.transform.parent = trailsRoot.transform;
-                m_trailGroups[i].Add((BulletTrail)trail.GetComponent<BulletTrail>());
+                m_trailGroups[i].Add(trail.GetComponent<BulletTrail>());
                 // Deactivated after creation; inactive means free.
                 trail.active = false;
             }

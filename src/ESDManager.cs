@@ -258,7 +258,7 @@ public class ESDManager : MonoBehaviour
 				case "medkit":
 					
 					PlayerBehaviour.m_Instance.currentHealth = Config.commonSettings.PlayerHealth;				
-					hideImageTime = (float) Random.Range(m_minDisappearTime, m_maxDisappearTime);
+					hideImageTime = Random.Range(m_minDisappearTime, m_maxDisappearTime);
 					StartCoroutine(WaitAndHidePowerupImage(hideImageTime));					
 					
 					powerupImage = "";
@@ -269,7 +269,7 @@ public class ESDManager : MonoBehaviour
 					
 					if (!FakeStrike.IsActive) {
 						FakeStrike.StartStrike(null);
-						hideImageTime = (float) Random.Range(m_minDisappearTime, m_maxDisappearTime);
+						hideImageTime = Random.Range(m_minDisappearTime, m_maxDisappearTime);
 						StartCoroutine(WaitAndHidePowerupImage(hideImageTime));				
 					}
 					else {

@@ -72,9 +72,9 @@ public class HUD_MessageManager : MonoBehaviour
 
 	void Update ()
 	{	
-		UpdateMessages(m_messagesHighPriority, (SpriteText)m_messageHighText, false);
-		UpdateMessages(m_messagesMediumPriority, (SpriteText)m_messageMediumText, true);
-		UpdateMessages(m_messagesLowPriority, (SpriteText)m_messageLowText, true);
+		UpdateMessages(m_messagesHighPriority, m_messageHighText, false);
+		UpdateMessages(m_messagesMediumPriority, m_messageMediumText, true);
+		UpdateMessages(m_messagesLowPriority, m_messageLowText, true);
 		
 		UpdatePointedMessages();
 	}
@@ -272,7 +272,7 @@ public class HUD_MessageManager : MonoBehaviour
 					
                     int imageWidth = texture.width;
                     int imageHeight = texture.height;
-                    SimpleSprite imageSprite = (SimpleSprite)message.transform.FindChild("image").GetComponent<SimpleSprite>();
+                    SimpleSprite imageSprite = message.transform.FindChild("image").GetComponent<SimpleSprite>();
                     imageSprite.renderer.material.mainTexture = texture;
                     imageSprite.SetUVs(new Rect(0, 0, 1, 1));
                     imageSprite.SetSize(imageWidth, imageHeight);
@@ -285,7 +285,7 @@ public class HUD_MessageManager : MonoBehaviour
 			}
 			else
 			{
-                SimpleSprite imageSprite = (SimpleSprite)message.transform.FindChild("image").GetComponent<SimpleSprite>();
+                SimpleSprite imageSprite = message.transform.FindChild("image").GetComponent<SimpleSprite>();
                 imageSprite.renderer.enabled = false;
 			}
 			

@@ -763,7 +763,7 @@ public class PlayerBehaviour : MonoBehaviour
 			
 			if(m_armorHP > 0)
 			{
-				GameStatistics.addValue("armor_damage", (int)Mathf.RoundToInt(Mathf.Min(m_armorHP, damage)));
+				GameStatistics.addValue("armor_damage", Mathf.RoundToInt(Mathf.Min(m_armorHP, damage)));
 			}
 			
 			// Armour takes damage first, and only the overflow reaches health. Example: armour 5

@@ -86,7 +86,7 @@ public class PlayerModelBehaviour : MonoBehaviour
     void CreateColliders()
     {
         var headTransform = Utils.FindTransform(transform, "Bip01 Head");
-        if ((bool)headTransform)
+        if (headTransform)
         {
             headTransform.gameObject.AddComponent<CapsuleCollider>();
             var headCollider = headTransform.GetComponent("CapsuleCollider") as CapsuleCollider;
@@ -111,7 +111,7 @@ public class PlayerModelBehaviour : MonoBehaviour
             headTransform.gameObject.layer = playerLayer;
         }
         var bodyTransform = Utils.FindTransform(transform, "Bip01 Spine2");
-        if ((bool)bodyTransform)
+        if (bodyTransform)
         {
             bodyTransform.gameObject.AddComponent<CapsuleCollider>();
             var bodyCollider = bodyTransform.GetComponent("CapsuleCollider") as CapsuleCollider;
@@ -154,7 +154,7 @@ public class PlayerModelBehaviour : MonoBehaviour
         m_reloadTimeLeft = 0.0f;
         AttachOutfitItems();
         var simLighted = GetComponent<SimLighted>();
-        if ((bool)simLighted) simLighted.Init(model.transform);
+        if (simLighted) simLighted.Init(model.transform);
         
     }
 

@@ -28,9 +28,9 @@ public class WeaponsHelper : ScriptableObject
 	{
 		for(int i=0;i<(int)EPartType.PARTS_COUNT;i++)
 		{
-			if (partTypeToString((EPartType)(int)i).Equals(strType))
+			if (partTypeToString((EPartType)i).Equals(strType))
 			{
-				return (EPartType)(int)i;
+				return (EPartType)i;
 			}
 		}
 		return EPartType.NONE;
