@@ -106,7 +106,7 @@ public class WeaponBehaviour : MonoBehaviour {
         // Scales by the constant 100, so a 30-round clip holding 15 bullets gives 100 * 15 / 30 =
         // 50. This is integer division before the float return, so 7 of 30 gives 23, not 23.33. A
         // clip size of zero throws.
-        return MAX_TRAJECTORY_POINTS_COUNT * GetBullets() / GetClipSize();
+        return 100 * GetBullets() / GetClipSize();
     }
 
     public Transform getHandDummy()
