@@ -134,13 +134,11 @@ public class ESDManager : MonoBehaviour
 	{
 		Assert.Test(m_dropPoints != null && m_dropPoints.Length > 0, "No drop points!");
 		
-		int i = 0;
-		
         if (CanDropBox()) 
 		{
 			Debug.Log("Available 1 drop points at least");
 			
-            int dropPointIndex = Random.Range(i, m_dropPoints.Length);
+            int dropPointIndex = Random.Range(0, m_dropPoints.Length);
 			
 			int boxAnimationIndex = Random.Range(0, m_boxAnimationNames.Length-2);
 			

@@ -134,8 +134,7 @@ public class Explosive : MonoBehaviour
         // m_destroyRoot removes the whole hierarchy, not just this object.
         if (m_destroyRoot)
         {
-            GameObject toDestruct = transform.root.gameObject;
-            Destroy(toDestruct);
+            Destroy(transform.root.gameObject);
         }
         else
         {

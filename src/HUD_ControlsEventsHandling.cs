@@ -449,8 +449,7 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
         m_HealthFirstBlood = reactData.m_first_blood_health_level / 100f;
         m_HealthSecondBlood = reactData.m_second_blood_health_level / 100f;
 
-        CommonSettings csettings = Config.commonSettings;
-        m_hudBloodEnabled = csettings.hud_blood_enable;
+        m_hudBloodEnabled = Config.commonSettings.hud_blood_enable;
 
         m_FireButtonPressed = false;
 

@@ -23,7 +23,6 @@ public class LightAutoScale : MonoBehaviour {
             return;
         }
         float mid = m_curTime > m_time/2 ? (m_time - m_curTime) : m_curTime;
-        float val = m_maxRange *mid *2f/ m_time;
-        m_lightObject.range = val;
+        m_lightObject.range = m_maxRange *mid *2f/ m_time;
 	}
 }

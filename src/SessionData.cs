@@ -11,12 +11,11 @@ public class SessionData : MonoBehaviour
         {
             // The instance is created lazily on first access and kept across scene loads, so
             // session state survives the switch through the loading scene.
-            if ( ( m_Instance == null || m_Instance == null) )
+            if ( m_Instance == null )
             {
                 var go = new GameObject("SessionData");
                 DontDestroyOnLoad(go);
-                var res = go.AddComponent<SessionData>();
-                m_Instance = res;
+                m_Instance = go.AddComponent<SessionData>();
             }
 
             return m_Instance;
