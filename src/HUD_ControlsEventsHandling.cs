@@ -547,15 +547,15 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
         HideNonInteractive(!m_enabled);
     }
 
-    public void HideNonInteractive(bool tf)
+    public void HideNonInteractive(bool hide)
     {
-        m_ctrlHPBar.Hide(tf);
-        m_ctrlArmorBar.Hide(tf);
-        m_HPText.Hide(tf);
-        m_ArmorText.Hide(tf);
-        m_barsBack.Hide(tf);
+        m_ctrlHPBar.Hide(hide);
+        m_ctrlArmorBar.Hide(hide);
+        m_HPText.Hide(hide);
+        m_ArmorText.Hide(hide);
+        m_barsBack.Hide(hide);
         InitTimer();
-        if (tf)
+        if (hide)
         {
             m_TimerText.animation.Stop();
         }
@@ -599,7 +599,7 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
 
             m_enemyInfoPosition.y = -offset;
             m_enemyDistanceText.transform.position = m_enemyInfoPosition;
-            Transform ctr = null;
+            Transform crosshairPart = null;
             if (m_collimatorPart != null)
             {
                 Vector3 dragDelta = PlayerEngineBehaviour.Instance.touchDelta;
@@ -607,17 +607,17 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
                 // the collimator 4·2 = 8. A drag of −9 on y moves it −3·1 = −3.
                 m_collimatorOffset.x += SignSqrt(dragDelta.x) * COLLIMATOR_FLEXIBILITY_X;
                 m_collimatorOffset.y += SignSqrt(dragDelta.y) * COLLIMATOR_FLEXIBILITY_Y;
-                ctr = m_collimatorPart;
+                crosshairPart = m_collimatorPart;
             }
 
             // When a scope part exists it takes over as the target. It gets the decaying recoil
             // offset and scale, but drag input only feeds in when a collimator part exists.
             if (m_scopePart != null)
             {
-                ctr = m_scopePart;
+                crosshairPart = m_scopePart;
             }
 
-            if (ctr != null)
+            if (crosshairPart != null)
             {
                 // Clamp to ±50 on x and ±40 on y before decaying, so repeated drags or recoil
                 // kicks cannot push the sight far off centre.
@@ -641,8 +641,8 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
                 m_scopeScale.z = 1f + m_crosshairScale;
 
 
-                ctr.transform.localPosition = m_collimatorOffset;
-                ctr.transform.localScale = m_scopeScale;
+                crosshairPart.transform.localPosition = m_collimatorOffset;
+                crosshairPart.transform.localScale = m_scopeScale;
             }
         }
 
@@ -754,37 +754,37 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
 
             m_reloadSprite.renderer.enabled = isReload;
 
-            int shotCount, bulletsShot, bulletsInClip, clipsOverall;
+            int shotCount, bulletsInClip, clipSize, bulletsTotal;
             // With infinite ammo the counters show fixed values. shotCount is 1, the ammo counter
             // shows 99, and the clip counter shows (999 + 99 − 99) = 999.
             if (GameplayManager.m_Instance.hasInfiniteAmmo || weapon.getCurrentParams.m_hasInfiniteAmmo)
             {
-                bulletsShot = 99;
                 bulletsInClip = 99;
-                clipsOverall = 999 + bulletsInClip;
+                clipSize = 99;
+                bulletsTotal = 999 + clipSize;
                 shotCount = 1;
             }
             else
             {
                 shotCount = weapon.getCurrentParams.m_shotCount;
-                bulletsShot = weapon.GetBullets();
-                bulletsInClip = weapon.getCurrentParams.m_clipSize;
-                clipsOverall = weapon.getCurrentParams.m_bulletsCount;
+                bulletsInClip = weapon.GetBullets();
+                clipSize = weapon.getCurrentParams.m_clipSize;
+                bulletsTotal = weapon.getCurrentParams.m_bulletsCount;
             }
 
             // Counter text and the low-ammo animation are only touched when one of the three
             // values changes, not every frame.
-            if (bulletsShot != prev_bulletCount || clipsOverall != prev_totalSize || bulletsInClip != prev_clipSize)
+            if (bulletsInClip != prev_bulletCount || bulletsTotal != prev_totalSize || clipSize != prev_clipSize)
             {
-                prev_bulletCount = bulletsShot;
-                prev_clipSize = bulletsInClip;
-                prev_totalSize = clipsOverall;
+                prev_bulletCount = bulletsInClip;
+                prev_clipSize = clipSize;
+                prev_totalSize = bulletsTotal;
 
                 // Bullets are divided by shots per trigger pull so the counters show pulls. With
                 // shotCount 8, 16 bullets display as 2. The second counter is the reserve left
                 // outside the clip.
-                m_ctrlAmmoCounter.Text = (bulletsShot / shotCount).ToString();
-                m_ctrlClipCounter.Text = ((clipsOverall - bulletsShot) / shotCount).ToString();
+                m_ctrlAmmoCounter.Text = (bulletsInClip / shotCount).ToString();
+                m_ctrlClipCounter.Text = ((bulletsTotal - bulletsInClip) / shotCount).ToString();
 
                 // Low-ammo warning starts at 20% or less of the clip. Otherwise the tint is reset
                 // to white because the stopped animation may leave it coloured.
@@ -801,12 +801,12 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
 
             // When no ammo remains, highlight where to go. A move button is marked if a refiller
             // is on that side; otherwise the cover button is marked.
-            m_cgCover.SetMarked(clipsOverall <= 0 && !refillerLeft && !refillerRight);
-            m_cgMoveLeft.SetMarked(clipsOverall <= 0 && refillerLeft);
-            m_cgMoveRight.SetMarked(clipsOverall <= 0 && refillerRight);
+            m_cgCover.SetMarked(bulletsTotal <= 0 && !refillerLeft && !refillerRight);
+            m_cgMoveLeft.SetMarked(bulletsTotal <= 0 && refillerLeft);
+            m_cgMoveRight.SetMarked(bulletsTotal <= 0 && refillerRight);
 
-            m_leftAmmoIcon.SetColor(clipsOverall <= 0 && refillerLeft ? ControlGroup.COLOR_MARKED : ControlGroup.COLOR_ENABLED);
-            m_rightAmmoIcon.SetColor(clipsOverall <= 0 && refillerRight ? ControlGroup.COLOR_MARKED : ControlGroup.COLOR_ENABLED);
+            m_leftAmmoIcon.SetColor(bulletsTotal <= 0 && refillerLeft ? ControlGroup.COLOR_MARKED : ControlGroup.COLOR_ENABLED);
+            m_rightAmmoIcon.SetColor(bulletsTotal <= 0 && refillerRight ? ControlGroup.COLOR_MARKED : ControlGroup.COLOR_ENABLED);
 
             UpdateVertexColor(m_ammoIndicator);
 
@@ -1339,14 +1339,14 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
 
     void InitTimer()
     {
-        bool flg = false;
+        bool usesTimeLimit = false;
         if (SessionData.instance.missionData != null)
         {
-            flg = SessionData.instance.missionData.TimeLimitType != MissionData.TimeLimit.NotUsed;
+            usesTimeLimit = SessionData.instance.missionData.TimeLimitType != MissionData.TimeLimit.NotUsed;
         }
         // Timer is visible only when the mission uses a time limit and the HUD is enabled.
         // HideNonInteractive re-runs this whenever enabled state changes.
-        m_TimerTextRenderer.enabled = flg && m_enabled;
+        m_TimerTextRenderer.enabled = usesTimeLimit && m_enabled;
     }
 
     void UpdateTimer()
@@ -1652,13 +1652,13 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
             return;
         }
 
-        int bulletsShot = currentWeapon.GetBullets();
-        int clipsOverall = currentWeapon.getCurrentParams.m_bulletsCount - bulletsShot;
-        int bulletsInClip = currentWeapon.getCurrentParams.m_clipSize;
+        int bulletsInClip = currentWeapon.GetBullets();
+        int bulletsInReserve = currentWeapon.getCurrentParams.m_bulletsCount - bulletsInClip;
+        int clipSize = currentWeapon.getCurrentParams.m_clipSize;
 
         // Reload only if the clip is not full and reserve bullets remain. For example, 10 of 30
         // shot with 50 left in total reloads, while 0 shot does not. Cover uses its own reload.
-        if (bulletsShot < bulletsInClip && clipsOverall > 0)
+        if (bulletsInClip < clipSize && bulletsInReserve > 0)
         {
             if (player.IsInCover()) player.DoReloadCover();
             else player.DoReload();
