@@ -260,10 +260,10 @@ public class PlayerBehaviour : MonoBehaviour
 					simLighted.Init(go.transform);
 				}
 				
-				Transform[] compos = go.GetComponentsInChildren<Transform>();
-                foreach(Transform compo in compos)
+				Transform[] transforms = go.GetComponentsInChildren<Transform>();
+                foreach(Transform t in transforms)
 				{
-					compo.gameObject.layer = weaponLayer;
+					t.gameObject.layer = weaponLayer;
 				}
 				
 				m_weaponsObjects.Add(go.GetComponent<WeaponBehaviour>());
@@ -295,11 +295,11 @@ public class PlayerBehaviour : MonoBehaviour
 		
 		SetInvulnerable(false);
 			
-		string borderID = SessionData.instance.missionData.location_id;
+		string locationId = SessionData.instance.missionData.location_id;
 		// In arcade missions past the first, health carries over from the saved value.
-		if(SessionData.instance.missionType == MissionData.Type.Arcade && SaveManager.instance.GetLocationCurrentMissionIndex(borderID, MissionData.Type.Arcade) > 0)
+		if(SessionData.instance.missionType == MissionData.Type.Arcade && SaveManager.instance.GetLocationCurrentMissionIndex(locationId, MissionData.Type.Arcade) > 0)
 		{
-			SetHealth(SaveManager.instance.GetArcadeHealth(borderID));
+			SetHealth(SaveManager.instance.GetArcadeHealth(locationId));
 		}
 		else
 		{
@@ -600,21 +600,21 @@ public class PlayerBehaviour : MonoBehaviour
 	{
 		SetState(State.IdleCover);
 		
-		bool reFiledAnything = false;
+		bool needsRefill = false;
 		if (PlayerEngineBehaviour.Instance.CurrentPosition.HasDispencer)
 		{
 			foreach(WeaponBehaviour weaponBehaviour in m_weaponsObjects)
 			{
 				if (weaponBehaviour.NeedToRefill())
 				{
-					reFiledAnything = true;
+					needsRefill = true;
 					break;
 				}
 			}
 		}
 		
 		
-		if (reFiledAnything)
+		if (needsRefill)
 		{
 			m_playerModel.DoRefillCover();
 			AudioManager.Play(Data.AmmoRefillSound);
