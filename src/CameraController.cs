@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Player camera: field of view and a local shift from its start position, both changed smoothly
-/// over the time of the current change. AddFOV(delta, time) and StarCameraFOVShiftChange(time)
+/// over the time of the current change. AddFOV(delta, time) and StartCameraFOVShiftChange(time)
 /// start a change from the current values; SetShift only sets the target shift, which the running
 /// change reaches (or, when none runs, the next frame). LookAt keeps the camera turned to a point.
 /// </summary>
@@ -49,7 +49,7 @@ public class CameraController : MonoBehaviour
 	public void AddFOV(float fovDifference, float changeTime)
 	{
 		m_fovTarget += fovDifference;
-		StarCameraFOVShiftChange(changeTime);
+		StartCameraFOVShiftChange(changeTime);
 	}
 
 	public void SetShift(Vector3 shift)
@@ -57,7 +57,7 @@ public class CameraController : MonoBehaviour
 		m_shiftTarget = shift;
 	}
 
-	public void StarCameraFOVShiftChange(float changeTime)
+	public void StartCameraFOVShiftChange(float changeTime)
 	{
 		m_fovStart = m_fov;
 		m_shiftStart = m_shift;

@@ -1054,7 +1054,7 @@ public class PlayerBehaviour : MonoBehaviour
 		
 		CameraController.Instance.SetShift(shiftVector);
 		
-        CameraController.Instance.StarCameraFOVShiftChange(changeTime);
+        CameraController.Instance.StartCameraFOVShiftChange(changeTime);
 	}
 
 	void DoUncover(bool changeFOV)
@@ -1165,7 +1165,7 @@ public class PlayerBehaviour : MonoBehaviour
 	void AnimateCameraAtGameEnd(float celebrationTime)
 	{
 		// The camera move uses a quarter of the celebration time. Example: 4 s gives a 1 s change.
-		CameraController.Instance.StarCameraFOVShiftChange(0.25f * celebrationTime);
+		CameraController.Instance.StartCameraFOVShiftChange(0.25f * celebrationTime);
         CameraController.Instance.SetShift(new Vector3(0, 0, -1.2f));
 		PlayerEngineBehaviour.Instance.ResetPlayerRotationAtEnd(0.25f * celebrationTime);
 
