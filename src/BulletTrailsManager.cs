@@ -42,8 +42,8 @@ public class BulletTrailsManager : MonoBehaviour
         {
             if (m_Instance == null)
             {
-                Object tempMan = Resources.Load("BulletTrailsManager");
-                if (tempMan != null)
+                Object prefab = Resources.Load("BulletTrailsManager");
+                if (prefab != null)
                 {
                     GameObject managers = GameObject.Find("Managers");
                     if (managers == null)
@@ -51,11 +51,11 @@ public class BulletTrailsManager : MonoBehaviour
                         managers = new GameObject("Managers");
                     }
 
-                    GameObject tempInstance = Instantiate(tempMan) as GameObject;
-                    if (tempInstance != null)
+                    GameObject managerObject = Instantiate(prefab) as GameObject;
+                    if (managerObject != null)
                     {
-                        m_Instance = tempInstance.GetComponent<BulletTrailsManager>();
-                        tempInstance.transform.parent = managers.transform;
+                        m_Instance = managerObject.GetComponent<BulletTrailsManager>();
+                        managerObject.transform.parent = managers.transform;
                     }//if
                 }//if
             }//if

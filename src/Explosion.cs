@@ -98,7 +98,7 @@ public class Explosion : MonoBehaviour
         else if ((coll.gameObject.layer == 10 && m_explosionDamage > 0) || coll.gameObject.tag.Equals("SupplyDrop"))
         {
 			Explosive expl = coll.gameObject.GetComponent<Explosive>();
-			float tmp = m_explosionDamage;
+			float damageBeforeReduction = m_explosionDamage;
             if (expl)
 			{
 				// An explosive absorbs damage equal to its health. The explosion loses that much,
@@ -107,11 +107,11 @@ public class Explosion : MonoBehaviour
 				m_explosionDamage -= expl.m_health;
 				if (m_explosionDamage < 0)
 					m_explosionDamage = 0;
-				m_additionalDamage += (tmp - m_explosionDamage) * m_coeffForDamageFromCover;
+				m_additionalDamage += (damageBeforeReduction - m_explosionDamage) * m_coeffForDamageFromCover;
 			}
 
 			// The object receives the damage from before the reduction.
-			coll.gameObject.SendMessage("onHit", HitParametersObject.createFromExplosion(transform.position, tmp, m_isCrit, DamageRadius, m_weaponType), SendMessageOptions.DontRequireReceiver);
+			coll.gameObject.SendMessage("onHit", HitParametersObject.createFromExplosion(transform.position, damageBeforeReduction, m_isCrit, DamageRadius, m_weaponType), SendMessageOptions.DontRequireReceiver);
         }
         else if (coll.gameObject.layer == m_playerLayer && m_canDamagePlayer && !m_isPlayerDamaged)
         {

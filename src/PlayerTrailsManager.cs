@@ -27,8 +27,8 @@ public class PlayerTrailsManager : MonoBehaviour
 			if (m_Instance == null)
 			{
 				// Lazy singleton created in code with its own root object for trail instances.
-				GameObject templateTrail = new GameObject ("PlayerTrailsManager");
-				m_Instance = templateTrail.AddComponent<PlayerTrailsManager>();
+				GameObject managerObject = new GameObject ("PlayerTrailsManager");
+				m_Instance = managerObject.AddComponent<PlayerTrailsManager>();
                 m_Instance.m_trailsRoot = new GameObject("PlayersTrails");
  			}
 			return m_Instance;
