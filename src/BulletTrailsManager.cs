@@ -93,12 +93,12 @@ public class BulletTrailsManager : MonoBehaviour
     
     void Awake()
     {	
-        // Slot order must follow the ETrailType values 0 to 4.
-        m_trailsPrefabs[0] = m_trailAssaultPrefab;
-        m_trailsPrefabs[1] = m_trailFlyingPrefab;
-        m_trailsPrefabs[2] = m_trailSniperPrefab;
-        m_trailsPrefabs[3] = m_trailSelfGuidedPrefab;
-        m_trailsPrefabs[4] = m_trailFlying02Prefab;
+        // Each prefab goes in the slot of its ETrailType value.
+        m_trailsPrefabs[(int)ETrailType.TRAIL_ASSAULT] = m_trailAssaultPrefab;
+        m_trailsPrefabs[(int)ETrailType.TRAIL_FLYING_01] = m_trailFlyingPrefab;
+        m_trailsPrefabs[(int)ETrailType.TRAIL_SNIPER] = m_trailSniperPrefab;
+        m_trailsPrefabs[(int)ETrailType.TRAIL_SELF_GUIDED] = m_trailSelfGuidedPrefab;
+        m_trailsPrefabs[(int)ETrailType.TRAIL_FLYING_02] = m_trailFlying02Prefab;
 
         GameObject trailsRoot = new GameObject("BulletTrails");
         for (int i = 0; i < m_trailGroups.Length; ++i)
