@@ -64,7 +64,7 @@ public class HUD_JestureRecognizer : MonoBehaviour
 	private Vector3 targetPos;
 	private Vector3 previousUserInputDelta;
 	private int targetActionID = -1;
-	private int currentTackingId;
+	private int currentTrackingId;
 
 	private ArrayList m_trackedTouches; // NOTE: indexes in arraylist are NOT points finger index on screen
 		
@@ -92,7 +92,7 @@ public class HUD_JestureRecognizer : MonoBehaviour
 		}
 
 		previousUserInputDelta = originalPos = targetPos = new Vector3(0,0,0);
-		currentTackingId = -1;
+		currentTrackingId = -1;
 	}
 
 	float delta_zoom;
@@ -118,11 +118,11 @@ public class HUD_JestureRecognizer : MonoBehaviour
 			}
 			if(Input.GetKeyUp("q")) // inject fake touch in editor
 			{
-				foreach(MyPtrInfo i in m_trackedTouches)
+				foreach(MyPtrInfo touch in m_trackedTouches)
 				{
-					if(i.actionID == -1)
+					if(touch.actionID == -1)
 					{
-						m_trackedTouches.Remove(i);
+						m_trackedTouches.Remove(touch);
 						break;
 					}
 				}
@@ -260,7 +260,7 @@ public class HUD_JestureRecognizer : MonoBehaviour
 		receivedEvent = true;
 
 		int i;
-		bool do_tout;
+		bool isKnownTouch;
 		int j;
 		
 		switch(ptr.evt)
@@ -272,14 +272,14 @@ public class HUD_JestureRecognizer : MonoBehaviour
 					// landing together do not steer the aim.
 					if(timeSinceLastTouch == Time.time)
 					{
-						currentTackingId = -1;
+						currentTrackingId = -1;
 						if(Debug.isDebugBuild) Debug.Log("***Step RESET***");
 					}
 					else
 					if( (Input.touchCount > 1 && targetActionID != -1) || 
 					   (Input.touchCount == 1))
 					{
-						currentTackingId = ptr.actionID;
+						currentTrackingId = ptr.actionID;
 						originalPos = targetPos = ptr.devicePos;
 						timeSinceLastTouch = Time.time;
 					}
@@ -299,7 +299,7 @@ public class HUD_JestureRecognizer : MonoBehaviour
 				{
 					// A control press made while fingers are down and no aim finger is tracked is
 					// ignored.
-					if(Input.touchCount > 1 && currentTackingId == -1)
+					if(Input.touchCount > 1 && currentTrackingId == -1)
 					{
 						return;
 					}
@@ -312,7 +312,7 @@ public class HUD_JestureRecognizer : MonoBehaviour
 			case POINTER_INFO.INPUT_EVENT.MOVE:
 			case POINTER_INFO.INPUT_EVENT.DRAG:
 				
-				if(currentTackingId == ptr.actionID)
+				if(currentTrackingId == ptr.actionID)
 				{
 					Debug.Log("*** event = " + ptr.evt + "ptr.actionID = " + ptr.actionID + "count = " + Input.touchCount);
 					// The previous target becomes the origin, so the aim delta covers one event;
@@ -351,24 +351,24 @@ public class HUD_JestureRecognizer : MonoBehaviour
 					if(targetActionID == ptr.actionID)
 						targetActionID = -1;
 
-					if(currentTackingId == ptr.actionID)
+					if(currentTrackingId == ptr.actionID)
 					{
 						originalPos = targetPos = ptr.devicePos;
-						currentTackingId = -1;
+						currentTrackingId = -1;
 					}
 
-					do_tout = false;
+					isKnownTouch = false;
 
 					for(i=0; i<m_trackedTouches.Count; i++)
 					{
 						if(((MyPtrInfo)m_trackedTouches[i]).actionID == ptr.actionID)
 						{
 							// Releases for fingers not tracked here are skipped below.
-							do_tout = true; // ignore unknown actions
+							isKnownTouch = true; // ignore unknown actions
 						}
 					}
 
-					if(do_tout)
+					if(isKnownTouch)
 					{
 
 						// gesture T-!
@@ -389,11 +389,11 @@ public class HUD_JestureRecognizer : MonoBehaviour
 						}
 						
 						// remove finger we just released
-						foreach(MyPtrInfo j1 in m_trackedTouches)
+						foreach(MyPtrInfo touch in m_trackedTouches)
 						{
-							if(j1.actionID == ptr.actionID)
+							if(touch.actionID == ptr.actionID)
 							{
-								m_trackedTouches.Remove(j1);
+								m_trackedTouches.Remove(touch);
 								break;
 							}
 						}
