@@ -180,11 +180,11 @@ public class WeaponsHelper : ScriptableObject
 
 	public static GameObject createWeaponInstanceObject(string weaponId)
 	{
-		GameObject wo = createWeaponObject(weaponId);
+		GameObject weaponObject = createWeaponObject(weaponId);
 		
 		//Загрузка установленных деталей
 		string[] partIds = SaveManager.weaponInstances.getPartsIDsByWeaponID(weaponId);
-		if ((wo != null) && (partIds != null))
+		if ((weaponObject != null) && (partIds != null))
 		{
 			foreach (string id in partIds)
 			{
@@ -209,7 +209,7 @@ public class WeaponsHelper : ScriptableObject
 					continue;
 				}
 
-				Transform t = Utils.FindTransform(wo.transform, partDummyName);
+				Transform t = Utils.FindTransform(weaponObject.transform, partDummyName);
 				if (t == null)
 				{
 					Debug.Log("4");
@@ -227,39 +227,39 @@ public class WeaponsHelper : ScriptableObject
 			}
 		}
 		
-		WeaponPartBehaviour[] wpbs = wo != null ? wo.GetComponentsInChildren<WeaponPartBehaviour>() : null;
+		WeaponPartBehaviour[] partBehaviours = weaponObject != null ? weaponObject.GetComponentsInChildren<WeaponPartBehaviour>() : null;
 
-		if (wpbs != null)
+		if (partBehaviours != null)
 		{
-			foreach (WeaponPartBehaviour wpb in wpbs)
+			foreach (WeaponPartBehaviour partBehaviour in partBehaviours)
 			{
-				wpb.init();
+				partBehaviour.init();
 			}
 		}
 		
-		return wo;
+		return weaponObject;
 	}
 	
 	public static void setPartForWeaponInstance(string weaponId, string partId)
 	{
-		WeaponInstanceItem wi = SaveManager.weaponInstances.GetItemByID(weaponId);
+		WeaponInstanceItem weaponInstance = SaveManager.weaponInstances.GetItemByID(weaponId);
 		WeaponPartItem newPart = Config.weaponsPartsCollection.GetItemByID(partId);
 		
-		if (wi != null && newPart != null)
+		if (weaponInstance != null && newPart != null)
 		{
-			string[] siParts = wi.parts;
-			if (siParts != null)
+			string[] installedPartIds = weaponInstance.parts;
+			if (installedPartIds != null)
 			{
-				foreach (string siPartID in siParts)
+				foreach (string installedPartId in installedPartIds)
 				{
-					WeaponPartItem wiPart = Config.weaponsPartsCollection.GetItemByID(siPartID);
+					WeaponPartItem installedPart = Config.weaponsPartsCollection.GetItemByID(installedPartId);
 					
-					if (wiPart == null)
+					if (installedPart == null)
 						continue;
 					//Если тип детали новый присоединяемой, заменить в SaveManager.weaponInstances
-					if (wiPart.type == newPart.type)
+					if (installedPart.type == newPart.type)
 					{
-						wi.replacePart(wiPart.ID, partId);
+						weaponInstance.replacePart(installedPart.ID, partId);
 					}
 				}
 			}
