@@ -1021,10 +1021,10 @@ public class HUD_ControlsEventsHandling : MonoBehaviour
             Vector3 perpZ = Vector3.Cross(scr, Vector3.left);
             float angle = Vector3.Angle(scr, Vector3.left);
 			if (perpZ.z > 0.0) angle = -angle;
-            Vector3 zfloat = Vector3.zero;
-            zfloat.z = angle;
+            Vector3 angles = Vector3.zero;
+            angles.z = angle;
             painIndicator.animation.Play();
-            painIndicator.transform.eulerAngles = zfloat;
+            painIndicator.transform.eulerAngles = angles;
             return true;
         }
         return false;

@@ -20,7 +20,7 @@ public class HitParametersObject : ScriptableObject
     public BodyPart m_bodyPart;
     
     // Helper functions
-    public static RaycastHit m_identity = new RaycastHit();
+    public static RaycastHit m_emptyHit = new RaycastHit();
     
     /// <summary>
     /// Builds hit data from a raycast; a null weaponParameters leaves the weapon type at its
@@ -73,7 +73,7 @@ public class HitParametersObject : ScriptableObject
     /// vectors.
     /// </summary>
     public static HitParametersObject create(float damage, bool isCrit, WeaponParameters.WeaponType weaponType) {
-        return create(m_identity, Vector3.zero, damage, isCrit, weaponType);
+        return create(m_emptyHit, Vector3.zero, damage, isCrit, weaponType);
     }
     
     /// <summary>
