@@ -107,8 +107,7 @@ public class PlayerModelBehaviour : MonoBehaviour
             hitEffect.m_hitEffectPrefab = m_hitEffectObject;
 
             // Both hit zones go on the Player layer so layer masks can include or exclude them.
-            var playerLayer = LayerMask.NameToLayer("Player");
-            headTransform.gameObject.layer = playerLayer;
+            headTransform.gameObject.layer = LayerMask.NameToLayer("Player");
         }
         var bodyTransform = Utils.FindTransform(transform, "Bip01 Spine2");
         if (bodyTransform)
@@ -128,8 +127,7 @@ public class PlayerModelBehaviour : MonoBehaviour
             var hitEffect = bodyTransform.gameObject.AddComponent<HitEffect>();
             hitEffect.m_hitEffectPrefab = m_hitEffectObject;
 
-            var playerLayer = LayerMask.NameToLayer("Player");
-            bodyTransform.gameObject.layer = playerLayer;
+            bodyTransform.gameObject.layer = LayerMask.NameToLayer("Player");
         }
     }
     /// <summary>
@@ -362,13 +360,11 @@ public class PlayerModelBehaviour : MonoBehaviour
     }
     public void DoEnterCover()
     {
-        string anim = COVER_ENTER[(int)m_modelState];
-        PlayAnimation(anim);
+        PlayAnimation(COVER_ENTER[(int)m_modelState]);
     }
     public void DoExitCover()
     {
-        string anim = COVER_EXIT[(int)m_modelState];
-        PlayAnimation(anim);
+        PlayAnimation(COVER_EXIT[(int)m_modelState]);
     }
     public float ExitCoverDuration()
     {
