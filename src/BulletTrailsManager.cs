@@ -42,8 +42,8 @@ public class BulletTrailsManager : MonoBehaviour
         {
             if (m_Instance == null)
             {
-                Object tempMan = Resources.Load("BulletTrailsManager");
-                if (tempMan != null)
+                Object prefab = Resources.Load("BulletTrailsManager");
+                if (prefab != null)
                 {
                     GameObject managers = GameObject.Find("Managers");
                     if (managers == null)
@@ -51,11 +51,11 @@ public class BulletTrailsManager : MonoBehaviour
                         managers = new GameObject("Managers");
                     }
 
-                    GameObject tempInstance = Instantiate(tempMan) as GameObject;
-                    if (tempInstance != null)
+                    GameObject managerObject = Instantiate(prefab) as GameObject;
+                    if (managerObject != null)
                     {
-                        m_Instance = tempInstance.GetComponent<BulletTrailsManager>();
-                        tempInstance.transform.parent = managers.transform;
+                        m_Instance = managerObject.GetComponent<BulletTrailsManager>();
+                        managerObject.transform.parent = managers.transform;
                     }//if
                 }//if
             }//if
@@ -93,12 +93,12 @@ public class BulletTrailsManager : MonoBehaviour
     
     void Awake()
     {	
-        // Slot order must follow the ETrailType values 0 to 4.
-        m_trailsPrefabs[0] = m_trailAssaultPrefab;
-        m_trailsPrefabs[1] = m_trailFlyingPrefab;
-        m_trailsPrefabs[2] = m_trailSniperPrefab;
-        m_trailsPrefabs[3] = m_trailSelfGuidedPrefab;
-        m_trailsPrefabs[4] = m_trailFlying02Prefab;
+        // Each prefab goes in the slot of its ETrailType value.
+        m_trailsPrefabs[(int)ETrailType.TRAIL_ASSAULT] = m_trailAssaultPrefab;
+        m_trailsPrefabs[(int)ETrailType.TRAIL_FLYING_01] = m_trailFlyingPrefab;
+        m_trailsPrefabs[(int)ETrailType.TRAIL_SNIPER] = m_trailSniperPrefab;
+        m_trailsPrefabs[(int)ETrailType.TRAIL_SELF_GUIDED] = m_trailSelfGuidedPrefab;
+        m_trailsPrefabs[(int)ETrailType.TRAIL_FLYING_02] = m_trailFlying02Prefab;
 
         GameObject trailsRoot = new GameObject("BulletTrails");
         for (int i = 0; i < m_trailGroups.Length; ++i)
@@ -114,7 +114,7 @@ public class BulletTrailsManager : MonoBehaviour
             {
                 GameObject trail = (GameObject)Instantiate(m_trailsPrefabs[i]);
                 trail.transform.parent = trailsRoot.transform;
-                m_trailGroups[i].Add((BulletTrail)trail.GetComponent<BulletTrail>());
+                m_trailGroups[i].Add(trail.GetComponent<BulletTrail>());
                 // Deactivated after creation; inactive means free.
                 trail.active = false;
             }

@@ -134,13 +134,11 @@ public class ESDManager : MonoBehaviour
 	{
 		Assert.Test(m_dropPoints != null && m_dropPoints.Length > 0, "No drop points!");
 		
-		int i = 0;
-		
         if (CanDropBox()) 
 		{
 			Debug.Log("Available 1 drop points at least");
 			
-            int dropPointIndex = Random.Range(i, m_dropPoints.Length);
+            int dropPointIndex = Random.Range(0, m_dropPoints.Length);
 			
 			int boxAnimationIndex = Random.Range(0, m_boxAnimationNames.Length-2);
 			
@@ -258,7 +256,7 @@ public class ESDManager : MonoBehaviour
 				case "medkit":
 					
 					PlayerBehaviour.m_Instance.currentHealth = Config.commonSettings.PlayerHealth;				
-					hideImageTime = (float) Random.Range(m_minDisappearTime, m_maxDisappearTime);
+					hideImageTime = Random.Range(m_minDisappearTime, m_maxDisappearTime);
 					StartCoroutine(WaitAndHidePowerupImage(hideImageTime));					
 					
 					powerupImage = "";
@@ -269,7 +267,7 @@ public class ESDManager : MonoBehaviour
 					
 					if (!FakeStrike.IsActive) {
 						FakeStrike.StartStrike(null);
-						hideImageTime = (float) Random.Range(m_minDisappearTime, m_maxDisappearTime);
+						hideImageTime = Random.Range(m_minDisappearTime, m_maxDisappearTime);
 						StartCoroutine(WaitAndHidePowerupImage(hideImageTime));				
 					}
 					else {

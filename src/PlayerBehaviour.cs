@@ -260,10 +260,10 @@ public class PlayerBehaviour : MonoBehaviour
 					simLighted.Init(go.transform);
 				}
 				
-				Transform[] compos = go.GetComponentsInChildren<Transform>();
-                foreach(Transform compo in compos)
+				Transform[] transforms = go.GetComponentsInChildren<Transform>();
+                foreach(Transform t in transforms)
 				{
-					compo.gameObject.layer = weaponLayer;
+					t.gameObject.layer = weaponLayer;
 				}
 				
 				m_weaponsObjects.Add(go.GetComponent<WeaponBehaviour>());
@@ -295,11 +295,11 @@ public class PlayerBehaviour : MonoBehaviour
 		
 		SetInvulnerable(false);
 			
-		string borderID = SessionData.instance.missionData.location_id;
+		string locationId = SessionData.instance.missionData.location_id;
 		// In arcade missions past the first, health carries over from the saved value.
-		if(SessionData.instance.missionType == MissionData.Type.Arcade && SaveManager.instance.GetLocationCurrentMissionIndex(borderID, MissionData.Type.Arcade) > 0)
+		if(SessionData.instance.missionType == MissionData.Type.Arcade && SaveManager.instance.GetLocationCurrentMissionIndex(locationId, MissionData.Type.Arcade) > 0)
 		{
-			SetHealth(SaveManager.instance.GetArcadeHealth(borderID));
+			SetHealth(SaveManager.instance.GetArcadeHealth(locationId));
 		}
 		else
 		{
@@ -600,21 +600,21 @@ public class PlayerBehaviour : MonoBehaviour
 	{
 		SetState(State.IdleCover);
 		
-		bool reFiledAnything = false;
+		bool needsRefill = false;
 		if (PlayerEngineBehaviour.Instance.CurrentPosition.HasDispencer)
 		{
 			foreach(WeaponBehaviour weaponBehaviour in m_weaponsObjects)
 			{
 				if (weaponBehaviour.NeedToRefill())
 				{
-					reFiledAnything = true;
+					needsRefill = true;
 					break;
 				}
 			}
 		}
 		
 		
-		if (reFiledAnything)
+		if (needsRefill)
 		{
 			m_playerModel.DoRefillCover();
 			AudioManager.Play(Data.AmmoRefillSound);
@@ -763,7 +763,7 @@ public class PlayerBehaviour : MonoBehaviour
 			
 			if(m_armorHP > 0)
 			{
-				GameStatistics.addValue("armor_damage", (int)Mathf.RoundToInt(Mathf.Min(m_armorHP, damage)));
+				GameStatistics.addValue("armor_damage", Mathf.RoundToInt(Mathf.Min(m_armorHP, damage)));
 			}
 			
 			// Armour takes damage first, and only the overflow reaches health. Example: armour 5
@@ -1054,7 +1054,7 @@ public class PlayerBehaviour : MonoBehaviour
 		
 		CameraController.Instance.SetShift(shiftVector);
 		
-        CameraController.Instance.StarCameraFOVShiftChange(changeTime);
+        CameraController.Instance.StartCameraFOVShiftChange(changeTime);
 	}
 
 	void DoUncover(bool changeFOV)
@@ -1165,7 +1165,7 @@ public class PlayerBehaviour : MonoBehaviour
 	void AnimateCameraAtGameEnd(float celebrationTime)
 	{
 		// The camera move uses a quarter of the celebration time. Example: 4 s gives a 1 s change.
-		CameraController.Instance.StarCameraFOVShiftChange(0.25f * celebrationTime);
+		CameraController.Instance.StartCameraFOVShiftChange(0.25f * celebrationTime);
         CameraController.Instance.SetShift(new Vector3(0, 0, -1.2f));
 		PlayerEngineBehaviour.Instance.ResetPlayerRotationAtEnd(0.25f * celebrationTime);
 

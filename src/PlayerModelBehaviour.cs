@@ -86,7 +86,7 @@ public class PlayerModelBehaviour : MonoBehaviour
     void CreateColliders()
     {
         var headTransform = Utils.FindTransform(transform, "Bip01 Head");
-        if ((bool)headTransform)
+        if (headTransform)
         {
             headTransform.gameObject.AddComponent<CapsuleCollider>();
             var headCollider = headTransform.GetComponent("CapsuleCollider") as CapsuleCollider;
@@ -107,11 +107,10 @@ public class PlayerModelBehaviour : MonoBehaviour
             hitEffect.m_hitEffectPrefab = m_hitEffectObject;
 
             // Both hit zones go on the Player layer so layer masks can include or exclude them.
-            var playerLayer = LayerMask.NameToLayer("Player");
-            headTransform.gameObject.layer = playerLayer;
+            headTransform.gameObject.layer = LayerMask.NameToLayer("Player");
         }
         var bodyTransform = Utils.FindTransform(transform, "Bip01 Spine2");
-        if ((bool)bodyTransform)
+        if (bodyTransform)
         {
             bodyTransform.gameObject.AddComponent<CapsuleCollider>();
             var bodyCollider = bodyTransform.GetComponent("CapsuleCollider") as CapsuleCollider;
@@ -128,8 +127,7 @@ public class PlayerModelBehaviour : MonoBehaviour
             var hitEffect = bodyTransform.gameObject.AddComponent<HitEffect>();
             hitEffect.m_hitEffectPrefab = m_hitEffectObject;
 
-            var playerLayer = LayerMask.NameToLayer("Player");
-            bodyTransform.gameObject.layer = playerLayer;
+            bodyTransform.gameObject.layer = LayerMask.NameToLayer("Player");
         }
     }
     /// <summary>
@@ -154,7 +152,7 @@ public class PlayerModelBehaviour : MonoBehaviour
         m_reloadTimeLeft = 0.0f;
         AttachOutfitItems();
         var simLighted = GetComponent<SimLighted>();
-        if ((bool)simLighted) simLighted.Init(model.transform);
+        if (simLighted) simLighted.Init(model.transform);
         
     }
 
@@ -362,13 +360,11 @@ public class PlayerModelBehaviour : MonoBehaviour
     }
     public void DoEnterCover()
     {
-        string anim = COVER_ENTER[(int)m_modelState];
-        PlayAnimation(anim);
+        PlayAnimation(COVER_ENTER[(int)m_modelState]);
     }
     public void DoExitCover()
     {
-        string anim = COVER_EXIT[(int)m_modelState];
-        PlayAnimation(anim);
+        PlayAnimation(COVER_EXIT[(int)m_modelState]);
     }
     public float ExitCoverDuration()
     {
