@@ -2286,11 +2286,11 @@ public class Menu : MonoBehaviour
 					{
 						// Currency type 1 means hard currency and 0 means soft currency. A soft
 						// reward switches the logged price to the soft amount.
-						int currencyType = 1;	// GC by default
+						int currencyType = (int)Currency.CurrencyType.BANK;	// GC by default
 						int price = m_buyItem.reward.hard;
 						if (m_buyItem.reward.soft != 0)
 						{
-							currencyType = 0;	// SC
+							currencyType = (int)Currency.CurrencyType.WARCASH;	// SC
 							price = m_buyItem.reward.soft;
 						}
 						
