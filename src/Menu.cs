@@ -469,8 +469,7 @@ public class Menu : MonoBehaviour
 			BuyWeapon(argsSplit[0], int.Parse(argsSplit[1]), int.Parse(argsSplit[2]));
             break;
 		case "buy_upgrades":
-			string temp = args.Trim();
-			string[] parts = temp.Split(new char[] { ' ' });
+			string[] parts = args.Trim().Split(new char[] { ' ' });
 			BuyUpgrades(parts);
 			break;
         case "buy_pack":
@@ -490,8 +489,7 @@ public class Menu : MonoBehaviour
 			break;
 		case "enable_map":
 			// Any positive number enables the map, and zero or a negative number disables it.
-			bool value = int.Parse(args) > 0 ? true : false;
-		    EnableMap(value);
+			EnableMap(int.Parse(args) > 0);
 			break;
         case "message_box_button_pressed":
             argsSplit = args.Split(new char[] { ' ' });
@@ -584,8 +582,7 @@ public class Menu : MonoBehaviour
 		case "map_gold_button":
 		case "map_silver_button":
 			MenuSounds.Play("Sound.ButtonPress");
-			string gglink = "http://m.vendor.example/android/vip-club?navbar=N";
-			Application.OpenURL(gglink);
+			Application.OpenURL("http://m.vendor.example/android/vip-club?navbar=N");
 			break;
 // handling GWallet Ads actions
 		case "gWallet_gold":
@@ -603,8 +600,7 @@ public class Menu : MonoBehaviour
 		case "gWallet_benefits":
 			MenuSounds.Play("Sound.ButtonPress");
 			Debug.Log("OnBenefit");
-			string p = "http://m.vendor.example/android/vip-club?navbar=N";
-			Application.OpenURL(p);
+			Application.OpenURL("http://m.vendor.example/android/vip-club?navbar=N");
 			break;
 		case "OpenMap": {
 			Debug.Log("Scaleform: openMap CallBack");
