@@ -663,32 +663,32 @@ public class Menu : MonoBehaviour
 	void SendLocationsData()
 	{
 		List<LocationData> allLocations = Config.instance.allLocationData;
-		foreach (LocationData l_data in allLocations)
+		foreach (LocationData location in allLocations)
 		{
-			MissionData m_data = l_data.currentMission;
+			MissionData mission = location.currentMission;
 			// Boss missions get a different pin type on the map. Locked regular missions are
 			// skipped, but elite missions are listed whenever they exist.
-			string isBossMission = (m_data.isBossMission)?"boss":"normal";
-			if (!m_data.locked)
+			string pinType = (mission.isBossMission)?"boss":"normal";
+			if (!mission.locked)
 			{
 				CallScaleform("_root.addMission", 
-				              l_data.location_id, 
-				              m_data.title, 
-				              l_data.title, 
-				              l_data.map_slot_index, 
-				              SaveManager.instance.GetLocationCurrentMissionIndex(l_data.location_id, m_data.missionType),
-				              isBossMission);
+				              location.location_id, 
+				              mission.title, 
+				              location.title, 
+				              location.map_slot_index, 
+				              SaveManager.instance.GetLocationCurrentMissionIndex(location.location_id, mission.missionType),
+				              pinType);
 			}
 
-			m_data = l_data.eliteMission;
-			if (m_data != null)
+			mission = location.eliteMission;
+			if (mission != null)
 			{
 				CallScaleform("_root.addMission", 
-				              l_data.location_id, 
-				              m_data.title, 
-				              l_data.title,
-				              l_data.map_slot_index,
-				              SaveManager.instance.GetLocationCurrentMissionIndex(l_data.location_id, m_data.missionType) + 1,
+				              location.location_id, 
+				              mission.title, 
+				              location.title,
+				              location.map_slot_index,
+				              SaveManager.instance.GetLocationCurrentMissionIndex(location.location_id, mission.missionType) + 1,
 				              "elite");				
 			}
 
@@ -715,27 +715,27 @@ public class Menu : MonoBehaviour
 	
 	void SendLocationMissionData(string locationID, string missionType)
 	{
-		LocationData l_data = Config.instance.GetLocationDataForID(locationID);
-		if (l_data==null)
+		LocationData location = Config.instance.GetLocationDataForID(locationID);
+		if (location==null)
 			return;
 
         SendSecretText();
 		// Clears any pending leaderboard location. Only the arcade branch sets it, so
 		// UpdateLeaderboards refreshes only arcade screens.
 		m_locationIdLeaderboardNeedsUpdatingFor = string.Empty;
-		MissionData m_data;
+		MissionData mission;
 		if (missionType == "elite")
 		{
-			m_data = l_data.eliteMission;
+			mission = location.eliteMission;
 		}
 		else if (missionType == "arcade")
 		{
 			m_locationIdLeaderboardNeedsUpdatingFor = locationID;
-			m_data = l_data.currentArcadeMission;
+			mission = location.currentArcadeMission;
 		}
 		else
 		{
-			m_data = l_data.currentMission;
+			mission = location.currentMission;
 		}
 		
 		string rewardType;
@@ -743,15 +743,15 @@ public class Menu : MonoBehaviour
 		
 		// A mission rewards either hard or soft currency. Hard currency wins when both amounts are
 		// set.
-		if (m_data.reward_per_mission.hard > 0)
+		if (mission.reward_per_mission.hard > 0)
 		{
 			rewardType = "hc";
-			rewardQuantity = m_data.reward_per_mission.hard;
+			rewardQuantity = mission.reward_per_mission.hard;
 		}
 		else
 		{ 
 			rewardType = "sc"; 
-			rewardQuantity = m_data.reward_per_mission.soft; 
+			rewardQuantity = mission.reward_per_mission.soft; 
 		}
 		
 		string descriptionString = string.Empty;
@@ -760,26 +760,26 @@ public class Menu : MonoBehaviour
 		if (missionType != "arcade")
 		{
 			CallScaleform("_global.setLeaderboard", "-1");
-			descriptionString = m_data.description;
+			descriptionString = mission.description;
 		}
 		else
 		{
-			SetLeaderboard(m_data.location_id);
+			SetLeaderboard(mission.location_id);
 		}
 
 		CallScaleform("_root.showMission", 
 		              locationID, 
-		              m_data.title, 
+		              mission.title, 
 		              descriptionString,
-		              m_data.recommendedWeaponID, 
+		              mission.recommendedWeaponID, 
 		              missionType, 
-		              m_data.previewImage, 
+		              mission.previewImage, 
 		              rewardType,
 		              rewardQuantity);
 		
-		if (m_data.voiceover_intro != null)
+		if (mission.voiceover_intro != null)
 	    {	
-		 	MenuSounds.PlayVoiceover(m_data.voiceover_intro);
+		 	MenuSounds.PlayVoiceover(mission.voiceover_intro);
 		}
 	}
 
