@@ -1295,10 +1295,10 @@ public class Menu : MonoBehaviour
 	{
 		// Each Facebook button needs its feature flag, chapter 2 or higher, and a device that is
 		// not low-end. The login button also hides once the login reward has been paid.
-		bool b1 = Config.commonSettings.fb_login_enabled && !SaveManager.instance.facebookLoginAwarded && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
-		bool b2 = Config.commonSettings.fb_challenge_friends_enabled && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
-		bool b3 = Config.commonSettings.fb_boast_level_enabled && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
-		CallScaleform("_global.setFacebookStatus", b1.ToString(), b2.ToString(), b3.ToString());
+		bool showLoginButton = Config.commonSettings.fb_login_enabled && !SaveManager.instance.facebookLoginAwarded && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
+		bool showChallengeFriendsButton = Config.commonSettings.fb_challenge_friends_enabled && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
+		bool showBoastLevelButton = Config.commonSettings.fb_boast_level_enabled && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
+		CallScaleform("_global.setFacebookStatus", showLoginButton.ToString(), showChallengeFriendsButton.ToString(), showBoastLevelButton.ToString());
 	}
 	
 	private void SetProgression()
