@@ -1909,7 +1909,7 @@ public class Menu : MonoBehaviour
 		
 		// Converts Flash pixels into world units. For example, a 1080 px screen with a 720 px
 		// reference and 0.01 units per pixel gives 1.5 * 0.01 = 0.015 units per pixel.
-		float worldUnitsPerFrameBufferPixel = Screen.height/(float)m_PCamera.referenceHeightPx * m_PCamera.worldUnitsPerPixel;
+		float worldUnitsPerFrameBufferPixel = Screen.height/m_PCamera.referenceHeightPx * m_PCamera.worldUnitsPerPixel;
 		dx *= worldUnitsPerFrameBufferPixel;
 		dy *= worldUnitsPerFrameBufferPixel;
 
