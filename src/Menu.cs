@@ -2204,44 +2204,44 @@ public class Menu : MonoBehaviour
 				
 			// Product IDs are matched by substring in the order HC_20, HC_30, HC_40, HC_50, then
 			// SC_20 to SC_50. The first match wins.
-			string askString = null;
+			string packageEventName = null;
 			if (purchased_product_id.Contains("com.zenmetor.modwarsniper.HC_20"))
 			{
-				askString = "Small_Crate_of_Gold";
+				packageEventName = "Small_Crate_of_Gold";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.HC_30"))
 			{
-				askString = "Medium_Crate_of_Gold";
+				packageEventName = "Medium_Crate_of_Gold";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.HC_40"))
 			{
-				askString = "Large_Crate_of_Gold";
+				packageEventName = "Large_Crate_of_Gold";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.HC_50"))
 			{
-				askString = "Huge_Crate_of_Gold";
+				packageEventName = "Huge_Crate_of_Gold";
 			}	
 			//sc
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.SC_20"))
 			{
-				askString = "Small_Crate_of_War_Cash";
+				packageEventName = "Small_Crate_of_War_Cash";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.SC_30"))
 			{
-				askString = "Medium_Crate_of_War_Cash";
+				packageEventName = "Medium_Crate_of_War_Cash";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.SC_40"))
 			{
-				askString = "Large_Crate_of_War_Cash";
+				packageEventName = "Large_Crate_of_War_Cash";
 			} 
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.SC_50"))
 			{
-				askString = "Huge_Crate_of_War_Cash";
+				packageEventName = "Huge_Crate_of_War_Cash";
 			}	
 			
-			if (askString != null)
+			if (packageEventName != null)
 			{
-				AStats.Kontagent.LogEvent(askString, new string[] {
+				AStats.Kontagent.LogEvent(packageEventName, new string[] {
 					"st1", "Purchase_Package",
 					"st2", (purchased_product_id.Contains("HC"))? "GOLD" : "CASH",
 					"v", (purchased_item.price * 100).ToString(),
