@@ -1959,13 +1959,13 @@ public class Menu : MonoBehaviour
         string itemID;
         string source;
         string caption;
-        bool hasIteratedAgain = false;
+        bool drawAgain = false;
         bool isWeaponCollision = false;
         // The reward is drawn again when it would grant a weapon the player already owns. Currency
         // and useable rewards are applied inside the loop, so each one is paid once.
         do
         {
-            hasIteratedAgain = false;
+            drawAgain = false;
             DailyBonusConfig.Day.PossibleReward reward = Config.DailyBonusConf.GetRandomReward(day);
             itemID = reward.ID;
             imageType = "other";
@@ -2019,7 +2019,7 @@ public class Menu : MonoBehaviour
                 {
                     if (SaveManager.inventory.GetItemByID(reward.ID) != null)
                     {
-                        hasIteratedAgain = true;
+                        drawAgain = true;
                         isWeaponCollision = true;
                     }
                     else
@@ -2032,37 +2032,37 @@ public class Menu : MonoBehaviour
                 }
             }
         }
-        while (hasIteratedAgain);
+        while (drawAgain);
         
-        string caption2 = string.Empty;
+        string bigCaption = string.Empty;
         // Day 15 has three big-crate captions: a new weapon, a duplicate weapon that was drawn
         // again, or a plain item. Days 5 and 10 use the crate caption.
         if (day == 15)
         {
             if (imageType == "weapon")
             {
-                caption2 = TextManager.getString("daily_bonus_big_caption_crate_15_weapon"); // Weapon
+                bigCaption = TextManager.getString("daily_bonus_big_caption_crate_15_weapon"); // Weapon
             }
             else if (isWeaponCollision)
             {
-                caption2 = TextManager.getString("daily_bonus_big_caption_crate");          // Random Weapon - Collected Too
+                bigCaption = TextManager.getString("daily_bonus_big_caption_crate");          // Random Weapon - Collected Too
             }
             else
             {
-                caption2 = TextManager.getString("daily_bonus_big_caption_crate_15_no_weapon"); // Bonus Item
+                bigCaption = TextManager.getString("daily_bonus_big_caption_crate_15_no_weapon"); // Bonus Item
             }
         }
         else if (day == 10 || day == 5)
         {
-            caption2 = TextManager.getString("daily_bonus_big_caption_crate");
+            bigCaption = TextManager.getString("daily_bonus_big_caption_crate");
         }
         else
         {   
-            caption2 = TextManager.getString("daily_bonus_big_caption_ordinary");
+            bigCaption = TextManager.getString("daily_bonus_big_caption_ordinary");
         }
         GlobalManager.instance.HideAd();
         // The captions array is expected to hold at least five entries for each day.
-        CallScaleform("_global.runDailyBonus", day, captions[0], captions[1], captions[2], captions[3], captions[4], caption2, caption, source, imageType);
+        CallScaleform("_global.runDailyBonus", day, captions[0], captions[1], captions[2], captions[3], captions[4], bigCaption, caption, source, imageType);
 
         SendSecretText();
     }
