@@ -1788,7 +1788,7 @@ public class Menu : MonoBehaviour
         UseableItem useableItem = Config.useable.GetItemByID(itemID);
         OutfitItem outfitItem = Config.outfit.GetItemByID(itemID);
         CfgWeaponItem weaponItem = Config.weaponsCollection.GetItemByID(itemID);
-        IAPItem IAP = Config.IAP_List.GetItemByID(itemID);
+        IAPItem iapItem = Config.IAP_List.GetItemByID(itemID);
         PackItem packItem = Config.ItemPacks.GetItemByID(itemID);
         InventoryItem inventoryItem = SaveManager.backpack.GetItemByID(itemID);
 
@@ -1841,15 +1841,15 @@ public class Menu : MonoBehaviour
             actionButton = "buy_no_img_effect";
             badgeMode = 0;
         }
-        else if (IAP != null)
+        else if (iapItem != null)
         {
             category = "bank";
             itemCount = "0";
             actionButton = "buy";
 			// A badge mode of -1 marks bank items that are unavailable. VIP items also get -1
 			// unless GWallet and subscriptions are both supported.
-			badgeMode = Config.IAP_List.IsAvailable(IAP.ID) ? 0 : -1;
-			if (IAP.ID.Contains("vip"))
+			badgeMode = Config.IAP_List.IsAvailable(iapItem.ID) ? 0 : -1;
+			if (iapItem.ID.Contains("vip"))
 			{
 				actionButton = "nothing";
 				int tempBadgeMode = badgeMode;
@@ -2640,23 +2640,23 @@ public class Menu : MonoBehaviour
             GameStatistics.addValue("weapons_upgraded");
 			Debug.Log("Buying: " + part_id + " upgrade  for weapon " + weapon_id);
             weapon.addPart(part_id);
-       		StoreItem spi = Config.store.GetItemByID(part_id);
-			if (spi.PriceHard > 0)
+       		StoreItem partStoreItem = Config.store.GetItemByID(part_id);
+			if (partStoreItem.PriceHard > 0)
 			{
 				AStats.Kontagent.LogEvent("Sink", new string[] {
 					"st1", "Economy",
 					"st2", "Gold",
-					"v", "-" + spi.PriceHard,
+					"v", "-" + partStoreItem.PriceHard,
 					"l", SaveManager.instance.currentChapter.number.ToString(),
 					"ABTestGroup", SaveManager.instance.ABgroup.ToString()
 				});
 			}
-			if (spi.PriceSoft > 0)
+			if (partStoreItem.PriceSoft > 0)
 			{
 				AStats.Kontagent.LogEvent("Sink", new string[] {
 					"st1", "Economy",
 					"st2", "Cash",
-					"v", "-" + spi.PriceSoft,
+					"v", "-" + partStoreItem.PriceSoft,
 					"l", SaveManager.instance.currentChapter.number.ToString(),
 					"ABTestGroup", SaveManager.instance.ABgroup.ToString()
 				});
@@ -2664,17 +2664,17 @@ public class Menu : MonoBehaviour
 
 			// Hard currency goes through GWallet, and soft currency is subtracted from the save
 			// directly.
-			GWalletHelper.SubtractCurrency(spi.PriceHard, "DEBIT_IN_APP_PURCHASE", part_id + ":" + weapon_id);
-			SaveManager.instance.softCurrency -= spi.PriceSoft ;
+			GWalletHelper.SubtractCurrency(partStoreItem.PriceHard, "DEBIT_IN_APP_PURCHASE", part_id + ":" + weapon_id);
+			SaveManager.instance.softCurrency -= partStoreItem.PriceSoft ;
         }
         SendPlayerInfo();
     }
 
     private void BuyPack(string id, int price_sc, int price_hc)
     {
-        PackItem pi = Config.ItemPacks.GetItemByID(id);
+        PackItem pack = Config.ItemPacks.GetItemByID(id);
         // The pack contents are added before any currency is taken.
-        foreach (CountableItem item in pi.Items)
+        foreach (CountableItem item in pack.Items)
         {
             SaveManager.inventory.AddItem(item.ID, item.Quantity);
         }
