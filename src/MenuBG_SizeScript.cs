@@ -12,7 +12,7 @@ public class MenuBG_SizeScript : MonoBehaviour
 		
 		// The ratio of sprite height to camera pixel height; dividing by it makes the sprite
 		// height match the screen height in pixels.
-		float scale = ((float)sprite.height / camera.camera.pixelHeight);
+		float scale = (sprite.height / camera.camera.pixelHeight);
 		
 		w /= scale;
 		h /= scale;
