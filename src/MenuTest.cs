@@ -11,7 +11,7 @@ public class MenuTest: MonoBehaviour
 	
 	ScaleformMovie m_movie;
 	
-	private List<string> S = new List<string>(new string[] {"Assault Rifle", "Sniper Rifle", "Shotgun", "Grenade Launcher"});
+	private List<string> m_weaponNames = new List<string>(new string[] {"Assault Rifle", "Sniper Rifle", "Shotgun", "Grenade Launcher"});
 	
 	//--------------------------------------------------------
 	void Start()
@@ -58,14 +58,14 @@ public class MenuTest: MonoBehaviour
 		object ret = null;
 		
 		// One array is reused for all four calls, so each call must overwrite both slots; the
-		// display names come from S in the same order as the IDs.
-		arr[0] = "assault_rifle"; arr[1] = S[0];
+		// display names come from m_weaponNames in the same order as the IDs.
+		arr[0] = "assault_rifle"; arr[1] = m_weaponNames[0];
 		m_movie.InvokeAS("_root.weaponsAdd", ref ret, arr);
-		arr[0] = "sniper_rifle"; arr[1] = S[1];
+		arr[0] = "sniper_rifle"; arr[1] = m_weaponNames[1];
 		m_movie.InvokeAS("_root.weaponsAdd", ref ret, arr);
-		arr[0] = "shotgun"; arr[1] = S[2];
+		arr[0] = "shotgun"; arr[1] = m_weaponNames[2];
 		m_movie.InvokeAS("_root.weaponsAdd", ref ret, arr);
-		arr[0] = "grenade_launcher"; arr[1] = S[3];
+		arr[0] = "grenade_launcher"; arr[1] = m_weaponNames[3];
 		m_movie.InvokeAS("_root.weaponsAdd", ref ret, arr);
 	}
 
