@@ -102,9 +102,9 @@ public class PopupBuyIAP : PopupBase
         m_closeButton = transform.FindChild("base/buttonClose").GetComponent<UIButton>();
 
 		m_itemSlots = GetAllChilds(itemsRoot.transform);
-		foreach(Transform transform in m_itemSlots)
+		foreach(Transform slot in m_itemSlots)
 		{
-			EnableSlot(transform, false);
+			EnableSlot(slot, false);
 		}
 
 		InitCurrentMoneySlot();
@@ -381,11 +381,11 @@ public class PopupBuyIAP : PopupBase
 					ShowFailResultPopup();
 				}
 				
-				int currenyType = (int) Currency.CurrencyType.BANK;
+				int currencyType = (int) Currency.CurrencyType.BANK;
 				int currencyValue = m_buyItem.reward.hard;
 				if (m_buyItem.reward.soft != 0)
 				{
-					currenyType = (int) Currency.CurrencyType.WARCASH;
+					currencyType = (int) Currency.CurrencyType.WARCASH;
 					currencyValue = m_buyItem.reward.soft;
 				}
 				
@@ -400,7 +400,7 @@ public class PopupBuyIAP : PopupBase
 							"l", SaveManager.instance.currentChapter.number.ToString()
 						});
 					
-                    GlobalManager.LogEvent("FC_IAP_PURCHASE_CANCELLED", m_buyItem.iap_product, currencyValue, currenyType);
+                    GlobalManager.LogEvent("FC_IAP_PURCHASE_CANCELLED", m_buyItem.iap_product, currencyValue, currencyType);
 				}
 				else if (GlobalManager.instance.IAPErrorCodeValue == GlobalManager.IAPErrorCode.IAPOperationFailed)
 				{
@@ -413,7 +413,7 @@ public class PopupBuyIAP : PopupBase
 							"l", SaveManager.instance.currentChapter.number.ToString()
 						});
 					
-					GlobalManager.LogEvent("FC_IAP_PURCHASE_FAILED", m_buyItem.iap_product, currencyValue, currenyType);
+					GlobalManager.LogEvent("FC_IAP_PURCHASE_FAILED", m_buyItem.iap_product, currencyValue, currencyType);
 				}
 			}
 		}
