@@ -113,8 +113,7 @@ public class PopupBuyItem : PopupBase
             transform.FindChild("buttonBank/text").GetComponent<SpriteText>().Hide(true);
         }
 
-        bool then_tutorial = TutorialManager.enabled;
-        transform.FindChild("base/buttonClose").GetComponentInChildren<UIButton>().Hide(then_tutorial);
+        transform.FindChild("base/buttonClose").GetComponentInChildren<UIButton>().Hide(TutorialManager.enabled);
         m_instance = this;
     }
 	
