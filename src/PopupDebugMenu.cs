@@ -13,9 +13,9 @@ public class PopupDebugMenu : PopupBase
 	
 	protected void Button2()
 	{
-		MonoBehaviour mBlurEffect = Camera.main.transform.GetComponent<BlurEffect>() as MonoBehaviour;
+		MonoBehaviour blurEffect = Camera.main.transform.GetComponent<BlurEffect>();
 
-        mBlurEffect.enabled = !mBlurEffect.enabled;
+        blurEffect.enabled = !blurEffect.enabled;
 	}
 
 	protected void Button_MF()
