@@ -21,8 +21,7 @@ public class PopupPauseMenu : PopupBase
             transform.FindChild("buttonDebug/text").GetComponent<SpriteText>().Hide(true);
         }
 		
-		bool then_tutorial = TutorialManager.enabled;
-		if(then_tutorial)
+		if(TutorialManager.enabled)
 		{
 			transform.FindChild("buttonForfeit").GetComponent<UIButton>().Hide(true);
 			transform.FindChild("buttonForfeit/text").GetComponent<SpriteText>().Hide(true);
