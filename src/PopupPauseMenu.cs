@@ -26,11 +26,11 @@ public class PopupPauseMenu : PopupBase
 			transform.FindChild("buttonForfeit").GetComponent<UIButton>().Hide(true);
 			transform.FindChild("buttonForfeit/text").GetComponent<SpriteText>().Hide(true);
 			
-			UIButton mButtonX = transform.FindChild("buttonResume").GetComponent<UIButton>();
-			mButtonX.transform.Translate(0f, -mButtonX.height/2f, 0f);
+			UIButton button = transform.FindChild("buttonResume").GetComponent<UIButton>();
+			button.transform.Translate(0f, -button.height/2f, 0f);
 			
-			mButtonX = transform.FindChild("buttonSettings").GetComponent<UIButton>();
-			mButtonX.transform.Translate(0f, mButtonX.height/2f, 0f);
+			button = transform.FindChild("buttonSettings").GetComponent<UIButton>();
+			button.transform.Translate(0f, button.height/2f, 0f);
 		}
 	}
 	
