@@ -79,12 +79,12 @@ public class PopupsManager : MonoBehaviour
         // empty.
         popups.Add(popup);
 
-        PopupBase po = popup.GetComponent<PopupBase>();
+        PopupBase popupBase = popup.GetComponent<PopupBase>();
 
         // param is assigned after Instantiate, so the popup's Awake runs before param is set; only
         // Start and later see it.
-        if (po)
-            po.param = param;
+        if (popupBase)
+            popupBase.param = param;
 
         return popup;
     }
@@ -106,10 +106,10 @@ public class PopupsManager : MonoBehaviour
         GameObject popup = (GameObject)Instantiate(sample);
         popups.Add(popup);
 
-        PopupBase po = popup.GetComponent<PopupBase>();
+        PopupBase popupBase = popup.GetComponent<PopupBase>();
 
-        if (po)
-            po.param = param;
+        if (popupBase)
+            popupBase.param = param;
 
         return popup;
     }
@@ -147,13 +147,13 @@ public class PopupsManager : MonoBehaviour
     /// </summary>
     public void ClosePopup(GameObject popup)
     {
-        Transform p = popup.transform.root;
+        Transform root = popup.transform.root;
         
         // Removed from the list before the count check below, so closing the last popup unpauses
         // the game.
         popups.Remove(popup);
 
-        Destroy(p.gameObject);
+        Destroy(root.gameObject);
 
         if (HUD_ControlsEventsHandling.Instance && GameplayManager.m_Instance && 
             GameplayManager.m_Instance.status == GameplayManager.Status.Playing)
