@@ -62,7 +62,7 @@ public class Rotator : MonoBehaviour
     {
         // The box starts as the first mesh's bounds, so the origin is not drawn in; with no mesh
         // it stays a zero box at the origin.
-        Bounds b = new Bounds( Vector3.zero, Vector3.zero );
+        Bounds bounds = new Bounds( Vector3.zero, Vector3.zero );
         bool first = true;
         MeshFilter[] meshes = target.GetComponentsInChildren<MeshFilter>();
 
@@ -77,21 +77,21 @@ public class Rotator : MonoBehaviour
 
             Debug.Log( mf.name );
             Debug.Log( currentBounds );
-            Vector3 t = mf.transform.TransformPoint( Vector3.zero );
+            Vector3 meshOrigin = mf.transform.TransformPoint( Vector3.zero );
 
             Debug.Log("-------------------------------");
 
-            currentBounds.center += t;
+            currentBounds.center += meshOrigin;
 
             if ( first )
-                b = currentBounds;
+                bounds = currentBounds;
             else
-                b.Encapsulate( currentBounds );
+                bounds.Encapsulate( currentBounds );
             first = false;
         }
         
         // The offset is applied to world position, so it assumes the parent sits at the origin.
-        target.transform.position = -b.center;
+        target.transform.position = -bounds.center;
     }
 
     void Update()
