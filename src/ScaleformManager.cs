@@ -112,8 +112,8 @@ class ScaleformManager
             if (Regex.IsMatch(SystemInfo.graphicsDeviceVersion, "opengl", RegexOptions.IgnoreCase))
             {
                 // Not currently supported
-                bool forceSoftwareRendering = false;
-                if (!ScaleformAPI.scaleformInitialise(forceSoftwareRendering))
+                bool enableAMP = false;
+                if (!ScaleformAPI.scaleformInitialise(enableAMP))
                 {
                     Debug.LogError("Failed to initialise Scaleform");
                     return false;
