@@ -263,23 +263,22 @@ public class ScaleformMovie : MonoBehaviour
         switch (rval.type)
         {
             case (int)ScaleformAPI.ScaleformTypes.INT:
-                result = (int)rval.i;
+                result = rval.i;
                 break;
 
             case (int)ScaleformAPI.ScaleformTypes.FLOAT:
-                result = (float)rval.f;
+                result = rval.f;
                 break;
 
             case (int)ScaleformAPI.ScaleformTypes.STRING:
-                string conv = Marshal.PtrToStringAnsi(rval.s);
-                result = (string)conv;
+                result = Marshal.PtrToStringAnsi(rval.s);
                 // A returned string is owned by the caller and released with FreeCoTaskMem, which
                 // must match how the plugin allocates it.
                 Marshal.FreeCoTaskMem(rval.s);
                 break;
 
             default:
-                result = (int)0;
+                result = 0;
                 break;
         }
 
