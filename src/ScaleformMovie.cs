@@ -209,15 +209,15 @@ public class ScaleformMovie : MonoBehaviour
                 // fallback to empty only covers typed strings.
                 string hostString = (string)args[i] ?? string.Empty;
 
-                System.Text.Encoding me = System.Text.Encoding.UTF8;
+                System.Text.Encoding encoding = System.Text.Encoding.UTF8;
 
-                int length = me.GetByteCount(hostString);
+                int length = encoding.GetByteCount(hostString);
 
                 // Adds one byte for the terminator; for example, "hé" encodes to 3 bytes, so 4 are
                 // allocated.
                 byte[] mngString = new byte[(length + 1)];
 
-                int encodedBytes = me.GetBytes(hostString, 0, hostString.Length, mngString, 0);
+                int encodedBytes = encoding.GetBytes(hostString, 0, hostString.Length, mngString, 0);
                 mngString[encodedBytes] = 0;
 
                 IntPtr inPtr = Marshal.AllocHGlobal((encodedBytes + 1));
