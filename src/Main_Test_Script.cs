@@ -151,18 +151,18 @@ public class Main_Test_Script : MonoBehaviour
         GUILayout.Label("Toggle Android Quality: " + AndroidQualitySettings.Quality);
         if (GUILayout.Button("\n+1"))
         {
-            ToggleAnroidQuality(1);
+            ToggleAndroidQuality(1);
         }
         if (GUILayout.Button("\n-1"))
         {
-            ToggleAnroidQuality(-1);
+            ToggleAndroidQuality(-1);
         }
         GUILayout.EndHorizontal();
 
         GUILayout.EndScrollView();
     }
 
-    void ToggleAnroidQuality(int q)
+    void ToggleAndroidQuality(int step)
     {
         int currentLevel = (int)AndroidQualitySettings.Quality;
 
@@ -170,7 +170,7 @@ public class Main_Test_Script : MonoBehaviour
         System.Array.Sort(values);
         int maxLevel = (int)values.GetValue(values.GetUpperBound(0));
 
-        currentLevel += q;
+        currentLevel += step;
         if (currentLevel < 0) currentLevel = maxLevel;
         if (currentLevel > maxLevel) currentLevel = 0;
 
