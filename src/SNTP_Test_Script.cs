@@ -16,15 +16,15 @@ public class SNTP_Test_Script : MonoBehaviour {
         {
             RequestTrueLocalTime((System.DateTime res) =>
             {
-                dt = res;
+                m_trueLocalTime = res;
             });
         }
 
         System.DateTime dtClient = System.DateTime.Now;
-        GUILayout.Label("server based true local time: " + dt);
+        GUILayout.Label("server based true local time: " + m_trueLocalTime);
         GUILayout.Label("client local time: " + dtClient);
-        // Before the first reply dt is DateTime.MinValue.
-        System.TimeSpan ts = (dtClient - dt);
+        // Before the first reply m_trueLocalTime is DateTime.MinValue.
+        System.TimeSpan ts = (dtClient - m_trueLocalTime);
         GUILayout.Label("delta: " + ts);
     }
 
@@ -54,5 +54,5 @@ public class SNTP_Test_Script : MonoBehaviour {
         }
     }
 
-    private System.DateTime dt;
+    private System.DateTime m_trueLocalTime;
 }
