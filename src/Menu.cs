@@ -1316,15 +1316,15 @@ public class Menu : MonoBehaviour
 		// the setProgression arguments all use indexes 0..3.
 		for (int i = 0; i < 4; ++i)
 		{ 
-			int tempScore = GameStatistics.getValue("arcade_scores_location_" + i);
-			allScore += tempScore;
+			int locationScore = GameStatistics.getValue("arcade_scores_location_" + i);
+			allScore += locationScore;
 			// Arcade location i unlocks at chapter 2*i + 2, which gives chapters 2, 4, 6 and 8 for
 			// locations 0..3. Setting arcadeUnlockAllLevels opens all four at once.
 			if (allUnlocked || currentLevel >= 2*i + 2)
 			{
-				if (tempScore > 0)
+				if (locationScore > 0)
 				{
-					lockPhrases[i] = TextManager.getString("arcade_location_highscore_prefix") + tempScore.ToString();
+					lockPhrases[i] = TextManager.getString("arcade_location_highscore_prefix") + locationScore.ToString();
 				}
 				else
 				{
