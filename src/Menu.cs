@@ -469,8 +469,7 @@ public class Menu : MonoBehaviour
 			BuyWeapon(argsSplit[0], int.Parse(argsSplit[1]), int.Parse(argsSplit[2]));
             break;
 		case "buy_upgrades":
-			string temp = args.Trim();
-			string[] parts = temp.Split(new char[] { ' ' });
+			string[] parts = args.Trim().Split(new char[] { ' ' });
 			BuyUpgrades(parts);
 			break;
         case "buy_pack":
@@ -490,8 +489,7 @@ public class Menu : MonoBehaviour
 			break;
 		case "enable_map":
 			// Any positive number enables the map, and zero or a negative number disables it.
-			bool value = int.Parse(args) > 0 ? true : false;
-		    EnableMap(value);
+			EnableMap(int.Parse(args) > 0);
 			break;
         case "message_box_button_pressed":
             argsSplit = args.Split(new char[] { ' ' });
@@ -584,8 +582,7 @@ public class Menu : MonoBehaviour
 		case "map_gold_button":
 		case "map_silver_button":
 			MenuSounds.Play("Sound.ButtonPress");
-			string gglink = "http://m.vendor.example/android/vip-club?navbar=N";
-			Application.OpenURL(gglink);
+			Application.OpenURL("http://m.vendor.example/android/vip-club?navbar=N");
 			break;
 // handling GWallet Ads actions
 		case "gWallet_gold":
@@ -603,8 +600,7 @@ public class Menu : MonoBehaviour
 		case "gWallet_benefits":
 			MenuSounds.Play("Sound.ButtonPress");
 			Debug.Log("OnBenefit");
-			string p = "http://m.vendor.example/android/vip-club?navbar=N";
-			Application.OpenURL(p);
+			Application.OpenURL("http://m.vendor.example/android/vip-club?navbar=N");
 			break;
 		case "OpenMap": {
 			Debug.Log("Scaleform: openMap CallBack");
@@ -667,32 +663,32 @@ public class Menu : MonoBehaviour
 	void SendLocationsData()
 	{
 		List<LocationData> allLocations = Config.instance.allLocationData;
-		foreach (LocationData l_data in allLocations)
+		foreach (LocationData location in allLocations)
 		{
-			MissionData m_data = l_data.currentMission;
+			MissionData mission = location.currentMission;
 			// Boss missions get a different pin type on the map. Locked regular missions are
 			// skipped, but elite missions are listed whenever they exist.
-			string isBossMission = (m_data.isBossMission)?"boss":"normal";
-			if (!m_data.locked)
+			string pinType = (mission.isBossMission)?"boss":"normal";
+			if (!mission.locked)
 			{
 				CallScaleform("_root.addMission", 
-				              l_data.location_id, 
-				              m_data.title, 
-				              l_data.title, 
-				              l_data.map_slot_index, 
-				              SaveManager.instance.GetLocationCurrentMissionIndex(l_data.location_id, m_data.missionType),
-				              isBossMission);
+				              location.location_id, 
+				              mission.title, 
+				              location.title, 
+				              location.map_slot_index, 
+				              SaveManager.instance.GetLocationCurrentMissionIndex(location.location_id, mission.missionType),
+				              pinType);
 			}
 
-			m_data = l_data.eliteMission;
-			if (m_data != null)
+			mission = location.eliteMission;
+			if (mission != null)
 			{
 				CallScaleform("_root.addMission", 
-				              l_data.location_id, 
-				              m_data.title, 
-				              l_data.title,
-				              l_data.map_slot_index,
-				              SaveManager.instance.GetLocationCurrentMissionIndex(l_data.location_id, m_data.missionType) + 1,
+				              location.location_id, 
+				              mission.title, 
+				              location.title,
+				              location.map_slot_index,
+				              SaveManager.instance.GetLocationCurrentMissionIndex(location.location_id, mission.missionType) + 1,
 				              "elite");				
 			}
 
@@ -719,27 +715,27 @@ public class Menu : MonoBehaviour
 	
 	void SendLocationMissionData(string locationID, string missionType)
 	{
-		LocationData l_data = Config.instance.GetLocationDataForID(locationID);
-		if (l_data==null)
+		LocationData location = Config.instance.GetLocationDataForID(locationID);
+		if (location==null)
 			return;
 
         SendSecretText();
 		// Clears any pending leaderboard location. Only the arcade branch sets it, so
 		// UpdateLeaderboards refreshes only arcade screens.
 		m_locationIdLeaderboardNeedsUpdatingFor = string.Empty;
-		MissionData m_data;
+		MissionData mission;
 		if (missionType == "elite")
 		{
-			m_data = l_data.eliteMission;
+			mission = location.eliteMission;
 		}
 		else if (missionType == "arcade")
 		{
 			m_locationIdLeaderboardNeedsUpdatingFor = locationID;
-			m_data = l_data.currentArcadeMission;
+			mission = location.currentArcadeMission;
 		}
 		else
 		{
-			m_data = l_data.currentMission;
+			mission = location.currentMission;
 		}
 		
 		string rewardType;
@@ -747,15 +743,15 @@ public class Menu : MonoBehaviour
 		
 		// A mission rewards either hard or soft currency. Hard currency wins when both amounts are
 		// set.
-		if (m_data.reward_per_mission.hard > 0)
+		if (mission.reward_per_mission.hard > 0)
 		{
 			rewardType = "hc";
-			rewardQuantity = m_data.reward_per_mission.hard;
+			rewardQuantity = mission.reward_per_mission.hard;
 		}
 		else
 		{ 
 			rewardType = "sc"; 
-			rewardQuantity = m_data.reward_per_mission.soft; 
+			rewardQuantity = mission.reward_per_mission.soft; 
 		}
 		
 		string descriptionString = string.Empty;
@@ -764,26 +760,26 @@ public class Menu : MonoBehaviour
 		if (missionType != "arcade")
 		{
 			CallScaleform("_global.setLeaderboard", "-1");
-			descriptionString = m_data.description;
+			descriptionString = mission.description;
 		}
 		else
 		{
-			SetLeaderboard(m_data.location_id);
+			SetLeaderboard(mission.location_id);
 		}
 
 		CallScaleform("_root.showMission", 
 		              locationID, 
-		              m_data.title, 
+		              mission.title, 
 		              descriptionString,
-		              m_data.recommendedWeaponID, 
+		              mission.recommendedWeaponID, 
 		              missionType, 
-		              m_data.previewImage, 
+		              mission.previewImage, 
 		              rewardType,
 		              rewardQuantity);
 		
-		if (m_data.voiceover_intro != null)
+		if (mission.voiceover_intro != null)
 	    {	
-		 	MenuSounds.PlayVoiceover(m_data.voiceover_intro);
+		 	MenuSounds.PlayVoiceover(mission.voiceover_intro);
 		}
 	}
 
@@ -1299,10 +1295,10 @@ public class Menu : MonoBehaviour
 	{
 		// Each Facebook button needs its feature flag, chapter 2 or higher, and a device that is
 		// not low-end. The login button also hides once the login reward has been paid.
-		bool b1 = Config.commonSettings.fb_login_enabled && !SaveManager.instance.facebookLoginAwarded && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
-		bool b2 = Config.commonSettings.fb_challenge_friends_enabled && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
-		bool b3 = Config.commonSettings.fb_boast_level_enabled && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
-		CallScaleform("_global.setFacebookStatus", b1.ToString(), b2.ToString(), b3.ToString());
+		bool showLoginButton = Config.commonSettings.fb_login_enabled && !SaveManager.instance.facebookLoginAwarded && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
+		bool showChallengeFriendsButton = Config.commonSettings.fb_challenge_friends_enabled && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
+		bool showBoastLevelButton = Config.commonSettings.fb_boast_level_enabled && SaveManager.instance.currentChapter.number > 1 && !QualitySetter.IsFacebookLowend;
+		CallScaleform("_global.setFacebookStatus", showLoginButton.ToString(), showChallengeFriendsButton.ToString(), showBoastLevelButton.ToString());
 	}
 	
 	private void SetProgression()
@@ -1320,15 +1316,15 @@ public class Menu : MonoBehaviour
 		// the setProgression arguments all use indexes 0..3.
 		for (int i = 0; i < 4; ++i)
 		{ 
-			int tempScore = GameStatistics.getValue("arcade_scores_location_" + i);
-			allScore += tempScore;
+			int locationScore = GameStatistics.getValue("arcade_scores_location_" + i);
+			allScore += locationScore;
 			// Arcade location i unlocks at chapter 2*i + 2, which gives chapters 2, 4, 6 and 8 for
 			// locations 0..3. Setting arcadeUnlockAllLevels opens all four at once.
 			if (allUnlocked || currentLevel >= 2*i + 2)
 			{
-				if (tempScore > 0)
+				if (locationScore > 0)
 				{
-					lockPhrases[i] = TextManager.getString("arcade_location_highscore_prefix") + tempScore.ToString();
+					lockPhrases[i] = TextManager.getString("arcade_location_highscore_prefix") + locationScore.ToString();
 				}
 				else
 				{
@@ -1792,7 +1788,7 @@ public class Menu : MonoBehaviour
         UseableItem useableItem = Config.useable.GetItemByID(itemID);
         OutfitItem outfitItem = Config.outfit.GetItemByID(itemID);
         CfgWeaponItem weaponItem = Config.weaponsCollection.GetItemByID(itemID);
-        IAPItem IAP = Config.IAP_List.GetItemByID(itemID);
+        IAPItem iapItem = Config.IAP_List.GetItemByID(itemID);
         PackItem packItem = Config.ItemPacks.GetItemByID(itemID);
         InventoryItem inventoryItem = SaveManager.backpack.GetItemByID(itemID);
 
@@ -1845,15 +1841,15 @@ public class Menu : MonoBehaviour
             actionButton = "buy_no_img_effect";
             badgeMode = 0;
         }
-        else if (IAP != null)
+        else if (iapItem != null)
         {
             category = "bank";
             itemCount = "0";
             actionButton = "buy";
 			// A badge mode of -1 marks bank items that are unavailable. VIP items also get -1
 			// unless GWallet and subscriptions are both supported.
-			badgeMode = Config.IAP_List.IsAvailable(IAP.ID) ? 0 : -1;
-			if (IAP.ID.Contains("vip"))
+			badgeMode = Config.IAP_List.IsAvailable(iapItem.ID) ? 0 : -1;
+			if (iapItem.ID.Contains("vip"))
 			{
 				actionButton = "nothing";
 				int tempBadgeMode = badgeMode;
@@ -1913,7 +1909,7 @@ public class Menu : MonoBehaviour
 		
 		// Converts Flash pixels into world units. For example, a 1080 px screen with a 720 px
 		// reference and 0.01 units per pixel gives 1.5 * 0.01 = 0.015 units per pixel.
-		float worldUnitsPerFrameBufferPixel = Screen.height/(float)m_PCamera.referenceHeightPx * m_PCamera.worldUnitsPerPixel;
+		float worldUnitsPerFrameBufferPixel = Screen.height/m_PCamera.referenceHeightPx * m_PCamera.worldUnitsPerPixel;
 		dx *= worldUnitsPerFrameBufferPixel;
 		dy *= worldUnitsPerFrameBufferPixel;
 
@@ -1963,13 +1959,13 @@ public class Menu : MonoBehaviour
         string itemID;
         string source;
         string caption;
-        bool hasIteratedAgain = false;
+        bool drawAgain = false;
         bool isWeaponCollision = false;
         // The reward is drawn again when it would grant a weapon the player already owns. Currency
         // and useable rewards are applied inside the loop, so each one is paid once.
         do
         {
-            hasIteratedAgain = false;
+            drawAgain = false;
             DailyBonusConfig.Day.PossibleReward reward = Config.DailyBonusConf.GetRandomReward(day);
             itemID = reward.ID;
             imageType = "other";
@@ -2023,7 +2019,7 @@ public class Menu : MonoBehaviour
                 {
                     if (SaveManager.inventory.GetItemByID(reward.ID) != null)
                     {
-                        hasIteratedAgain = true;
+                        drawAgain = true;
                         isWeaponCollision = true;
                     }
                     else
@@ -2036,37 +2032,37 @@ public class Menu : MonoBehaviour
                 }
             }
         }
-        while (hasIteratedAgain);
+        while (drawAgain);
         
-        string caption2 = string.Empty;
+        string bigCaption = string.Empty;
         // Day 15 has three big-crate captions: a new weapon, a duplicate weapon that was drawn
         // again, or a plain item. Days 5 and 10 use the crate caption.
         if (day == 15)
         {
             if (imageType == "weapon")
             {
-                caption2 = TextManager.getString("daily_bonus_big_caption_crate_15_weapon"); // Weapon
+                bigCaption = TextManager.getString("daily_bonus_big_caption_crate_15_weapon"); // Weapon
             }
             else if (isWeaponCollision)
             {
-                caption2 = TextManager.getString("daily_bonus_big_caption_crate");          // Random Weapon - Collected Too
+                bigCaption = TextManager.getString("daily_bonus_big_caption_crate");          // Random Weapon - Collected Too
             }
             else
             {
-                caption2 = TextManager.getString("daily_bonus_big_caption_crate_15_no_weapon"); // Bonus Item
+                bigCaption = TextManager.getString("daily_bonus_big_caption_crate_15_no_weapon"); // Bonus Item
             }
         }
         else if (day == 10 || day == 5)
         {
-            caption2 = TextManager.getString("daily_bonus_big_caption_crate");
+            bigCaption = TextManager.getString("daily_bonus_big_caption_crate");
         }
         else
         {   
-            caption2 = TextManager.getString("daily_bonus_big_caption_ordinary");
+            bigCaption = TextManager.getString("daily_bonus_big_caption_ordinary");
         }
         GlobalManager.instance.HideAd();
         // The captions array is expected to hold at least five entries for each day.
-        CallScaleform("_global.runDailyBonus", day, captions[0], captions[1], captions[2], captions[3], captions[4], caption2, caption, source, imageType);
+        CallScaleform("_global.runDailyBonus", day, captions[0], captions[1], captions[2], captions[3], captions[4], bigCaption, caption, source, imageType);
 
         SendSecretText();
     }
@@ -2208,44 +2204,44 @@ public class Menu : MonoBehaviour
 				
 			// Product IDs are matched by substring in the order HC_20, HC_30, HC_40, HC_50, then
 			// SC_20 to SC_50. The first match wins.
-			string askString = null;
+			string packageEventName = null;
 			if (purchased_product_id.Contains("com.zenmetor.modwarsniper.HC_20"))
 			{
-				askString = "Small_Crate_of_Gold";
+				packageEventName = "Small_Crate_of_Gold";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.HC_30"))
 			{
-				askString = "Medium_Crate_of_Gold";
+				packageEventName = "Medium_Crate_of_Gold";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.HC_40"))
 			{
-				askString = "Large_Crate_of_Gold";
+				packageEventName = "Large_Crate_of_Gold";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.HC_50"))
 			{
-				askString = "Huge_Crate_of_Gold";
+				packageEventName = "Huge_Crate_of_Gold";
 			}	
 			//sc
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.SC_20"))
 			{
-				askString = "Small_Crate_of_War_Cash";
+				packageEventName = "Small_Crate_of_War_Cash";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.SC_30"))
 			{
-				askString = "Medium_Crate_of_War_Cash";
+				packageEventName = "Medium_Crate_of_War_Cash";
 			}
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.SC_40"))
 			{
-				askString = "Large_Crate_of_War_Cash";
+				packageEventName = "Large_Crate_of_War_Cash";
 			} 
 			else if (purchased_product_id.Contains("com.zenmetor.modwarsniper.SC_50"))
 			{
-				askString = "Huge_Crate_of_War_Cash";
+				packageEventName = "Huge_Crate_of_War_Cash";
 			}	
 			
-			if (askString != null)
+			if (packageEventName != null)
 			{
-				AStats.Kontagent.LogEvent(askString, new string[] {
+				AStats.Kontagent.LogEvent(packageEventName, new string[] {
 					"st1", "Purchase_Package",
 					"st2", (purchased_product_id.Contains("HC"))? "GOLD" : "CASH",
 					"v", (purchased_item.price * 100).ToString(),
@@ -2286,11 +2282,11 @@ public class Menu : MonoBehaviour
 					{
 						// Currency type 1 means hard currency and 0 means soft currency. A soft
 						// reward switches the logged price to the soft amount.
-						int currencyType = 1;	// GC by default
+						int currencyType = (int)Currency.CurrencyType.BANK;	// GC by default
 						int price = m_buyItem.reward.hard;
 						if (m_buyItem.reward.soft != 0)
 						{
-							currencyType = 0;	// SC
+							currencyType = (int)Currency.CurrencyType.WARCASH;	// SC
 							price = m_buyItem.reward.soft;
 						}
 						
@@ -2644,23 +2640,23 @@ public class Menu : MonoBehaviour
             GameStatistics.addValue("weapons_upgraded");
 			Debug.Log("Buying: " + part_id + " upgrade  for weapon " + weapon_id);
             weapon.addPart(part_id);
-       		StoreItem spi = Config.store.GetItemByID(part_id);
-			if (spi.PriceHard > 0)
+       		StoreItem partStoreItem = Config.store.GetItemByID(part_id);
+			if (partStoreItem.PriceHard > 0)
 			{
 				AStats.Kontagent.LogEvent("Sink", new string[] {
 					"st1", "Economy",
 					"st2", "Gold",
-					"v", "-" + spi.PriceHard,
+					"v", "-" + partStoreItem.PriceHard,
 					"l", SaveManager.instance.currentChapter.number.ToString(),
 					"ABTestGroup", SaveManager.instance.ABgroup.ToString()
 				});
 			}
-			if (spi.PriceSoft > 0)
+			if (partStoreItem.PriceSoft > 0)
 			{
 				AStats.Kontagent.LogEvent("Sink", new string[] {
 					"st1", "Economy",
 					"st2", "Cash",
-					"v", "-" + spi.PriceSoft,
+					"v", "-" + partStoreItem.PriceSoft,
 					"l", SaveManager.instance.currentChapter.number.ToString(),
 					"ABTestGroup", SaveManager.instance.ABgroup.ToString()
 				});
@@ -2668,17 +2664,17 @@ public class Menu : MonoBehaviour
 
 			// Hard currency goes through GWallet, and soft currency is subtracted from the save
 			// directly.
-			GWalletHelper.SubtractCurrency(spi.PriceHard, "DEBIT_IN_APP_PURCHASE", part_id + ":" + weapon_id);
-			SaveManager.instance.softCurrency -= spi.PriceSoft ;
+			GWalletHelper.SubtractCurrency(partStoreItem.PriceHard, "DEBIT_IN_APP_PURCHASE", part_id + ":" + weapon_id);
+			SaveManager.instance.softCurrency -= partStoreItem.PriceSoft ;
         }
         SendPlayerInfo();
     }
 
     private void BuyPack(string id, int price_sc, int price_hc)
     {
-        PackItem pi = Config.ItemPacks.GetItemByID(id);
+        PackItem pack = Config.ItemPacks.GetItemByID(id);
         // The pack contents are added before any currency is taken.
-        foreach (CountableItem item in pi.Items)
+        foreach (CountableItem item in pack.Items)
         {
             SaveManager.inventory.AddItem(item.ID, item.Quantity);
         }
